@@ -1,0 +1,282 @@
+using Adorners;
+using Adorners.Frames;
+using Lifelong.Silverlight.Designer;
+using Silverlight.Paint;
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Media.Imaging;
+using System.Windows.Shapes;
+
+namespace Lifelong.Silverlight.UserControls
+{
+    public partial class CropDraw : Window
+    {
+        private Adorner _adorner = null;
+        private Ellipse _ellipse;
+        public WriteableBitmap Image { get; set; }
+        public event EventHandler SaveImage;
+
+        public CropDraw()
+        {
+            InitializeComponent();
+            this.Loaded += new RoutedEventHandler(ImageDraw_Loaded);
+        }
+
+        public void ImageDraw_Loaded(object sender, RoutedEventArgs e)
+        {
+            Initialize();
+        }
+
+        private void Initialize()
+        {
+            ImageControl.Source = Image;
+            // The image is shown at its pixel size, so zoom comes only from the canvas transform.
+            // Image must be set before the window loads.
+            ImageControl.Stretch = System.Windows.Media.Stretch.None;
+            ResizeCanvas();
+            this.AdjustZoom();
+        }
+
+        private void SaveButton_Click(object sender, RoutedEventArgs e)
+        {
+
+        }
+
+        private void CloseButton_Click(object sender, RoutedEventArgs e)
+        {
+            this.Close();
+        }
+
+        private void Zoom_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
+        {
+            this.ResizeCanvas();
+        }
+
+        private void ResizeCanvas()
+        {
+            // This skips work if it runs before the named controls exist.
+            if (ImageControl != null)
+            {
+                // The container is the zoomed image plus 50, leaving 25 on each side for the
+                // canvas margin. For example, a 400 x 300 image at zoom 50 gives a 250 x 200
+                // container.
+                this.ContainerGrid.Width = (Zoom.Value / 100) * Image.PixelWidth + 50;
+                this.ContainerGrid.Height = (Zoom.Value / 100) * Image.PixelHeight + 50;
+                this.ContainerGrid.Background = new System.Windows.Media.SolidColorBrush(System.Windows.Media.Colors.White);
+                System.Windows.Media.ScaleTransform zoomTransform = new System.Windows.Media.ScaleTransform();
+                zoomTransform.ScaleX = Zoom.Value / 100;
+                zoomTransform.ScaleY = Zoom.Value / 100;
+                // Scaling from the top-left corner makes the image grow right and down, into the
+                // space the container reserves.
+                zoomTransform.CenterX = 0;
+                ImageCanvas.RenderTransform = zoomTransform;
+            }
+        }
+
+        private void EllipseCropButton_Click(object sender, RoutedEventArgs e)
+        {
+            // This reloads the image and resets the zoom before a new ellipse is placed.
+            this.Initialize();
+            RectangleCropButton.IsChecked = false;
+            EllipseCropButton.IsChecked = true;
+            this.CropButton.IsEnabled = true;
+            this.ClearAdorner();
+            this.SetupAdorner();
+
+            Ellipse e1 = this.Ellipse;
+            ImageCanvas.Children.Add(e1);
+
+            AdornedObject ao = new AdornedObject(e1, 5, 5, 0);
+            // The tag holds the AdornedObject so the mouse handler can re-attach the adorner when
+            // the shape is clicked.
+            e1.Tag = ao;
+
+            if (!ImageCanvas.Children.Contains(_adorner))
+            {
+                ImageCanvas.Children.Add(_adorner);
+            }
+            _adorner.SetAdornedObject(ao);
+            _adorner.Visibility = System.Windows.Visibility.Visible;
+        }
+
+        private void SetupAdorner()
+        {
+            _adorner = new Adorner();
+            _adorner.Width = 0;
+            _adorner.Height = 0;
+            _adorner.SetCursor(cursorPane);
+            _adorner.SetAdornerFrame(new CropFrame());
+        }
+
+        /// <summary>
+        /// This removes the current crop shape and hides the adorner. Afterwards _adorner is null,
+        /// so SetupAdorner must run before it is used again. It is a no-op when nothing is set up.
+        /// </summary>
+        public void ClearAdorner()
+        {
+            if (_adorner != null && _adorner.AdornedObject != null)
+            {
+                ImageCanvas.Children.Remove(((AdornedObject)_adorner.AdornedObject).AdornedElement);
+            }
+
+            if (_adorner != null)
+            {
+                _adorner.Visibility = System.Windows.Visibility.Collapsed;
+            }
+            _adorner = null;
+        }
+
+        /// <summary>
+        /// The shape is re-inserted just before the last child, which puts it above the image but
+        /// below whatever was last. Then the drag starts.
+        /// </summary>
+        private void ellpise_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            Ellipse ell = (Ellipse)sender;
+            ImageCanvas.Children.Remove(ell);
+            ImageCanvas.Children.Insert(ImageCanvas.Children.Count - 1, ell);
+            _adorner.SetAdornedObject((AdornedObject)ell.Tag);
+            _adorner.StartMoveDrag();
+        }
+
+        private void RectangleCropButton_Click(object sender, RoutedEventArgs e)
+        {
+            EllipseCropButton.IsChecked = false;
+            RectangleCropButton.IsChecked = true;
+
+            Rectangle rect = new Rectangle();
+            rect.Height = 50;
+            rect.Width = 50;
+            rect.Fill = new System.Windows.Media.SolidColorBrush(System.Windows.Media.Colors.White);
+            rect.Opacity = .5;
+            rect.MouseLeftButtonDown += new MouseButtonEventHandler(rect_MouseLeftButtonDown);
+            ImageCanvas.Children.Add(rect);
+            this.ClearAdorner();
+            this.SetupAdorner();
+            if (_adorner.AdornedObject != null)
+            {
+                ImageCanvas.Children.Remove(((AdornedObject)_adorner.AdornedObject).AdornedElement);
+            }
+            AdornedObject ao = new AdornedObject(rect, 5, 5, 0);
+            rect.Tag = ao;
+
+            if (!ImageCanvas.Children.Contains(_adorner))
+            {
+                ImageCanvas.Children.Add(_adorner);
+            }
+            _adorner.SetAdornedObject(ao);
+            this.CropButton.IsEnabled = true;
+        }
+
+        private void rect_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            Rectangle rect = (Rectangle)sender;
+            ImageCanvas.Children.Remove(rect);
+            ImageCanvas.Children.Insert(ImageCanvas.Children.Count - 1, rect);
+            _adorner.SetAdornedObject((AdornedObject)rect.Tag);
+            _adorner.StartMoveDrag();
+        }
+
+        /// <summary>
+        /// Each step changes Zoom, which runs ResizeCanvas and shrinks ContainerGrid. The loop
+        /// stops once the grid fits or zoom reaches 5. Starting at 100, it runs 48 steps: 100 goes
+        /// to 6, then to 4, which the slider clamps to its minimum of 5.
+        /// </summary>
+        private void AdjustZoom()
+        {
+            while ((ImageContainer.ActualWidth < ContainerGrid.Width ||
+                ImageContainer.ActualHeight < ContainerGrid.Height) && Zoom.Value > 5)
+            {
+                Zoom.Value = Zoom.Value - 2;
+            }
+        }
+
+        /// <summary>
+        /// Any failure, such as a crop area outside the image, shows a message and leaves the image
+        /// unchanged. On success, the cropped bitmap replaces Image before SaveImage fires, so
+        /// handlers read the new image.
+        /// </summary>
+        private void CropButton_Click(object sender, RoutedEventArgs e)
+        {
+
+            try
+            {
+                BitmapSource image = null;
+                int x = Convert.ToInt32(_adorner.X);
+                int y = Convert.ToInt32(_adorner.Y);
+                if (!EllipseCropButton.IsChecked.Value)
+                {
+                    // The inside radio button decides whether the area inside or outside the shape
+                    // is kept.
+                    RectangleCropTask cropTask = new RectangleCropTask(Convert.ToInt32(x), Convert.ToInt32(y), Convert.ToInt32(_adorner.Height), Convert.ToInt32(_adorner.Width), (bool)CropSectionInsideRadioButton.IsChecked);
+                    image = cropTask.ApplyEffect((BitmapSource)(ImageControl.Source));
+                }
+                else
+                {
+                    CircleCropTask cropTask = new CircleCropTask(Convert.ToInt32(x), Convert.ToInt32(y), Convert.ToInt32(_adorner.Height), Convert.ToInt32(_adorner.Width), (bool)CropSectionInsideRadioButton.IsChecked);
+                    image = cropTask.ApplyEffect((BitmapSource)(ImageControl.Source));
+                }
+                this.ImageControl.Source = image;
+
+                Image = new WriteableBitmap(image);
+
+                _adorner.AdornedObject.X = Canvas.GetLeft(ImageControl);
+                _adorner.AdornedObject.Y = Canvas.GetTop(ImageControl);
+                _adorner.SetAdornedObject(_adorner.AdornedObject);
+                // The undo list keeps at most 10 entries. When an 11th is added, the oldest is
+                // dropped.
+                PaintTask.PaintSequences.Add(new PaintSequence(image));
+                if (PaintTask.PaintSequences.Count > 10)
+                {
+                    PaintTask.PaintSequences.RemoveAt(0);
+                }
+
+                this.ClearAdorner();
+                this.CropButton.IsEnabled = false;
+                if (this.SaveImage != null)
+                {
+                    this.SaveImage(this, null);
+                }
+
+                this.Close();
+            }
+            catch
+            {
+                MessageBox.Show("An error occurred cropping the image.  Please make sure your crop is within the area of the image.");
+            }
+        }
+
+        /// <summary>
+        /// The ellipse is built once and reused on every ellipse click. A rectangle is created new
+        /// each time.
+        /// </summary>
+        public Ellipse Ellipse
+        {
+            get
+            {
+                if (_ellipse == null)
+                {
+                    _ellipse = new Ellipse();
+                    _ellipse.Height = 50;
+                    _ellipse.Width = 50;
+                    _ellipse.Fill = new System.Windows.Media.SolidColorBrush(System.Windows.Media.Colors.White);
+                    _ellipse.Opacity = .5;
+                    _ellipse.MouseLeftButtonDown += new MouseButtonEventHandler(ellpise_MouseLeftButtonDown);
+                }
+                return _ellipse;
+            }
+        }
+
+        private void ContainerGrid_SizeChanged(object sender, SizeChangedEventArgs e)
+        {
+            ImageCanvas.IsHitTestVisible = true;
+            // Subtracting 50 gives the zoomed image size, which is the container minus the 25
+            // margin on each side.
+            ImageCanvas.Width = ContainerGrid.Width - 50;
+            ImageCanvas.Height = ContainerGrid.Height - 50;
+        }
+    }
+}

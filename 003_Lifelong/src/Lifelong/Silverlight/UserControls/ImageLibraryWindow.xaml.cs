@@ -1,0 +1,19 @@
+using Telerik.Windows.Controls;
+using Telerik.Windows.Controls.GridView;
+
+namespace Lifelong.Silverlight.UserControls
+{
+    public partial class ImageLibraryWindow 
+    {
+        public ImageLibraryWindow()
+        {
+            // Builds ImageLibraryControl from the XAML; ImageLibrary returns null before this.
+            InitializeComponent();
+        }
+
+        public ImageLibrary ImageLibrary
+        {
+            get { return this.ImageLibraryControl; }
+        }
+    }
+}
