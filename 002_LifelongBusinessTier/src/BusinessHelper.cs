@@ -14,8 +14,12 @@ namespace Lifelong.BusinessTier
         /// </summary>
         public static int CurrentOperations = 0;
         public static string CurrentUserName = null;
+        /// <summary>
+        /// Without WaitForCompletion the result is loaded asynchronously, and fetchObject raises
+        /// Loaded when it arrives.
+        /// </summary>
         public static void Fetch(string Query, List<ObjectParameter> ParamList, ILoadable fetchObject,
-            bool WaitForCompletion)
+            bool WaitForCompletion = false)
         {
             int retryCount = 0;
             DataService client = new DataService();

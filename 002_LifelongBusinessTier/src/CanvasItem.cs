@@ -25,7 +25,8 @@ namespace Lifelong.BusinessTier
             Frame = 4,
             Shape = 5,
             ColorStyle = 6,
-            DrawShape = 7
+            DrawShape = 7,
+            ShapeStyle = 8
         }
 
         public enum StretchTypes

@@ -11,12 +11,13 @@ namespace Lifelong.BusinessTier
         }
 
         /// <summary>
-        /// The customer id passed in is not added to the request; the procedure is called with no
-        /// parameters.
+        /// Sends only the customer id to the read procedure.
         /// </summary>
         public void ReadByCustomerId(Guid Cystiner)
         {
-            Fetch("[CustomerPages_ReadByCustomerId]", new List<ObjectParameter>());
+            List<ObjectParameter> parmList = new List<ObjectParameter>();
+            parmList.Add(ObjectParameter.GetObjectParameter("@CustomerId", Cystiner));
+            Fetch("[CustomerPages_ReadByCustomerId]", parmList);
         }
     }
 }

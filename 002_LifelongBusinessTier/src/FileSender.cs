@@ -268,6 +268,7 @@ namespace Lifelong.BusinessTier
 
                 StreamReader sr = new StreamReader(stream, Encoding.UTF8);
                 string resultXml = sr.ReadToEnd();
+                response.Close();
 
                 //Get XML Tag
                 switch (Utility.GetTopElement(resultXml).Trim().ToLower())
@@ -393,7 +394,7 @@ namespace Lifelong.BusinessTier
             {
                 var dlg = new FileSenderProgressChangedEventHandler(this._ProgressChanged);
                 var arg = new FileSenderProgressChangedEventArgs(CurrentStep, Steps);
-                this._UIDispatcher.BeginInvoke(dlg, new object[] { null, arg });
+                this._UIDispatcher.BeginInvoke(DispatcherPriority.Normal, dlg, null, arg);
             }
         }
 
@@ -409,7 +410,7 @@ namespace Lifelong.BusinessTier
                 arg.Error = ex;
                 arg.Status = SendStatus.Failed;
                 arg.Message = ex.Message;
-                this._UIDispatcher.BeginInvoke(dlg, new object[] { null, arg });
+                this._UIDispatcher.BeginInvoke(DispatcherPriority.Normal, dlg, null, arg);
             }
         }
 
@@ -425,7 +426,7 @@ namespace Lifelong.BusinessTier
                 arg.NewFilename = newFilename;
                 arg.Status = status;
                 arg.Message = message;
-                this._UIDispatcher.BeginInvoke(dlg, new object[] { null, arg });
+                this._UIDispatcher.BeginInvoke(DispatcherPriority.Normal, dlg, null, arg);
             }
         }
 

@@ -42,7 +42,11 @@ namespace Lifelong.BusinessTier
             StationaryThemeSelectionImages = 8,
             CandleThemeSelectionImages = 9,
             PortraitPanelSelectionImages = 10,
-            CasketPanelThemeSelectionImages = 11
+            CasketPanelThemeSelectionImages = 11,
+            Shape = 12,
+            AIStory = 13,
+            StickyNotes = 14,
+            CMap = 15
         }
 
         public MediaItem() { }

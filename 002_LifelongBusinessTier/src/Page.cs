@@ -35,7 +35,10 @@ namespace Lifelong.BusinessTier
         public enum PageTypes
         {
             Normal = 0,
-            Book = 1
+            Book = 1,
+            BackAdjacentPortrait = 2,
+            FrontPage = 3,
+            BackPage = 4
         }
 
         public Page()

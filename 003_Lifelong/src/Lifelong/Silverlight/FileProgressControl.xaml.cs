@@ -86,7 +86,7 @@ namespace Lifelong.Silverlight
         /// </summary>
         private void _Sender_Completed(object sender, FileSenderCompletedEventArgs e)
         {
-            if (e.Status == FileSender.SendStatus.Succeeded && !IsCanceled)
+            if (e.Status == FileSender.SendStatus.Success && !IsCanceled)
             {
                 if (LifelongImage.LifelongImages.ContainsKey(_Sender.ImageMetaInfo.GetId()))
                 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using Telerik.Windows.Data;
 using Lifelong.BusinessTier;
 using Lifelong.Silverlight.UI;
 

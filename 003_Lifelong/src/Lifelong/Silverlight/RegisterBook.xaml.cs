@@ -26,7 +26,7 @@ namespace Lifelong.Silverlight
         public RegisterBookPage()
         {
             InitializeComponent();
-            PageType = BusinessTier.Page.PageTypes.RegisterBookPage;
+            PageType = BusinessTier.Page.PageTypes.Book;
         }
 
         /// <summary>
@@ -45,10 +45,10 @@ namespace Lifelong.Silverlight
             CleanUp();
 
             UIHelper.Designer.PageListBox.ItemsSource = null;
-            UIHelper.Designer.PageListBox.ItemsSource = BaseObjects.Default.Pages.Where(p => p.PageType == BusinessTier.Page.PageTypes.RegisterBookPage && p.ProductId == UIHelper.CurrentProduct.ProductId).OrderBy(p => p.PageIndex);
+            UIHelper.Designer.PageListBox.ItemsSource = BaseObjects.Default.Pages.Where(p => p.PageType == BusinessTier.Page.PageTypes.Book && p.ProductId == UIHelper.CurrentProduct.ProductId).OrderBy(p => p.PageIndex);
             // Same filter and order as the side list, so a list index and a book item index refer
             // to the same page.
-            foreach(BusinessTier.Page page in BaseObjects.Default.Pages.Where(p => p.PageType == BusinessTier.Page.PageTypes.RegisterBookPage && p.ProductId == UIHelper.CurrentProduct.ProductId).OrderBy(p => p.PageIndex))
+            foreach(BusinessTier.Page page in BaseObjects.Default.Pages.Where(p => p.PageType == BusinessTier.Page.PageTypes.Book && p.ProductId == UIHelper.CurrentProduct.ProductId).OrderBy(p => p.PageIndex))
             {
                 var rbi = new RadBookItem();
                 var scrollCanvas = new Canvas();

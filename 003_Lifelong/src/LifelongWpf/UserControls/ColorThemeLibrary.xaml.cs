@@ -31,7 +31,7 @@ namespace LifelongWpf.UserControls
       MediaItems mediaItems = new MediaItems();
       Guid customerId = UIHelper.CurrentCustomer.CustomerId;
       // Searches "%" with no category for this customer's themes.
-      mediaItems.ReadBySearch("%", Guid.Empty, MediaItem.MediaTypes.Theme, UIHelper.CurrentCustomer.CustomerId, IsMyMode);
+      mediaItems.ReadBySearch("%", Guid.Empty, MediaItem.MediaTypes.ColorStyle, UIHelper.CurrentCustomer.CustomerId, IsMyMode);
       LibraryListBox.ItemsSource   = mediaItems;
     }
 

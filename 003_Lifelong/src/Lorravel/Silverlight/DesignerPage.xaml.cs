@@ -43,7 +43,7 @@ namespace Lorravel.Silverlight
             UIHelper.Designer = this;
             AvailableDesignerOptions = new ObservableCollection<DesignerOption>();
             AvailableDesignerOptions.Add(new DesignerOption("Flat"));
-            if (UIHelper.Pages.Where(p => p.PageType == Page.PageTypes.Portrait).Count() > 0)
+            if (UIHelper.Pages.Where(p => p.PageType == Page.PageTypes.Book).Count() > 0)
             {
                 AvailableDesignerOptions.Add(new DesignerOption("Book"));
             }
@@ -511,7 +511,7 @@ namespace Lorravel.Silverlight
             ImageLibraryWindow library = new ImageLibraryWindow();
             library.ImageLibraryControl.IsEditable = true;
             library.ImageLibraryControl.IsMyMode = UIHelper.CurrentCustomer.IsAdmin;
-            library.ImageLibraryControl.CurrentMediaType = MediaItem.MediaTypes.Frame;
+            library.ImageLibraryControl.CurrentMediaType = MediaItem.MediaTypes.Frames;
             library.Topmost = true;
             library.Show();
         }
@@ -585,11 +585,11 @@ namespace Lorravel.Silverlight
             PagePreviewButton.IsEditMode = true;
             if (CurrentDesignerControl is RegisterBookPage)
             {
-                page.PageType = Page.PageTypes.Portrait;
+                page.PageType = Page.PageTypes.Book;
             }
             else
             {
-                page.PageType = Page.PageTypes.Landscape;
+                page.PageType = Page.PageTypes.Normal;
             }
 
             page.ShowDialog();

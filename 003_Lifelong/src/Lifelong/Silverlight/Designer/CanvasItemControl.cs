@@ -191,7 +191,7 @@ namespace Lifelong.Silverlight.Designer
              
             switch (CurrentDesignType)
             {
-                case CanvasItem.DesignType.ColorSelection:
+                case CanvasItem.DesignType.ColorStyle:
                     {
                         newCanvasItemControl = new ColorCanvasItemControl();
                         break;

@@ -1,5 +1,4 @@
 using Lifelong.BusinessTier;
-using Neodynamic.WebControls.ImageDraw;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 

@@ -640,7 +640,7 @@ namespace Lifelong.Silverlight.Designer
         /// </summary>
         public static void PrintDuplex(string fileName, bool preview, bool onlyTop)
         {
-            var UIPages = (from p in UIHelper.Pages where p.PageType == Lifelong.BusinessTier.Page.PageTypes.Portrait orderby p.PageIndex select new UIPage(p, false)).ToList();
+            var UIPages = (from p in UIHelper.Pages where p.PageType == Lifelong.BusinessTier.Page.PageTypes.Book orderby p.PageIndex select new UIPage(p, false)).ToList();
             PrintDuplex(UIPages, fileName, true, preview, onlyTop);
             UIPages.ForEach(p =>
             {
@@ -772,7 +772,7 @@ namespace Lifelong.Silverlight.Designer
 
         public static void PrintManualDuplex(string filePath, bool preview, bool onlyTop)
         {
-            PrintManualDuplex((from p in UIHelper.Pages where p.PageType == Lifelong.BusinessTier.Page.PageTypes.Portrait orderby p.PageIndex select new UIPage(p, false)).ToList(),
+            PrintManualDuplex((from p in UIHelper.Pages where p.PageType == Lifelong.BusinessTier.Page.PageTypes.Book orderby p.PageIndex select new UIPage(p, false)).ToList(),
                               filePath, preview, onlyTop);
         }
 
@@ -1151,7 +1151,7 @@ namespace Lifelong.Silverlight.Designer
                     List<Lifelong.BusinessTier.Page> pages = BaseObjects.Default.Pages.Where(pc => pc.PageId == mpc.PageId).ToList();
                     foreach (var page in pages)
                     {
-                        if (page.PageType == Lifelong.BusinessTier.Page.PageTypes.Portrait)
+                        if (page.PageType == Lifelong.BusinessTier.Page.PageTypes.Book)
                         {
                             p = new UIPage();
                             p.CurrentPage = page;                          

@@ -62,10 +62,10 @@ namespace Lifelong.Silverlight.UserControls
             // Only the controls reload their media to redraw. Only the first designer canvas is
             // updated.
             foreach (CanvasItem _item in UIHelper.ProjectObjects.CanvasItems)
-                if (_item.CanvasItemType == CanvasItem.DesignType.ColorTheme)
+                if (_item.CanvasItemType == CanvasItem.DesignType.ColorStyle)
                     _item.ActionText = item.Effect;
             foreach (CanvasItemControl _item1 in UIHelper.Designer.CurrentDesignerControl.UIPage.DesignerCanvases[0].CanvasItemControls)
-                if (_item1.CanvasItem.CanvasItemType == CanvasItem.DesignType.ColorTheme)
+                if (_item1.CanvasItem.CanvasItemType == CanvasItem.DesignType.ColorStyle)
                 {
                     _item1.CanvasItem.ActionText = item.Effect;
                     _item1.LoadMedia();

@@ -168,7 +168,7 @@ namespace Lifelong.Silverlight.UserControls
         {
             ConfirmCustomerAccount cca = null;
             string version = UIHelper.GetVersion();
-            if (string.IsNullOrEmpty(UIHelper.CurrentCustomer.ContactEmail) && UIHelper.CurrentUser.Role != Lifelong.BusinessTier.CustomerUser.Roles.Viewer)
+            if (string.IsNullOrEmpty(UIHelper.CurrentCustomer.ContactEmail) && UIHelper.CurrentUser.Role != Lifelong.BusinessTier.CustomerUser.Roles.Admin)
             {
                 MessageBox.Show("Please verify your current Funeral Home information and Emails." +
                             "\r\nThis will help in our continued effort to provide you with the same great service and better service in the future." +
@@ -178,7 +178,7 @@ namespace Lifelong.Silverlight.UserControls
                 cca.Customer = UIHelper.CurrentCustomer;
                 cca.ShowDialog();
             }
-            if (cca == null || (cca.DialogResult.Value || UIHelper.CurrentUser.Role == Lifelong.BusinessTier.CustomerUser.Roles.Viewer))
+            if (cca == null || (cca.DialogResult.Value || UIHelper.CurrentUser.Role == Lifelong.BusinessTier.CustomerUser.Roles.Admin))
             {
                 UIHelper.MainWindow.SwitchControl(new ProjectStartSelection());
             }

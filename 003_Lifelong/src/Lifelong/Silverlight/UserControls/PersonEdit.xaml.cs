@@ -10,7 +10,6 @@ using Lifelong.BusinessTier;
 using Lifelong.Silverlight.Controls;
 using Lifelong.Silverlight.CommonBusinessTier;
 using System.Linq;
-using SL5.Components;
 using Microsoft.Win32;
 using System.IO;
 

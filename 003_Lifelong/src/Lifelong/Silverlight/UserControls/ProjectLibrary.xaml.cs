@@ -103,7 +103,7 @@ namespace Lifelong.Silverlight.UserControls
                 if (_categories == null)
                 {
                     _categories = new Categories();
-                    _categories.ReadAllByType(MediaItem.MediaTypes.Project);
+                    _categories.ReadAllByType(MediaItem.MediaTypes.ProjectThemes);
                 }
                 return _categories;
             }
@@ -118,7 +118,7 @@ namespace Lifelong.Silverlight.UserControls
             _categories = new Categories();
             _categories.Loaded -= new EventHandler(_categories_Loaded);
             _categories.Loaded += new EventHandler(_categories_Loaded);
-            _categories.ReadAllByType(MediaItem.MediaTypes.Project);
+            _categories.ReadAllByType(MediaItem.MediaTypes.ProjectThemes);
         }
 
         /// <summary>

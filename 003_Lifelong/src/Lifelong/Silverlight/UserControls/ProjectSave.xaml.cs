@@ -74,7 +74,7 @@ namespace Lifelong.Silverlight.UserControls
         {
             Category category = null;
             var cats = from Category c in BaseObjects.Default.Categories
-                       where c.CategoryName == this.CategoryComboBox.Text && c.MediaType == MediaItem.MediaTypes.Project
+                       where c.CategoryName == this.CategoryComboBox.Text && c.MediaType == MediaItem.MediaTypes.ProjectThemes
                        select c;
 
             if (cats.Count() == 0)
@@ -160,7 +160,7 @@ namespace Lifelong.Silverlight.UserControls
         {
             Category newCategory = new Category();
             newCategory.CategoryId = System.Guid.NewGuid();
-            newCategory.MediaType = MediaItem.MediaTypes.Project;
+            newCategory.MediaType = MediaItem.MediaTypes.ProjectThemes;
             newCategory.CategoryName = this.CategoryComboBox.Text;
             newCategory.Save();
             BaseObjects.Default.Categories.Add(newCategory);
@@ -184,7 +184,7 @@ namespace Lifelong.Silverlight.UserControls
                 if (_categories == null)
                 {
                     _categories = from Category c in BaseObjects.Default.Categories
-                                  where c.MediaType == MediaItem.MediaTypes.Project
+                                  where c.MediaType == MediaItem.MediaTypes.ProjectThemes
                                   select c;
                 }
                 return _categories;

@@ -124,7 +124,7 @@ namespace Lifelong.Silverlight.UserControls
         {
             ImageLibraryWindow win = new ImageLibraryWindow() { Width = 830, Height = 690, Title = "Stationary Themes" };
             win.ImageLibrary.IsEditable = true;
-            win.ImageLibrary.CurrentMediaType = MediaItem.MediaTypes.StationaryTheme;
+            win.ImageLibrary.CurrentMediaType = MediaItem.MediaTypes.StationaryThemeSelectionImages;
             // Admins open the library in my-mode; everyone else browses the shared items. The
             // other three theme handlers differ only in title and media type.
             win.ImageLibrary.IsMyMode = UIHelper.CurrentCustomer.IsAdmin;
@@ -135,7 +135,7 @@ namespace Lifelong.Silverlight.UserControls
         {
             ImageLibraryWindow win = new ImageLibraryWindow() { Width = 830, Height = 690, Title = "Candle Theme" };
             win.ImageLibrary.IsEditable = true;
-            win.ImageLibrary.CurrentMediaType = MediaItem.MediaTypes.CandleTheme;
+            win.ImageLibrary.CurrentMediaType = MediaItem.MediaTypes.CandleThemeSelectionImages;
             win.ImageLibrary.IsMyMode = UIHelper.CurrentCustomer.IsAdmin;
             win.ShowDialog();
         }
@@ -144,7 +144,7 @@ namespace Lifelong.Silverlight.UserControls
         {
             ImageLibraryWindow win = new ImageLibraryWindow() { Width = 830, Height = 690, Title = "Portrait Panel Theme" };
             win.ImageLibrary.IsEditable = true;
-            win.ImageLibrary.CurrentMediaType = MediaItem.MediaTypes.PortraitPanelTheme;
+            win.ImageLibrary.CurrentMediaType = MediaItem.MediaTypes.PortraitPanelSelectionImages;
             win.ImageLibrary.IsMyMode = UIHelper.CurrentCustomer.IsAdmin;
             win.ShowDialog();
         }
@@ -153,7 +153,7 @@ namespace Lifelong.Silverlight.UserControls
         {
             ImageLibraryWindow win = new ImageLibraryWindow() { Width = 830, Height = 690, Title = "Casket Panel Theme" };
             win.ImageLibrary.IsEditable = true;
-            win.ImageLibrary.CurrentMediaType = MediaItem.MediaTypes.CasketPanelTheme;
+            win.ImageLibrary.CurrentMediaType = MediaItem.MediaTypes.CasketPanelThemeSelectionImages;
             win.ImageLibrary.IsMyMode = UIHelper.CurrentCustomer.IsAdmin;
             win.ShowDialog();
         }

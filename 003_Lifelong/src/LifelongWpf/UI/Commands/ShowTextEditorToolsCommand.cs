@@ -3,7 +3,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Effects;
-using Cysator.RichEditorLibrary;
+using Adastra.RichEditorLibrary;
 using Lifelong.BusinessTier;
 using Lifelong.Silverlight.Designer;
 using Lifelong.Silverlight.PaintTasks;

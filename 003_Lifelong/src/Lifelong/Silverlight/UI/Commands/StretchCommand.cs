@@ -18,7 +18,7 @@ namespace Lifelong.Silverlight.UI.Commands
         {
             // The first selected item decides the toggle: Uniform becomes Fill, anything else
             // becomes Uniform. Every selected image then gets that same value.
-            CanvasItem.StretchTypes type = DesignerCanvas.CurrentSelection[0].CanvasItem.Stretch == CanvasItem.StretchTypes.Uniform ? CanvasItem.StretchTypes.Fill : CanvasItem.StretchTypes.Uniform;
+            CanvasItem.StretchTypes type = DesignerCanvas.CurrentSelection[0].CanvasItem.Stretch == CanvasItem.StretchTypes.Normal ? CanvasItem.StretchTypes.Stretched : CanvasItem.StretchTypes.Normal;
             foreach (CanvasItemControl cic in DesignerCanvas.CurrentSelection)
             {
                 // Non-image items are skipped. The stored item and the displayed image are both
@@ -26,7 +26,7 @@ namespace Lifelong.Silverlight.UI.Commands
                 if (cic is ImageCanvasItemControl)
                 {
                     cic.CanvasItem.Stretch = type;
-                    ((ImageCanvasItemControl)cic).FullImage.Stretch = (type == CanvasItem.StretchTypes.Fill ? Stretch.Fill : Stretch.Uniform);
+                    ((ImageCanvasItemControl)cic).FullImage.Stretch = (type == CanvasItem.StretchTypes.Stretched ? Stretch.Fill : Stretch.Uniform);
                 }
             }
         }

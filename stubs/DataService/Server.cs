@@ -1,0 +1,329 @@
+// Stand-in for the product's data web service, which can't be had here: it answers the
+// DataService proxy's SOAP calls from the tables of data.xml, receives FileSender's chunked
+// uploads, and serves the stored files at Getimage.aspx and GetFile.aspx. Data lives in memory.
+namespace DataServiceStandIn
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Globalization;
+    using System.IO;
+    using System.Linq;
+    using System.Net;
+    using System.Text;
+    using System.Threading;
+    using System.Xml.Linq;
+    using Lifelong.BusinessTier;
+
+    public class Server
+    {
+        private static readonly XNamespace Soap = "http://schemas.xmlsoap.org/soap/envelope/";
+        private static readonly XNamespace Xsi = "http://www.w3.org/2001/XMLSchema-instance";
+        private static readonly Guid LoggedOutKey = new Guid("11111111-1111-1111-1111-111111111111");
+
+        private readonly XElement data;
+        private readonly Dictionary<Guid, MemoryStream> uploads = new Dictionary<Guid, MemoryStream>();
+        private HttpListener listener;
+
+        /// <summary>
+        /// Files by name: finished uploads under their token, and what SaveResourceFile and
+        /// SaveTextFile store under their parameter's name.
+        /// </summary>
+        public readonly Dictionary<string, byte[]> Files = new Dictionary<string, byte[]>(StringComparer.OrdinalIgnoreCase);
+
+        public Server(string dataFile)
+        {
+            data = XElement.Load(dataFile);
+        }
+
+        public XElement Table(string name)
+        {
+            return data.Elements("table").FirstOrDefault(t => (string)t.Attribute("name") == name);
+        }
+
+        /// <summary>
+        /// Listens at the prefix, e.g. http://127.0.0.1:8085/
+        /// </summary>
+        public void Start(string prefix)
+        {
+            listener = new HttpListener();
+            listener.Prefixes.Add(prefix);
+            listener.Start();
+            new Thread(delegate()
+            {
+                try
+                {
+                    while (listener.IsListening)
+                    {
+                        HttpListenerContext context = listener.GetContext();
+                        ThreadPool.QueueUserWorkItem(delegate { Handle(context); });
+                    }
+                }
+                catch (Exception) { }
+            }) { IsBackground = true }.Start();
+        }
+
+        public void Stop()
+        {
+            listener.Close();
+        }
+
+        private void Handle(HttpListenerContext context)
+        {
+            string path = context.Request.Url.AbsolutePath.ToLowerInvariant();
+            HttpListenerResponse response = context.Response;
+            byte[] answer;
+            try
+            {
+                if (path.EndsWith("/getimage.aspx") || path.EndsWith("/getfile.aspx"))
+                {
+                    string name = context.Request.QueryString[path.EndsWith("/getimage.aspx") ? "image" : "file"] ?? string.Empty;
+                    lock (data)
+                    {
+                        Files.TryGetValue(name, out answer);
+                    }
+                    if (answer == null)
+                    {
+                        response.StatusCode = 404;
+                        answer = new byte[0];
+                    }
+                    response.ContentType = "application/octet-stream";
+                }
+                else
+                {
+                    string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
+                    answer = Encoding.UTF8.GetBytes(path.EndsWith("/filereceiver.ashx") ? Upload(body) : Call(body));
+                    response.ContentType = "text/xml; charset=utf-8";
+                }
+            }
+            catch (Exception ex)
+            {
+                response.StatusCode = 500;
+                response.ContentType = "text/xml; charset=utf-8";
+                answer = Encoding.UTF8.GetBytes(new XElement(Soap + "Envelope", new XElement(Soap + "Body",
+                    new XElement(Soap + "Fault", new XElement("faultcode", "soap:Server"), new XElement("faultstring", ex.Message)))).ToString());
+            }
+            response.ContentLength64 = answer.Length;
+            response.OutputStream.Write(answer, 0, answer.Length);
+            response.Close();
+        }
+
+        /// <summary>
+        /// One SOAP 1.1 call of the proxy: ExecuteXml, GetCreditsAvailable or ReduceCredits.
+        /// </summary>
+        private string Call(string body)
+        {
+            XElement call = XDocument.Parse(body).Root.Element(Soap + "Body").Elements().First();
+            XNamespace ns = call.Name.Namespace;
+            string method = call.Name.LocalName;
+            string result;
+            lock (data)
+            {
+                if (method == "ExecuteXml")
+                {
+                    result = ExecuteXml((string)call.Element(ns + "query"),
+                        call.Element(ns + "paramNames").Elements().Select(e => e.Value.TrimStart('@')).ToList(),
+                        call.Element(ns + "paramValues").Elements().Select(ParameterValue).ToList());
+                }
+                else
+                {
+                    XElement customer = Table("Customers").Elements("row").FirstOrDefault(
+                        r => Field(r, "CustomerId") == Field(call, ns + "customerId"));
+                    double credits = customer == null ? 0 : double.Parse(Field(customer, "Credits").Length == 0 ? "0" : Field(customer, "Credits"), CultureInfo.InvariantCulture);
+                    if (method == "ReduceCredits" && customer != null)
+                    {
+                        credits -= double.Parse(Field(call, ns + "amount"), CultureInfo.InvariantCulture);
+                        customer.SetAttributeValue("Credits", credits.ToString("R", CultureInfo.InvariantCulture));
+                    }
+                    else if (method != "GetCreditsAvailable" && method != "ReduceCredits")
+                    {
+                        throw new InvalidOperationException("Unknown method " + method);
+                    }
+                    result = credits.ToString("R", CultureInfo.InvariantCulture);
+                }
+            }
+            return new XElement(Soap + "Envelope", new XAttribute(XNamespace.Xmlns + "soap", Soap.NamespaceName),
+                new XElement(Soap + "Body", new XElement(ns + (method + "Response"), new XElement(ns + (method + "Result"), result)))).ToString();
+        }
+
+        /// <summary>
+        /// A parameter as text: null for nil, "True"/"False" for booleans, base64 for bytes.
+        /// </summary>
+        private static string ParameterValue(XElement value)
+        {
+            if ((string)value.Attribute(Xsi + "nil") == "true")
+                return null;
+            string type = (string)value.Attribute(Xsi + "type") ?? string.Empty;
+            return type.EndsWith(":boolean") ? bool.Parse(value.Value).ToString() : value.Value;
+        }
+
+        private static string Field(XElement element, XName name)
+        {
+            XAttribute attribute = element.Attribute(name);
+            XElement child = attribute == null ? element.Element(name) : null;
+            string text = attribute != null ? attribute.Value : child != null ? child.Value : string.Empty;
+            return text == "{null}" ? string.Empty : text;
+        }
+
+        private string ExecuteXml(string query, List<string> names, List<string> values)
+        {
+            List<XElement> rows = new List<XElement>();
+            if (!query.StartsWith("["))
+            {
+                // SaveResourceFile (bytes) and SaveTextFile (text) keep each value under its name.
+                for (int i = 0; i < names.Count; i++)
+                    Files[names[i]] = query == "SaveResourceFile" ? Convert.FromBase64String(values[i] ?? string.Empty) : Encoding.UTF8.GetBytes(values[i] ?? string.Empty);
+                return Answer(null, rows);
+            }
+
+            string[] parts = query.Trim('[', ']').Split(new[] { '_' }, 2);
+            string verb = parts[1];
+            XElement table = Table(parts[0]);
+            if (table == null)
+            {
+                table = new XElement("table", new XAttribute("name", parts[0]), new XAttribute("columns", string.Join(" ", names)));
+                data.Add(table);
+            }
+            string[] columns = ((string)table.Attribute("columns")).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            string now = DateTime.Now.ToString("s", CultureInfo.InvariantCulture);
+
+            if (verb == "Save")
+            {
+                XElement row = table.Elements("row").FirstOrDefault(r => Field(r, names[0]) == values[0]);
+                if (row == null)
+                {
+                    row = new XElement("row", new XAttribute("CreatedDate", now));
+                    table.Add(row);
+                }
+                for (int i = 0; i < names.Count; i++)
+                    row.SetAttributeValue(names[i], values[i] ?? "{null}");
+                row.SetAttributeValue("ModifiedDate", now);
+                rows.Add(row);
+                return Answer(table, rows);
+            }
+
+            // Login finds the user by address and password, and records the version that logged in.
+            bool login = verb == "Login";
+            bool search = verb.Contains("Search");
+            foreach (XElement row in table.Elements("row").ToList())
+            {
+                bool match = true;
+                for (int i = 0; i < names.Count; i++)
+                {
+                    if (!columns.Contains(names[i]) || (login && names[i] == "Version") || (verb == "SaveSession" && names[i] != "CustomerUserId"))
+                        continue;
+                    string field = Field(row, names[i]), value = values[i] ?? string.Empty;
+                    match &= search && names[i] == "Keywords"
+                        ? field.IndexOf(value, StringComparison.OrdinalIgnoreCase) >= 0
+                        : string.Equals(field, value, StringComparison.OrdinalIgnoreCase) && (names[i] != "Password" || field == value);
+                }
+                if (!match)
+                    continue;
+
+                if (verb.StartsWith("Delete"))
+                {
+                    row.Remove();
+                    continue;
+                }
+                if (login)
+                {
+                    row.SetAttributeValue("Version", values[names.IndexOf("Version")]);
+                }
+                else if (verb == "SaveSession")
+                {
+                    // A session taken over elsewhere answers the logged-out key, unless Force.
+                    string stored = Field(row, "LoginKey"), key = values[names.IndexOf("LoginKey")];
+                    if (!bool.Parse(values[names.IndexOf("Force")]) && stored.Length > 0 && new Guid(stored) != Guid.Empty && stored != key)
+                    {
+                        XElement answer = new XElement(row);
+                        answer.SetAttributeValue("LoginKey", LoggedOutKey.ToString());
+                        rows.Add(answer);
+                        continue;
+                    }
+                    row.SetAttributeValue("LoginKey", key);
+                    row.SetAttributeValue("ModifiedDate", now);
+                }
+                rows.Add(row);
+            }
+            return Answer(table, rows);
+        }
+
+        /// <summary>
+        /// The rows as an objects document: every column, with "{null}" for an empty field, and
+        /// the server's date in a CurrentDate column.
+        /// </summary>
+        private static string Answer(XElement table, List<XElement> rows)
+        {
+            XElement objects = new XElement("objects");
+            if (table != null)
+            {
+                string[] columns = ((string)table.Attribute("columns")).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)
+                    .Concat(new[] { "CreatedDate", "ModifiedDate" }).ToArray();
+                foreach (XElement row in rows)
+                {
+                    XElement answer = new XElement("object");
+                    foreach (string column in columns)
+                    {
+                        string value = column == "CurrentDate" ? DateTime.Now.ToString("s", CultureInfo.InvariantCulture) : Field(row, column);
+                        answer.SetAttributeValue(column, value.Length == 0 ? "{null}" : value);
+                    }
+                    objects.Add(answer);
+                }
+            }
+            return objects.ToString();
+        }
+
+        /// <summary>
+        /// One message of FileSender: a chunk, checked against its hash and appended, or the
+        /// finish, checked against the whole file's hash and stored under the token.
+        /// </summary>
+        private string Upload(string body)
+        {
+            lock (data)
+            {
+                string top = Utility.GetTopElement(body);
+                if (top == "ChunkUploadRequest")
+                {
+                    ChunkUploadRequest chunk = (ChunkUploadRequest)Utility.DeserializeXml(typeof(ChunkUploadRequest), body);
+                    UploadResponse response = new UploadResponse { Token = chunk.Token, Status = Enums.ResponsStatus.Success };
+                    if (chunk.Token == Guid.Empty)
+                    {
+                        response.Status = Enums.ResponsStatus.Fail;
+                        response.Message = "The upload has no token.";
+                    }
+                    else if (Utility.GetSHA256Hash(chunk.Chunk) != chunk.Hash)
+                    {
+                        response.Status = Enums.ResponsStatus.FailChunkHashCheck;
+                    }
+                    else
+                    {
+                        if (!uploads.ContainsKey(chunk.Token))
+                            uploads[chunk.Token] = new MemoryStream();
+                        uploads[chunk.Token].Write(chunk.Chunk, 0, chunk.Chunk.Length);
+                    }
+                    return Utility.SerializeXml(response);
+                }
+
+                FinishRequest finish = (FinishRequest)Utility.DeserializeXml(typeof(FinishRequest), body);
+                FinishResponse done = new FinishResponse { Status = Enums.ResponsStatus.Fail, Message = "Unknown upload." };
+                MemoryStream file;
+                if (finish != null && uploads.TryGetValue(finish.Token, out file))
+                {
+                    uploads.Remove(finish.Token);
+                    if (Utility.GetSHA256Hash(file.ToArray()) != finish.FullHash)
+                    {
+                        done.Status = Enums.ResponsStatus.FailFullHashCheck;
+                        done.Message = "Invalid file hash.";
+                    }
+                    else
+                    {
+                        Files[finish.Token.ToString()] = file.ToArray();
+                        done.Status = Enums.ResponsStatus.Success;
+                        done.Message = null;
+                        done.NewFilename = finish.Token + finish.Extension;
+                    }
+                }
+                return Utility.SerializeXml(done);
+            }
+        }
+    }
+}

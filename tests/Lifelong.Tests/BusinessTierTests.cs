@@ -1,0 +1,170 @@
+using System;
+using System.Linq;
+using System.Threading;
+using System.Xml.Linq;
+using Lifelong.BusinessTier;
+using Xunit;
+
+namespace Lifelong.Tests
+{
+    public class BusinessTierTests : IClassFixture<ServiceFixture>
+    {
+        private readonly ServiceFixture service;
+
+        public BusinessTierTests(ServiceFixture service)
+        {
+            this.service = service;
+        }
+
+        private XElement Row(string table, string column, Guid id)
+        {
+            lock (service.Server.Table(table).Parent)
+                return service.Server.Table(table).Elements("row").FirstOrDefault(r => (string)r.Attribute(column) == id.ToString());
+        }
+
+        [Fact]
+        public void LoginFindsTheUserOnlyWithTheRightPassword()
+        {
+            CustomerUser user = new CustomerUser();
+            user.Login(ServiceFixture.Email, ServiceFixture.Password, "1.0");
+            Assert.Equal(ServiceFixture.UserId, user.Id);
+            Assert.Equal(ServiceFixture.CustomerId, user.CustomerId);
+            Assert.Equal(CustomerUser.Roles.User, user.Role);
+
+            CustomerUser wrong = new CustomerUser();
+            wrong.Login(ServiceFixture.Email, "DEMO", "1.0");
+            Assert.Equal(Guid.Empty, wrong.Id);
+        }
+
+        [Fact]
+        public void ASessionTakenOverElsewhereLogsTheOldOneOut()
+        {
+            CustomerUser first = new CustomerUser();
+            first.Login(ServiceFixture.Email, ServiceFixture.Password, "1.0");
+            first.LoginKey = Guid.NewGuid();
+            ManualResetEvent saved = new ManualResetEvent(false);
+            first.Loaded += delegate { saved.Set(); };
+            first.SaveSession(true);
+            Assert.True(saved.WaitOne(10000));
+
+            CustomerUser second = new CustomerUser();
+            second.Login(ServiceFixture.Email, ServiceFixture.Password, "1.0");
+            Assert.Equal(first.LoginKey, second.LoginKey);
+            second.LoginKey = Guid.NewGuid();
+            saved.Reset();
+            second.Loaded += delegate { saved.Set(); };
+            second.SaveSession(true);
+            Assert.True(saved.WaitOne(10000));
+
+            ManualResetEvent loggedOut = new ManualResetEvent(false);
+            first.Logout += delegate { loggedOut.Set(); };
+            first.SaveSession(false);
+            Assert.True(loggedOut.WaitOne(10000));
+            Assert.Equal(second.LoginKey.ToString(), (string)Row("CustomerUsers", "CustomerUserId", ServiceFixture.UserId).Attribute("LoginKey"));
+        }
+
+        [Fact]
+        public void ForgotPasswordLeavesAnUnknownAddressNew()
+        {
+            foreach (string address in new[] { "nobody@example.com", ServiceFixture.Email })
+            {
+                CustomerUser user = new CustomerUser { EmailAddress = address };
+                ManualResetEvent loaded = new ManualResetEvent(false);
+                user.Loaded += delegate { loaded.Set(); };
+                user.ForgotPassword();
+                Assert.True(loaded.WaitOne(10000));
+                Assert.Equal(address != ServiceFixture.Email, user.IsNew);
+            }
+        }
+
+        [Fact]
+        public void AMarginIsSavedReadListedAndDeleted()
+        {
+            Margin margin = new Margin { MarginId = Guid.NewGuid(), MarginName = "Wide", CustomerId = ServiceFixture.CustomerId };
+            margin.Save();
+            Assert.True(ServiceFixture.WaitFor(() => Row("Margins", "MarginId", margin.MarginId) != null));
+
+            Margin read = new Margin { MarginId = margin.MarginId };
+            read.ReadById();
+            Assert.Equal("Wide", read.MarginName);
+            Assert.False(read.IsNew);
+
+            Margins margins = new Margins();
+            ManualResetEvent loaded = new ManualResetEvent(false);
+            margins.Loaded += delegate { loaded.Set(); };
+            margins.ReadByCustomer(ServiceFixture.CustomerId);
+            Assert.True(loaded.WaitOne(10000));
+            Assert.False(margins.CheckLoading());
+            Assert.Contains(margins, m => m.MarginId == margin.MarginId);
+
+            read.DeleteById();
+            Assert.True(ServiceFixture.WaitFor(() => Row("Margins", "MarginId", margin.MarginId) == null));
+        }
+
+        [Fact]
+        public void ACanvasItemAndAMediaItemAreSavedAndDeleted()
+        {
+            CanvasItem item = new CanvasItem { CanvasItemId = Guid.NewGuid(), ProjectId = Guid.NewGuid(), Html = "<p/>" };
+            item.Save();
+            Assert.True(ServiceFixture.WaitFor(() => Row("CanvasItems", "CanvasItemId", item.CanvasItemId) != null));
+            CanvasItems items = new CanvasItems();
+            ManualResetEvent loaded = new ManualResetEvent(false);
+            items.Loaded += delegate { loaded.Set(); };
+            items.ReadByProjectId(item.ProjectId);
+            Assert.True(loaded.WaitOne(10000));
+            Assert.Equal("<p/>", items.Single().Html);
+            item.Delete();
+            Assert.True(ServiceFixture.WaitFor(() => Row("CanvasItems", "CanvasItemId", item.CanvasItemId) == null));
+
+            MediaItem media = new MediaItem { MediaItemId = Guid.NewGuid(), MediaName = "Rose" };
+            media.Save();
+            Assert.True(ServiceFixture.WaitFor(() => Row("MediaItems", "MediaItemId", media.MediaItemId) != null));
+            MediaItem readMedia = new MediaItem { MediaItemId = media.MediaItemId };
+            readMedia.ReadById();
+            Assert.Equal("Rose", readMedia.MediaName);
+            readMedia.Delete();
+            Assert.True(ServiceFixture.WaitFor(() => Row("MediaItems", "MediaItemId", media.MediaItemId) == null));
+        }
+
+        [Fact]
+        public void ChangesAreTrackedAndValidated()
+        {
+            Address address = new Address();
+            Assert.Equal(BusinessObject.SaveState.Saved, address.CheckSave());
+            address.City = "Springfield";
+            Assert.Equal("Springfield", address.ChangedItems["City"]);
+            address.IsSelected = true;
+            Assert.False(address.ChangedItems.ContainsKey("IsSelected"));
+
+            Assert.Equal("Full Address is required.", address["City"]);
+            Assert.Equal(string.Empty, address["Address2"]);
+            Assert.Equal(BusinessObject.SaveState.BusinessLogicErrors, address.CheckSave());
+            address.Address1 = "1 Main St";
+            address.State = "IL";
+            address.ZipCode = "62701";
+            Assert.Equal(string.Empty, address["City"]);
+            Assert.Equal(BusinessObject.SaveState.Saved, address.CheckSave());
+            address.IsChanged = false;
+            Assert.Equal(BusinessObject.SaveState.NotChanged, address.CheckSave());
+        }
+
+        [Fact]
+        public void NullFieldsReadAsDefaults()
+        {
+            Customer customer = new Customer { CustomerId = ServiceFixture.CustomerId };
+            customer.ReadById();
+            Assert.Equal("Demo Funeral Home", customer.FuneralHomeName);
+            Assert.Null(customer.EndDate);
+            Assert.Equal(string.Empty, customer.ContactEmail);
+            Assert.True(customer.CurrentDate.HasValue);
+        }
+
+        [Fact]
+        public void AnErrorReportIsStored()
+        {
+            new ErrorMessage().SendError("Boom", ServiceFixture.UserId);
+            Assert.True(ServiceFixture.WaitFor(() => Row("ErrorMessages", "CustomerUserId", ServiceFixture.UserId) != null));
+            Assert.Equal("Boom", (string)Row("ErrorMessages", "CustomerUserId", ServiceFixture.UserId).Attribute("ErrorMessage"));
+        }
+    }
+}

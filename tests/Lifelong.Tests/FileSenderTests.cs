@@ -1,0 +1,71 @@
+using System;
+using System.Linq;
+using System.Threading;
+using System.Windows.Threading;
+using Lifelong.BusinessTier;
+using Xunit;
+
+namespace Lifelong.Tests
+{
+    public class FileSenderTests : IClassFixture<ServiceFixture>
+    {
+        private readonly ServiceFixture service;
+
+        /// <summary>
+        /// Mono runs one dispatcher loop a process, so the tests share this one.
+        /// </summary>
+        private static readonly Dispatcher dispatcher = StartDispatcher();
+
+        private static Dispatcher StartDispatcher()
+        {
+            Dispatcher started = null;
+            ManualResetEvent ready = new ManualResetEvent(false);
+            new Thread(delegate()
+            {
+                started = Dispatcher.CurrentDispatcher;
+                ready.Set();
+                Dispatcher.Run();
+            }) { IsBackground = true }.Start();
+            ready.WaitOne();
+            return started;
+        }
+
+        public FileSenderTests(ServiceFixture service)
+        {
+            this.service = service;
+        }
+
+        private FileSenderCompletedEventArgs Send(MediaItem media, byte[] file)
+        {
+            FileSenderCompletedEventArgs result = null;
+            ManualResetEvent completed = new ManualResetEvent(false);
+            FileSender sender = new FileSender(dispatcher) { Uri = new Uri(service.Url + "FileReceiver.ashx"), ImageMetaInfo = media };
+            sender.Completed += delegate(object s, FileSenderCompletedEventArgs e) { result = e; completed.Set(); };
+            sender.Send(file);
+            Assert.True(completed.WaitOne(20000));
+            return result;
+        }
+
+        [Fact]
+        public void AFileIsUploadedInChunksAndItsMediaItemSaved()
+        {
+            byte[] file = Enumerable.Range(0, 250000).Select(i => (byte)(i * 7)).ToArray();
+            MediaItem media = new MediaItem { MediaItemId = Guid.NewGuid(), MediaName = "Photo" };
+            FileSenderCompletedEventArgs result = Send(media, file);
+
+            Assert.Equal(FileSender.SendStatus.Success, result.Status);
+            Assert.Equal(file, service.Server.Files[media.MediaItemId.ToString()]);
+            Assert.Equal(Utility.GetSHA256Hash(file).Replace("/", "_"), media.Hash);
+            Assert.True(ServiceFixture.WaitFor(() => service.Server.Table("MediaItems").Elements("row")
+                .Any(r => (string)r.Attribute("Hash") == media.Hash)));
+        }
+
+        [Fact]
+        public void AChunkTheServerRefusesFailsTheUpload()
+        {
+            FileSenderCompletedEventArgs result = Send(new MediaItem(), new byte[] { 1, 2, 3 });
+            Assert.Equal(FileSender.SendStatus.Failed, result.Status);
+            Assert.Equal("Failed: The upload has no token.", result.Message);
+        }
+    }
+}
