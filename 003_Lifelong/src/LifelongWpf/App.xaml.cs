@@ -34,8 +34,8 @@ namespace LifelongWpf
                      Shutdown( -1 );
                  }
               }
+              _isErrorShowing = false;
           }
-          _isErrorShowing = false;
           // Marking the error handled keeps the application running.
           e.Handled = true;
        }

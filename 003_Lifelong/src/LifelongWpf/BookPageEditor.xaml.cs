@@ -37,8 +37,8 @@ namespace LifelongWpf
             {
                 Save();
                 UIHelper.Designer.CurrentDesignerControl.BindProject(true);
-                UIHelper.AllowDelete = true;
             }
+            UIHelper.AllowDelete = true;
         }
 
         private void PageEdit_Loaded(object sender, RoutedEventArgs e)
@@ -52,7 +52,13 @@ namespace LifelongWpf
 
             if (PagePreviewButton.IsPrintMode)
                 OkButton.Content = "Print";
-            else ClearChecked.Visibility = Visibility.Collapsed;
+            else
+            {
+                ClearChecked.Visibility = Visibility.Collapsed;
+                // The print buttons belong to print mode only.
+                PrintStackPanel.Visibility = Visibility.Collapsed;
+                PrintStackPanel2.Visibility = Visibility.Collapsed;
+            }
             
 
             var frontpages = BaseObjects.Default.Pages.Where(p => p.PageType == Page.PageTypes.FrontPage

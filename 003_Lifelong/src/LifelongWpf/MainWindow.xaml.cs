@@ -1,4 +1,3 @@
-using LifelongWpf.Windows;
 using System;
 using System.ComponentModel;
 using System.Net;

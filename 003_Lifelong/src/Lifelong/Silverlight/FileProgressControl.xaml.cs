@@ -1,8 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Ink;
-using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 using Lifelong.BusinessTier;
 using Lifelong.Silverlight.UI;
@@ -16,6 +14,10 @@ namespace Lifelong.Silverlight
         public BitmapSource Bitmap { get; set; }
 
         public bool IsCanceled;
+        /// <summary>
+        /// Set when the upload has succeeded and the picture was applied.
+        /// </summary>
+        public bool IsSent { get; private set; }
         private byte[] _fileDetails;
 
         public Guid OriginalMediaItemId = Guid.Empty;
@@ -29,6 +31,7 @@ namespace Lifelong.Silverlight
             InitializeComponent();
 
             _Sender = new FileSender(this.Dispatcher);
+            _Sender.Uri = new Uri(UIHelper.RootUrl + "/FileReceiver.ashx");
             _Sender.ImageMetaInfo = ImageMetaInfo;
             _Sender.FileSavePath = FileSavePath;
             _Sender.ProgressChanged += new FileSenderProgressChangedEventHandler(_Sender_ProgressChanged);
@@ -47,6 +50,7 @@ namespace Lifelong.Silverlight
             InitializeComponent();
 
             _Sender = new FileSender(this.Dispatcher);
+            _Sender.Uri = new Uri(UIHelper.RootUrl + "/FileReceiver.ashx");
             _Sender.FileSavePath = FileSavePath;
             _Sender.ProgressChanged += new FileSenderProgressChangedEventHandler(_Sender_ProgressChanged);
             _Sender.Completed += new FileSenderCompletedEventHandler(_Sender_Completed);
@@ -88,6 +92,7 @@ namespace Lifelong.Silverlight
         {
             if (e.Status == FileSender.SendStatus.Success && !IsCanceled)
             {
+                IsSent = true;
                 if (LifelongImage.LifelongImages.ContainsKey(_Sender.ImageMetaInfo.GetId()))
                 {
                     foreach (var lifelongImage in LifelongImage.LifelongImages[_Sender.ImageMetaInfo.GetId()])

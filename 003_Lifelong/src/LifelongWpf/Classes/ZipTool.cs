@@ -138,7 +138,7 @@ namespace LifelongWpf.Classes
                 Process process = new Process();
                 process.StartInfo = new ProcessStartInfo(LLTPath + @"\Lifelong Tribute.exe");
                 if (string.IsNullOrEmpty(UIHelper.CurrentUser.LLTLogin) == false ||
-                    string.IsNullOrEmpty(UIHelper.CurrentUser.LLTLogin) == false)
+                    string.IsNullOrEmpty(UIHelper.CurrentUser.LLTPassword) == false)
                 {
                     // Both values are quoted so each arrives as a single argument even when it
                     // contains spaces or quotes.

@@ -2,14 +2,12 @@ using System.Windows;
 using System.Windows.Controls;
 using Lifelong.BusinessTier;
 using Lifelong.Silverlight.UserControls;
-using Lifelong.Silverlight.Classes;
 using Lifelong.Silverlight.UI;
 using LifelongWpf.Classes;
 using Lifelong.Silverlight;
 using System.Net.NetworkInformation;
 using System.Windows.Input;
 using System.Windows.Threading;
-using Telerik.Windows.Controls.GridView;
 
 namespace LifelongWpf.UserControls
 {

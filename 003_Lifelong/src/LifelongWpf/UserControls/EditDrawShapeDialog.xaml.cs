@@ -62,6 +62,7 @@ namespace LifelongWpf.UserControls
             // Invariant culture, so the text always uses '.' as the decimal separator, whatever
             // the locale.
             this.tbStrokeThick.Text = oldShapeProp.StrokeThickness.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            this.slStrokeThick.Value = oldShapeProp.StrokeThickness;
             switch (oldShapeProp.ShapeType)
             {
                 // A line has no fill, so the box is forced off and locked.

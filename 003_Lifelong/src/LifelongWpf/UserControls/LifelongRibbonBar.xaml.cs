@@ -11,22 +11,14 @@ using Telerik.Windows;
 using Telerik.Windows.Controls;
 using Adastra.RichEditorLibrary;
 
-using Lifelong.BusinessTier.ImageData;
 
 using LifelongWpf.UI.Commands;
-using LifelongWpf.UI.DragDropProvider;
 
-using LifelongWpf.Designer;
-using LifelongWpf.Designer.Items;
 
 using Lifelong.Silverlight.UI;
-using Lifelong.Silverlight.UI.UIHelper;
-using Lifelong.Silverlight.UI.Data.Command;
 using Lifelong.Silverlight.UI.Commands;
 
-using Lifelong.Adorners;
 using Lifelong.Silverlight.Designer;
-using Lifelong.Silverlight.UI.DragDropProvider;
 
 namespace LifelongWpf.UserControls 
 {

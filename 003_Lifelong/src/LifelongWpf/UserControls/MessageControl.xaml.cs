@@ -96,6 +96,8 @@ namespace LifelongWpf.UserControls
         private void MessageButton_Click(object sender, RoutedEventArgs e)
         {
             Lifelong.Silverlight.MessageList messageWindow = new Lifelong.Silverlight.MessageList();
+            // Stopped while the window is open, so the ticks do not open it again.
+            this._timer.Stop();
             messageWindow.ShowDialog();
             // Once the message window is closed, messages are reloaded and the timer is restarted.
             InitializeData();

@@ -162,6 +162,11 @@ namespace LifelongWpf.UserControls
       TextCommandList.Add(new CopyTextCommand(CopyButton, richTB));
       TextCommandList.Add(new CutTextCommand(CutButton, richTB));
       TextCommandList.Add(new PasteTextCommand(PasteButton, richTB));
+      // The font list is filled from the fonts installed on the machine, as the ribbon does.
+      foreach (System.Windows.Media.FontFamily fontFamily in System.Windows.Media.Fonts.SystemFontFamilies)
+      {
+        FontComboBox.Items.Add(fontFamily.Source);
+      }
       TextCommandList.Add(new FontFamilyCommand(FontComboBox, richTB));
       TextCommandList.Add(new FontSizeCommand(comboFontSize, richTB));
       TextCommandList.Add(new SaveTextCommand(SaveButton, richTB));

@@ -2,10 +2,8 @@ using System.Windows;
 using System.Windows.Controls;
 
 using Lifelong.Silverlight.UI;
-using Lifelong.Silverlight.BaseObjects;
 using Lifelong.BusinessTier;
 
-using Lifelong.Adorners;
 
 
 namespace LifelongWpf.UserControls

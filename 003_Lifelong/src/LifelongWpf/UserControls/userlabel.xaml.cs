@@ -1,5 +1,5 @@
 using Lifelong.BusinessTier;
-using Lifelong.Silverlight.BaseObjects;
+using static Lifelong.Silverlight.BaseObjects;
 using Lifelong.Silverlight.UI;
 using System;
 using System.Linq;

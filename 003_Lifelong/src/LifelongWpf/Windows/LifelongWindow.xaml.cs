@@ -4,10 +4,7 @@ using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using Lifelong.BusinessTier;
 using LifelongWpf.Classes;
-using Lifelong.Silverlight.Classes;
-using Telerik.Windows;
 using Lifelong.Silverlight.UI;
-using Telerik.Windows.Controls;
 using Lifelong.Silverlight.UserControls;
 
 namespace LifelongWpf.Windows

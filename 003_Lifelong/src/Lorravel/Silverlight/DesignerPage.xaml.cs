@@ -8,17 +8,17 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Shapes;
-using Lorravel.BusinessTier;
-using Lorravel.Silverlight.Designer;
-using Lorravel.Silverlight.UI;
-using Lorravel.Silverlight.UserControls;
-using Page = Lorravel.BusinessTier.Page;
+using Lifelong.BusinessTier;
+using Lifelong.Silverlight.Designer;
+using Lifelong.Silverlight.UI;
+using Lifelong.Silverlight.UserControls;
+using Page = Lifelong.BusinessTier.Page;
 using System.Collections.ObjectModel;
 using System.Net;
 using System.Diagnostics;
 using Microsoft.Win32;
 
-namespace Lorravel.Silverlight
+namespace Lifelong.Silverlight
 {
     public partial class DesignerPage : UserControl
     {
@@ -109,7 +109,7 @@ namespace Lorravel.Silverlight
         public void DeleteSelection()
         {
             DesignerCanvas.DeleteCanvasItemControls(DesignerCanvas.CurrentSelection);
-            UIHelper.LorravelCommands.StateChanged();
+            UIHelper.LifelongCommands.StateChanged();
 
             if (UIHelper.Designer.ToolBox != null)
             {
@@ -200,7 +200,7 @@ namespace Lorravel.Silverlight
             if (UIHelper.CurrentCustomer.IsAdmin)
             {
                 UIHelper.ProjectObjects.Project = sender as Project; //Load Color Style Project
-                LorravelWpf.UserControls.ColorThemeLibrary window = new LorravelWpf.UserControls.ColorThemeLibrary();
+                LifelongWpf.UserControls.ColorThemeLibrary window = new LifelongWpf.UserControls.ColorThemeLibrary();
                 window.ShowDialog();
             }
             else
@@ -272,7 +272,7 @@ namespace Lorravel.Silverlight
 
         public void SetLayers()
         {
-            UIHelper.LorravelCommands.StateChanged();
+            UIHelper.LifelongCommands.StateChanged();
 
             if (ToolBox != null)
             {
@@ -326,7 +326,7 @@ namespace Lorravel.Silverlight
 
         private void ImageLibraryButton_Click(object sender, RoutedEventArgs e)
         {
-            Lorravel.Silverlight.UserControls.ImageLibraryWindow window = new Lorravel.Silverlight.UserControls.ImageLibraryWindow();
+            Lifelong.Silverlight.UserControls.ImageLibraryWindow window = new Lifelong.Silverlight.UserControls.ImageLibraryWindow();
             window.ImageLibrary.IsEditable = true;
             window.ImageLibrary.IsMyMode = UIHelper.CurrentCustomer.IsAdmin;
             window.Width = 830;
@@ -493,11 +493,11 @@ namespace Lorravel.Silverlight
 
         private void MyImageLibraryButton_Click(object sender, RoutedEventArgs e)
         {
-            Lorravel.Silverlight.UserControls.ImageLibrary library = new Lorravel.Silverlight.UserControls.ImageLibrary();
+            Lifelong.Silverlight.UserControls.ImageLibrary library = new Lifelong.Silverlight.UserControls.ImageLibrary();
             library.IsEditable = true;
             library.IsMyMode = UIHelper.CurrentCustomer.IsAdmin;
 
-            var window = new LorravelWpf.UserControls.PopupWindowBase();
+            var window = new LifelongWpf.UserControls.PopupWindowBase();
             window.Height = 650;
             window.Width = 800;
             window.Content = library;
@@ -518,7 +518,7 @@ namespace Lorravel.Silverlight
 
         private void MyTextLibraryButton_Click(object sender, RoutedEventArgs e)
         {
-            Lorravel.Silverlight.UserControls.TextLibrary library = new Lorravel.Silverlight.UserControls.TextLibrary();
+            Lifelong.Silverlight.UserControls.TextLibrary library = new Lifelong.Silverlight.UserControls.TextLibrary();
             library.Title = "Text Library";
             library.Width = 830;
             library.Height = 600;
@@ -581,7 +581,7 @@ namespace Lorravel.Silverlight
 
         private void EditPage_Click(object sender, RoutedEventArgs e)
         {
-            LorravelWpf.BookPageEditor page = new LorravelWpf.BookPageEditor();
+            LifelongWpf.BookPageEditor page = new LifelongWpf.BookPageEditor();
             PagePreviewButton.IsEditMode = true;
             if (CurrentDesignerControl is RegisterBookPage)
             {
@@ -609,7 +609,7 @@ namespace Lorravel.Silverlight
         {
             try
             {
-                LorravelWpf.UserControls.BrowserWindow wb = new LorravelWpf.UserControls.BrowserWindow() { Height = 100, Width = 220, WindowStartupLocation = WindowStartupLocation.CenterOwner, Owner = UIHelper.MainWindow as System.Windows.Window };
+                LifelongWpf.UserControls.BrowserWindow wb = new LifelongWpf.UserControls.BrowserWindow() { Height = 100, Width = 220, WindowStartupLocation = WindowStartupLocation.CenterOwner, Owner = UIHelper.MainWindow as System.Windows.Window };
                 wb.SetText("Please wait...");
                 wb.Show();
                 UIHelper.MainWindow.Dispatcher.BeginInvoke(new Action(
@@ -618,7 +618,7 @@ namespace Lorravel.Silverlight
                 try
                 {
                         ServicePointManager.ServerCertificateValidationCallback = new System.Net.Security.RemoteCertificateValidationCallback(AcceptAllCertifications);
-                        HttpWebRequest request = (HttpWebRequest)WebRequest.Create("https://get.teamviewer.com/examplesupport");
+                        HttpWebRequest request = (HttpWebRequest)WebRequest.Create(System.Configuration.ConfigurationManager.AppSettings["SupportUrl"]);
                         request.UserAgent = "Mozilla/4.0 (compatible; MSIE 6.0; Windows NT 5.1; .NET CLR 1.0.3705)";
                         WebResponse response = request.GetResponse();
 
@@ -659,7 +659,7 @@ namespace Lorravel.Silverlight
                         response.Close();
 
 
-                        request = (HttpWebRequest)WebRequest.Create("https://get.teamviewer.com/api/CustomDesign");
+                        request = (HttpWebRequest)WebRequest.Create(System.Configuration.ConfigurationManager.AppSettings["SupportDesignUrl"]);
                         request.UserAgent = "Mozilla/4.0 (compatible; MSIE 6.0; Windows NT 5.1; .NET CLR 1.0.3705)";
                         request.Method = "POST";
                         request.ContentType = "application/json; charset=utf-8";

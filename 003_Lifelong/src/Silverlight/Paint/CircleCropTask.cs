@@ -44,8 +44,8 @@ namespace Silverlight.Paint
             // The task's own fields are overwritten here. The cropped image starts at 0,0, so a
             // second call works in the cropped coordinates.
             CurrentImage = new RectangleCropTask(this.StartX,this.StartY,this.Height,this.Width,Inside).ApplyEffect(CurrentImage);
-            this.Width = Convert.ToInt32(CurrentImage.Width);
-            this.Height = Convert.ToInt32(CurrentImage.Height);
+            this.Width = Convert.ToInt32(CurrentImage.PixelWidth);
+            this.Height = Convert.ToInt32(CurrentImage.PixelHeight);
             this.StartX = 0;
             this.StartY = 0;
             var currentBytes = MediaHelper.GetPixels(CurrentImage, ref Stride);          

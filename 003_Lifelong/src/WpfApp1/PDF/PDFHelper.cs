@@ -1,4 +1,3 @@
-using Lifelong.BusinessTier.Entity;
 using PdfPrintingNet;
 using System;
 using System.Collections.Generic;

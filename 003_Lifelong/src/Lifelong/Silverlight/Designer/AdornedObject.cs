@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using Lifelong.Adorners;
+using Adorners;
 
 namespace Lifelong.Silverlight.Designer
 {

@@ -81,7 +81,7 @@ namespace Lifelong.Silverlight.Designer
                 // ZIndex 20000 keeps the cursor plane above items, overlays (10000–11002) and the
                 // shape preview (3000).
                 Panel.SetZIndex(CursorPlane, 20000);
-                CursorPlane.SetSystemCursorElement(CurrentDesigner);
+                CursorPlane.SetSystemCursorElement(this);
 
 
                 this.MouseLeftButtonDown += new MouseButtonEventHandler(DesignerCanvas_MouseLeftButtonDown);
@@ -286,8 +286,8 @@ namespace Lifelong.Silverlight.Designer
                 MediaItem media = new MediaItem();
                 media.MediaItemId = canvasItem.MediaItemId;
                 media.Loaded += new EventHandler(mediaItem_Loaded);
-                media.ReadById(true);
                 UIHelper.ProjectObjects.MediaItems.Add(media);
+                media.ReadById(true);
                 e.Handled = true;
             }
         }
@@ -1160,7 +1160,7 @@ namespace Lifelong.Silverlight.Designer
             }
         }
         /// <summary>
-        /// Selected items are numbered from 0 and unselected ones from 1, each group keeping its
+        /// Selected items are numbered from 0 and unselected ones after them, each group keeping its
         /// existing relative order. Like BringSelectionToFront, it works on CurrentDesigner.
         /// </summary>
         public void SendSelectionToBack()
@@ -1178,7 +1178,7 @@ namespace Lifelong.Silverlight.Designer
                     child.ZIndex = selectedCount++;
                 }
                 else
-                    child.ZIndex = notSelectedCount++ + 1;
+                    child.ZIndex = notSelectedCount++ + CurrentSelection.Count;
             }
         }
         /// <summary>
@@ -1683,6 +1683,7 @@ namespace Lifelong.Silverlight.Designer
                 }
                 isSaved = true;
             }
+            RemovedItems.Clear();
             return isSaved;
         }
         /// <summary>

@@ -6,10 +6,7 @@ using System.Windows.Documents;
 using System.Windows.Media.Imaging;
 using Lifelong.Silverlight.UI;
 using Lifelong.Silverlight.UserControls;
-using Lifelong.Adorners;
-using Lifelong.Silverlight.StandardControls;
 using Lifelong.BusinessTier;
-using System.Printing;
 
 namespace Lifelong.Silverlight.Designer
 {

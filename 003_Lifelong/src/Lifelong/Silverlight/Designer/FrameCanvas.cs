@@ -261,7 +261,7 @@ namespace  Lifelong.Silverlight.Designer
               (FrameImage.Parent as Canvas).Children.Remove(FrameImage);
           }
           ContainerCanvas.Children.Add(FrameImage);
-          Clipper.SetToBounds(ContainerCanvas, true);
+          ContainerCanvas.ClipToBounds = true;
           ContainerCanvas.Height = 400;
           ContainerCanvas.Width = 400;
           ContainerCanvas.Background = new SolidColorBrush(Colors.Transparent);
@@ -312,7 +312,7 @@ namespace  Lifelong.Silverlight.Designer
       {
           _photoCanvasItem = new CanvasItem();
           _photoCanvasItem.Id = Guid.NewGuid();
-          _photoCanvasItem.CanvasItemType = CanvasItem.DesignType.Photo;
+          _photoCanvasItem.CanvasItemType = CanvasItem.DesignType.Image;
           _photoCanvasItem.CanvasItemLeft = 0;
           _photoCanvasItem.CanvasItemTop = 0;
           _photoCanvasItem.Width = 400;
@@ -410,7 +410,7 @@ namespace  Lifelong.Silverlight.Designer
               InitializePhotoCanvasItem(ParentCanvasItem);
           }
 
-          CurrentPhotoControl = CanvasItemControl.GetCanvasItemControl(CanvasItem.DesignType.Photo) as ImageCanvasItemControl;
+          CurrentPhotoControl = CanvasItemControl.GetCanvasItemControl(CanvasItem.DesignType.Image) as ImageCanvasItemControl;
           CurrentPhotoControl.CanvasItem = PhotoCanvasItem;
           CurrentPhotoControl.LoadMedia();
       }

@@ -49,10 +49,12 @@ namespace Lifelong.Silverlight.Designer {
             this.IsEnabled = false;
             CurrentPageIndex = -1;
 
+            // The kept page is read before the list is reset, which clears its selection.
+            int keptPageIndex = UIHelper.Designer.CurrentPageIndex;
             // Clearing ItemsSource first makes the list rebind to the new query.
             UIHelper.Designer.PageListBox.ItemsSource = null;
             UIHelper.Designer.PageListBox.ItemsSource = BaseObjects.Default.Pages.Where(p => p.PageType == Page.PageTypes.Normal && p.ProductId == UIHelper.CurrentProduct.ProductId).OrderBy(p => p.PageIndex);
-            CurrentPageIndex = (MaintainPage)?UIHelper.Designer.CurrentPageIndex:0;
+            CurrentPageIndex = (MaintainPage)?keptPageIndex:0;
             UIHelper.HideBusyWindow();
         }
 

@@ -4,7 +4,6 @@ using System.Net;
 using System.Windows;
 using Lifelong.BusinessTier;
 using Lifelong.Silverlight.UI;
-using Lifelong.Silverlight.Controls;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Effects;

@@ -237,7 +237,7 @@ ExactSpelling = true, CallingConvention = CallingConvention.StdCall)]
                 client.Encoding = System.Text.Encoding.UTF8;
                 System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls12;
                 System.Net.ServicePointManager.DefaultConnectionLimit = 9999;
-                var resp = client.DownloadString("https://eltador.example/printers/printers.html?unique=" + System.Guid.NewGuid().ToString()).Split('|');
+                var resp = client.DownloadString(System.Configuration.ConfigurationManager.AppSettings["PrintersUrl"] + "?unique=" + System.Guid.NewGuid().ToString()).Split('|');
                 foreach (var r in resp) {
                     if (!string.IsNullOrEmpty(r.Trim())) {
                         if (portName.StartsWith(r)) {

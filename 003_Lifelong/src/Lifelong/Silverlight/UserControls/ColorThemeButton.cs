@@ -8,6 +8,7 @@ namespace Lifelong.Silverlight.UserControls
     using Lifelong.Silverlight.Designer;
     using Lifelong.Silverlight.UI;
     using LifelongWpf.UserControls;
+    using LifelongWpf.Dialogs;
 
     public partial class ColorThemeButton : UserControl
     {

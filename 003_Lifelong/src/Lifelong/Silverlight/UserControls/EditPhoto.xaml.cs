@@ -84,8 +84,8 @@ namespace Lifelong.Silverlight.UserControls
             _photoCanvas.Width = 600;
 
             _photoCanvas.Clip = null;
-            _photoCanvas.FrameCanvasLoad();
             _photoCanvas.CanvasLoaded += new EventHandler(_photoCanvas_CanvasLoaded);
+            _photoCanvas.FrameCanvasLoad();
 
         }
 

@@ -8,7 +8,6 @@ namespace Lifelong.Silverlight.UserControls
     using System.Windows.Media.Imaging;
     using Lifelong.BusinessTier;
     using Lifelong.Silverlight.UI;
-    using Lifelong.Silverlight.UI.UI;
 
     /// <summary>
     /// Image Button, used in ImageLibrary (Child of ListBox ItemTemplate)
@@ -89,6 +88,7 @@ namespace Lifelong.Silverlight.UserControls
                 return;
 
             IsEditable = this.CurrentLibrary.CheckEditable();
+            CurrentMediaType = CurrentLibrary.GetMediaType();
             this.CustomizeButton.Visibility = this.CurrentMediaType == MediaItem.MediaTypes.Photo ? Visibility.Visible : Visibility.Collapsed;
             if (this.CurrentLibrary.CheckMyMode())
             {
@@ -109,7 +109,6 @@ namespace Lifelong.Silverlight.UserControls
                 this.DeleteButton.Visibility = Visibility.Collapsed; this.MainButton.Visibility = Visibility.Visible;
                 this.MainButton.Content = "Select";
             }
-            CurrentMediaType = CurrentLibrary.GetMediaType();
 
             var _mediaitemgroup = _listBoxItem.DataContext as MediaItemGroup;
 

@@ -8,7 +8,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Lifelong.BusinessTier;
 using Lifelong.Silverlight.Designer;
-using Lifelong.Silverlight.Themes;
 using Lifelong.Silverlight.UI;
 using System.Threading;
 
@@ -121,6 +120,7 @@ namespace Lifelong.Silverlight.UserControls
                 return;
 
             IsEditable = CurrentLibrary.CheckEditable();
+            CurrentMediaType = CurrentLibrary.GetMediaType();
             CustomizeButton.Visibility = CurrentMediaType == MediaItem.MediaTypes.Background ? Visibility.Visible : Visibility.Collapsed;
 
             // In my mode only Delete shows. Otherwise admins get Edit and Delete, others get Add,
@@ -154,7 +154,6 @@ namespace Lifelong.Silverlight.UserControls
                 MainButton.Content = "Select";
             }
 
-            CurrentMediaType = CurrentLibrary.GetMediaType();
             var newdata = (ListBoxItem.DataContext as MediaItemGroup);
             // A null or non-numeric Tag throws here and the tile stays unpopulated.
             try

@@ -1,6 +1,3 @@
-using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.GridView;
-
 namespace Lifelong.Silverlight.UserControls
 {
     public partial class ImageLibraryWindow 

@@ -14,7 +14,6 @@ using Lifelong.Silverlight.Designer;
 using Lifelong.Silverlight.UI;
 
 using System.Windows.Media.Animation;
-using Lifelong.Silverlight.Themes;
 
 #endregion
 

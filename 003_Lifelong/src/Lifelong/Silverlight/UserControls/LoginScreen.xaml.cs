@@ -180,7 +180,7 @@ namespace Lifelong.Silverlight.UserControls
             }
             if (cca == null || (cca.DialogResult.Value || UIHelper.CurrentUser.Role == Lifelong.BusinessTier.CustomerUser.Roles.Admin))
             {
-                UIHelper.MainWindow.SwitchControl(new ProjectStartSelection());
+                UIHelper.MainWindow.SwitchControl(new LifelongWpf.UserControls.ApplicationSelect());
             }
         }
 

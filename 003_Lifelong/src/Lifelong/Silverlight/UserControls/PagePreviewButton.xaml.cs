@@ -7,6 +7,7 @@ namespace Lifelong.Silverlight.UserControls
 
     using Lifelong.BusinessTier;
     using Lifelong.Silverlight.UI;
+    using Page = Lifelong.BusinessTier.Page;
 
     /// <summary>
     /// The page preview button.

@@ -7,8 +7,6 @@ using System.Windows.Media.Animation;
 using Lifelong.Silverlight.UserControls;
 using Lifelong.Silverlight.UI;
 using Lifelong.BusinessTier;
-using Lifelong.Silverlight.Controls;
-using Lifelong.Silverlight.CommonBusinessTier;
 using System.Linq;
 using Microsoft.Win32;
 using System.IO;

@@ -25,7 +25,7 @@ namespace Lifelong.Silverlight.UserControls
 
             EditCustomers.Visibility = UIHelper.CurrentCustomer.IsAdmin ? Visibility.Visible : Visibility.Hidden;
             UIHelper.MainWindow.Title = "Lifelong Publisher - Select a Product";
-            if (BaseObjects.Default.IsLoaded)
+            if (!BaseObjects.Default.IsLoaded)
             {
                 BaseObjects.Default.Loaded += new EventHandler(baseObjects_Loaded);
             }

@@ -407,7 +407,7 @@ namespace LifelongWpf.UI.Commands
 			TextCanvasItemControl canvasItem = null;
 			// The owning item is found two visual levels above the editor. If the editor is not
 			// nested that way, nothing is saved.
-			canvasItem = richTextBox.GetVisualParent<UIElement>().GetVisualParent<TextCanvasItemControl>();
+			canvasItem = UIHelper.FindVisualParent<TextCanvasItemControl>(UIHelper.FindVisualParent<UIElement>(richTextBox));
 			if (canvasItem != null)
 				canvasItem.CanvasItem.Html = richTextBox.DocumentBody;
 		}

@@ -1,6 +1,6 @@
 namespace LifelongWpf.UserControls.ImageEditor
 {
-    using LifelongWpf.UserControls.Border;
+    using Border;
     using LifelongWpf.UserControls.Mask;
     using System;
     using System.Windows;

@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
 using LifelongWpf.UserControls;
-using LifelongWpf.LocationsWindows;
 
 namespace Lifelong.Silverlight.UI.Commands
 {

@@ -1,6 +1,4 @@
-using Telerik.Windows.Controls;
 using Lifelong.Silverlight.Designer;
-using Lifelong.Adorners;
 using System.Windows;
 
 namespace Lifelong.Silverlight.UI.Commands

@@ -1,6 +1,6 @@
 using System.Windows;
 using Lifelong.Silverlight.Designer;
-using Lifelong.Silverlight.Designer.DrawShapeCanvasItemControl;
+using static Lifelong.Silverlight.Designer.DrawShapeCanvasItemControl;
 using Telerik.Windows.Controls;
 
 namespace Lifelong.Silverlight.UI.Commands

@@ -4,7 +4,7 @@ using System.Windows;
 using System.Windows.Forms;
 using Lifelong.Silverlight.Designer;
 using LifelongWpf;
-using LifelongWpf.UserControls.TextEdit;
+using static LifelongWpf.UserControls.TextEdit;
 using System.Printing;
 
 namespace Lifelong.Silverlight.UI.Commands
