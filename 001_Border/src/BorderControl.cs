@@ -82,7 +82,7 @@ namespace Border
 
             this.solidBorder.Stroke = Brushes.Red;
             borderColor = SD.Color.Red;
-            this.superCombo.SelectedItem = Colors.Red;
+            this.superCombo.SelectedItem = "Red";
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
 // Stand-in for the product's data web service, which can't be had here: it answers the
 // DataService proxy's SOAP calls from the tables of data.xml, receives FileSender's chunked
-// uploads, and serves the stored files at Getimage.aspx and GetFile.aspx. Data lives in memory.
+// uploads, serves the stored files at Getimage.aspx and GetFile.aspx and the printer port
+// prefixes of its Printers table at printers/printers.html. Data lives in memory.
 namespace DataServiceStandIn
 {
     using System;
@@ -87,6 +88,15 @@ namespace DataServiceStandIn
                         answer = new byte[0];
                     }
                     response.ContentType = "application/octet-stream";
+                }
+                else if (path.EndsWith("/printers/printers.html"))
+                {
+                    // The prefixes of the printer ports that non-draft prints may go to, joined with '|'.
+                    lock (data)
+                    {
+                        answer = Encoding.UTF8.GetBytes(string.Join("|", Table("Printers").Elements("row").Select(r => Field(r, "Prefix"))));
+                    }
+                    response.ContentType = "text/html; charset=utf-8";
                 }
                 else
                 {

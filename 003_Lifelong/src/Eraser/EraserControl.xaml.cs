@@ -592,6 +592,9 @@ namespace Eraser
             }
             set
             {
+                // At 96 dpi one image pixel is one device-independent unit, so positions read
+                // relative to ImageControl are image pixels at any zoom.
+                value.SetResolution(96, 96);
                 bitmap = value;
                 wbmp = new WriteableBitmap(bitmap.Width, bitmap.Height, bitmap.HorizontalResolution,
                     bitmap.VerticalResolution, PixelFormats.Bgra32, null);

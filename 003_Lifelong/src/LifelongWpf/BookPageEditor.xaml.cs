@@ -15,6 +15,14 @@ namespace LifelongWpf
     {
         #region Constructor
         private bool bAllowPageMove;
+        /// <summary>
+        /// Shows Move Forward and Send Back; the creator sets it before showing the window.
+        /// </summary>
+        public bool AllowPageMove
+        {
+            get { return bAllowPageMove; }
+            set { bAllowPageMove = value; }
+        }
 
         public Page.PageTypes PageType;
         public bool UpdateBoth;
@@ -66,8 +74,8 @@ namespace LifelongWpf
             var backpages = BaseObjects.Default.Pages.Where(p => p.PageType == Page.PageTypes.BackPage
                 && p.ProductId == UIHelper.CurrentProduct.ProductId).Count();
             // Front and back pages are moved, renumbered and checked together only when both sides
-            // have the same number of pages.
-            UpdateBoth = frontpages == backpages;
+            // have pages, and the same number of them.
+            UpdateBoth = frontpages > 0 && frontpages == backpages;
 
             // In print mode, pages at index 0 and 1 are left out of the list.
             if (PagePreviewButton.IsPrintMode)
@@ -82,14 +90,14 @@ namespace LifelongWpf
 
         void MoveForward_Click(object sender, RoutedEventArgs e)
         {
-            if (!bAllowPageMove) return;
-
             var currentPage = PageListBox.SelectedItem as Page;
+            if (!bAllowPageMove || currentPage == null) return;
+
             var otherPage = BaseObjects.Default.Pages.Where(p => p.PageType != PageType && p.ProductId == UIHelper.CurrentProduct.ProductId && p.PageIndex == currentPage.PageIndex).FirstOrDefault();
             var nextPage = BaseObjects.Default.Pages.Where(p => p.PageType == PageType && p.ProductId == UIHelper.CurrentProduct.ProductId && p.PageIndex == currentPage.PageIndex - 1).FirstOrDefault();
             var otherNextPage = BaseObjects.Default.Pages.Where(p => p.PageType != PageType && p.ProductId == UIHelper.CurrentProduct.ProductId && p.PageIndex == currentPage.PageIndex - 1).FirstOrDefault();
 
-            if (currentPage != null && nextPage != null)
+            if (nextPage != null)
             {
                 // The two neighbours swap places. If the current page is at 4 and the next page is
                 // at 3, the current page moves to 3 and the other page moves to 4.
@@ -114,13 +122,13 @@ namespace LifelongWpf
 
         void SendBack_Click(object sender, RoutedEventArgs e)
         {
-            if (!bAllowPageMove) return;
-
             var currentPage = PageListBox.SelectedItem as Page;
+            if (!bAllowPageMove || currentPage == null) return;
+
             var otherpage = BaseObjects.Default.Pages.Where(p => p.PageType != PageType && p.ProductId == UIHelper.CurrentProduct.ProductId && p.PageIndex == currentPage.PageIndex).FirstOrDefault();
             var previousPage = BaseObjects.Default.Pages.Where(p => p.PageType == PageType && p.ProductId == UIHelper.CurrentProduct.ProductId && p.PageIndex == currentPage.PageIndex + 1).FirstOrDefault();
             var otherPreviousPage = BaseObjects.Default.Pages.Where(p => p.PageType != PageType && p.ProductId == UIHelper.CurrentProduct.ProductId && p.PageIndex == currentPage.PageIndex + 1).FirstOrDefault();
-            if (currentPage != null && previousPage != null)
+            if (previousPage != null)
             {
                 // Same swap in the other direction: current at 3 and previous at 4 become 4 and 3.
                 currentPage.PageIndex = previousPage.PageIndex;

@@ -42,6 +42,7 @@ namespace Lifelong.Silverlight
             PageCanvases.Loaded += new EventHandler(Item_Loaded);
             Products.Loaded += new EventHandler(Item_Loaded);
             Categories.Loaded += new EventHandler(Item_Loaded);
+            Margins.Loaded += new EventHandler(Item_Loaded);
 
             // Item_Loaded waits only on the collections added to this list.
             LoadableObjects.Add(Pages);

@@ -208,6 +208,7 @@ namespace LifelongWpf.Classes
 
                 // For a single-side tribute
                 UIPage.VisualToXps(filePath, printDoc);
+                XPSDocPagePatching.PatchXPSDoc(filePath);
 
                 pd.PrintTicket.CopyCount = 1;
                 if (pd.ShowDialog() == true)
@@ -480,6 +481,7 @@ namespace LifelongWpf.Classes
                 {
                     return;
                 }
+                XPSDocPagePatching.PatchXPSDoc(filePath);
 
                 pd = new PrintDialog();
                 // Preselects long-edge duplex. The user can still change it in the dialog.

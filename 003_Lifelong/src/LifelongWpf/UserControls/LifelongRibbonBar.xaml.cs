@@ -52,6 +52,8 @@ namespace LifelongWpf.UserControls
             UIHelper.LifelongCommands.Add(new PrintDialogCommand(PrintDialogMenu)); 
             UIHelper.LifelongCommands.Add(new PrintDuplexCommand(PrintDuplexMenu));
             UIHelper.LifelongCommands.Add(new PrintManualDuplexCommand(PrintManualDuplexMenu));            
+            UIHelper.LifelongCommands.Add(new PrintPDFCommand(PrintPDFMenu));
+            UIHelper.LifelongCommands.Add(new ShowMarginCommand(ShowMarginButton));
             UIHelper.LifelongCommands.Add(new SendToBackCommand(SendToBackButton));            
             UIHelper.LifelongCommands.Add(new BringToFrontCommand(BringToFrontButton));                       
             UIHelper.LifelongCommands.Add(new PasteCommand(PasteButton));    
@@ -122,6 +124,14 @@ namespace LifelongWpf.UserControls
         /// </summary>
         private void RadRibbonSplitButton_Click(object sender, RoutedEventArgs e)
         {
+        }
+
+        /// <summary>
+        /// Lists what the current customer has printed.
+        /// </summary>
+        private void PrintHistoryButton_Click(object sender, RoutedEventArgs e)
+        {
+            new Lifelong.Silverlight.UserControls.UserPrintHistoryWindow { CustomerId = UIHelper.CurrentCustomer.CustomerId, Owner = UIHelper.MainWindow }.ShowDialog();
         }
 
         private void RibbonGroup_LaunchDialog(object sender, RadRoutedEventArgs e)

@@ -93,6 +93,9 @@ namespace LifelongWpf.UserControls
             Margin selectedMargin = (sender as Button).DataContext as Margin;
 
             PageCanvasSections pageSections = new PageCanvasSections();
+            // The window closes once the sections have arrived, so the print that follows the
+            // dialog lays the pages out with them.
+            pageSections.Loaded += delegate { this.Close(); };
             pageSections.ReadByMarginIdAndProductId(selectedMargin.MarginId, Lifelong.Silverlight.UI.UIHelper.CurrentProduct.ProductId);
 
             // The project's page sections are replaced by those for this margin and the current
@@ -100,7 +103,6 @@ namespace LifelongWpf.UserControls
             Lifelong.Silverlight.UI.UIHelper.ProjectObjects.PageCanvasSections = pageSections;
 
             Lifelong.Silverlight.UI.UIHelper.MarginId = selectedMargin.MarginId;
-            this.Close();
         }
 
         private void Delete_Click(object sender, RoutedEventArgs e)

@@ -22,6 +22,9 @@ namespace LifelongWpf.UserControls
         {
             this.InitializeComponent();
             this.Loaded += new RoutedEventHandler(MessageControl_Loaded);
+            // A screen that is switched away must not keep opening message lists over the next
+            // one; Loaded starts the timer again.
+            this.Unloaded += (s, e) => this._timer.Stop();
         }
         #endregion
 

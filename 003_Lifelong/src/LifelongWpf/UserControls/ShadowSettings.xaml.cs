@@ -1,5 +1,6 @@
 using Lifelong.Silverlight.PaintTasks;
 using Lifelong.Silverlight.UI;
+using Lifelong.Silverlight.Designer;
 using System;
 using System.Windows;
 
@@ -38,7 +39,7 @@ namespace LifelongWpf.UserControls
                 this.OpacitySlider.Value = dropShadow.DropShadowEffect.Opacity;
                 this.ShadowSlider.Value = dropShadow.DropShadowEffect.ShadowDepth;
 
-                shadowPreviewText.BitmapEffect = dropShadow.DropShadowEffect;
+                TextCanvasItemControl.SetShadow(shadowPreviewText, dropShadow.DropShadowEffect);
             }
         }
 
@@ -57,7 +58,7 @@ namespace LifelongWpf.UserControls
 
                 if (shadowPreviewText != null)
                 {
-                    shadowPreviewText.BitmapEffect = dropShadow.DropShadowEffect;
+                    TextCanvasItemControl.SetShadow(shadowPreviewText, dropShadow.DropShadowEffect);
                 }
             }
         }

@@ -26,7 +26,7 @@ namespace LifelongWpf.UserControls
 
     /// <summary>
     /// One list shared by every TextEdit window and created on first use. Each load adds its
-    /// commands again, bound to that window's controls.
+    /// commands again, bound to that window's controls, and closing the window takes them out.
     /// </summary>
     public static LifelongCommands TextCommandList
     {
@@ -87,6 +87,13 @@ namespace LifelongWpf.UserControls
     void TextEdit_Closed(object sender, System.EventArgs e)
     {
       UIHelper.AllowDelete = true;
+      // This window's commands leave the shared list, so the ribbon's text tab sets up its own
+      // commands again when a text item is next selected.
+      foreach (LifelongCommand command in TextCommandList.Where(c => Window.GetWindow(c.CommandButton) == this).ToList())
+      {
+        command.Dispose();
+        TextCommandList.Remove(command);
+      }
     }
 
 
@@ -120,7 +127,7 @@ namespace LifelongWpf.UserControls
       if (CurrentCanvasItem.MediaItemId == MediaItem.MediaItemId)
       {
         richTB.LoadXaml(CurrentCanvasControl.RichTextBox.SaveXaml());
-        richTB.RichTextBox.BitmapEffect = CurrentCanvasControl.RichTextBox.BitmapEffect;
+        TextCanvasItemControl.SetShadow(richTB.RichTextBox, CurrentCanvasControl.RichTextBox.BitmapEffect as DropShadowBitmapEffect);
       }
     }
 
@@ -170,6 +177,7 @@ namespace LifelongWpf.UserControls
       TextCommandList.Add(new FontFamilyCommand(FontComboBox, richTB));
       TextCommandList.Add(new FontSizeCommand(comboFontSize, richTB));
       TextCommandList.Add(new SaveTextCommand(SaveButton, richTB));
+      TextCommandList.Add(new SaveTextAsWordDocCommand(SaveAsWordButton, richTB));
       TextCommandList.Add(new FontUnderlineCommand(UnderlineButton, richTB));
       TextCommandList.Add(new FontColorCommand(ColorDropDown, richTB));
       // These commands capture the canvas item and MediaItem as they are at load time.
@@ -371,6 +379,7 @@ namespace LifelongWpf.UserControls
         {
           // ActionText carries the shadow settings for the canvas item.
           control.CanvasItem.ActionText = task.ToString();
+          control.ApplyEffect(control.CanvasItem);
           control.RichTextBox.DocumentBody = richTB.DocumentBody;
           control.CanvasItem.Html = richTB.DocumentBody;
           _isChanged = false;

@@ -29,6 +29,8 @@ namespace Lifelong.Silverlight
 
         public DesignerPage()
         {
+            // Set before InitializeComponent, which creates the ribbon whose commands read it.
+            UIHelper.Designer = this;
             InitializeComponent();
 
             if (UIHelper.PersonObjects.Person != null)
@@ -40,7 +42,6 @@ namespace Lifelong.Silverlight
                 UIHelper.MainWindow.Title = "EltaDor ";
             }
 
-            UIHelper.Designer = this;
             AvailableDesignerOptions = new ObservableCollection<DesignerOption>();
             AvailableDesignerOptions.Add(new DesignerOption("Flat"));
             if (UIHelper.Pages.Where(p => p.PageType == Page.PageTypes.Book).Count() > 0)
@@ -119,8 +120,6 @@ namespace Lifelong.Silverlight
 
         private void HookManager_KeyPress(object sender, System.Windows.Forms.KeyPressEventArgs e)
         {
-            Gma.UserActivityMonitor.HookManager.KeyPress -= new System.Windows.Forms.KeyPressEventHandler(HookManager_KeyPress);
-            Gma.UserActivityMonitor.HookManager.KeyDown -= new System.Windows.Forms.KeyEventHandler(HookManager_KeyUp);
         }
 
         void DesignerPage_Unloaded(object sender, RoutedEventArgs e)
@@ -131,6 +130,7 @@ namespace Lifelong.Silverlight
             }
 
             Gma.UserActivityMonitor.HookManager.KeyPress -= new System.Windows.Forms.KeyPressEventHandler(HookManager_KeyPress);
+            Gma.UserActivityMonitor.HookManager.KeyDown -= new System.Windows.Forms.KeyEventHandler(HookManager_KeyUp);
         }
 
         void hook_MouseUp(object sender, MouseHookEventArgs e)
@@ -582,6 +582,7 @@ namespace Lifelong.Silverlight
         private void EditPage_Click(object sender, RoutedEventArgs e)
         {
             LifelongWpf.BookPageEditor page = new LifelongWpf.BookPageEditor();
+            page.AllowPageMove = true;
             PagePreviewButton.IsEditMode = true;
             if (CurrentDesignerControl is RegisterBookPage)
             {

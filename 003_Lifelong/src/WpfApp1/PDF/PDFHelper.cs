@@ -14,20 +14,20 @@ namespace WpfApp1.PDF
         const string LicenseKey = "demoKey";    // use your own license key here
 
         /// <summary>
-        /// Converts an XPS file to PDF and prints it on the printer chosen in the print dialog.
+        /// Converts an XPS file to PDF and prints it on the printer chosen in the print dialog pd, which the caller has shown.
         /// When duplex is set, landscape pages are printed horizontally and portrait pages vertically double-sided.
         /// </summary>
-        public static void PrintXpsAsPdf(string xpsFilePath, System.Printing.PageOrientation orientation, bool duplex, bool deleteFiles = true)
+        public static void PrintXpsAsPdf(string xpsFilePath, PrintDialog pd, System.Printing.PageOrientation orientation, bool duplex, bool deleteFiles = true)
         {
             // The intermediate XPS is always deleted after conversion; deleteFiles only controls
             // the PDF.
-            PrintPdf(ConvertXpsToPdf(xpsFilePath, true), orientation, duplex, deleteFiles);
+            PrintPdf(ConvertXpsToPdf(xpsFilePath, true), pd, orientation, duplex, deleteFiles);
         }
         /// <summary>
         /// Splits an XPS file into its odd and its even pages, converts both parts to PDF and prints them one after the other,
         /// asking the user to reload the printed pages before the second part is printed.
         /// </summary>
-        public static void ManualDuplexPrintXpsAsPdf(string xpsFilePath, System.Printing.PageOrientation orientation, bool deleteFiles = true)
+        public static void ManualDuplexPrintXpsAsPdf(string xpsFilePath, PrintDialog pd, System.Printing.PageOrientation orientation, bool deleteFiles = true)
         {
             var printFiles = SplitXps(xpsFilePath, deleteFiles);
             for (int i = 0; i < printFiles.Length; i++)
@@ -35,7 +35,7 @@ namespace WpfApp1.PDF
                 // Each split XPS path is replaced by its PDF path, and the split XPS is deleted.
                 printFiles[i] = ConvertXpsToPdf(printFiles[i], true);
             }
-            PrintPdfManualDuplex(printFiles, orientation, deleteFiles);
+            PrintPdfManualDuplex(printFiles, pd, orientation, deleteFiles);
         }
 
         private static string[] SplitXps(string srcFilePath, bool deleteFile)
@@ -97,10 +97,9 @@ namespace WpfApp1.PDF
             return pdfFilePath;
         }
 
-        private static void PrintPdf(string filePath, System.Printing.PageOrientation orientation, bool duplex, bool deleteFile = true)
+        private static void PrintPdf(string filePath, PrintDialog pd, System.Printing.PageOrientation orientation, bool duplex, bool deleteFile = true)
         {
-            System.Windows.Controls.PrintDialog pd = new System.Windows.Controls.PrintDialog();
-            if (pd.ShowDialog().GetValueOrDefault())
+            // pd was accepted by the user before its copies were charged, so they are printed as they stand.
             {
                 var pdfPrint = new PdfPrint(CompanyKey, LicenseKey);
                 var isLandscape = (orientation == System.Printing.PageOrientation.Landscape);
@@ -123,7 +122,7 @@ namespace WpfApp1.PDF
                     System.Windows.MessageBox.Show("Failed to print PDF. Status=" + status.ToString());
                 }
             }
-            // The PDF is removed even when the dialog was cancelled or printing failed.
+            // The PDF is removed even when printing failed.
             if (deleteFile && System.IO.File.Exists(filePath))
             {
                 System.IO.File.Delete(filePath);
@@ -131,12 +130,13 @@ namespace WpfApp1.PDF
 
         }
 
-        private static void PrintPdfManualDuplex(string[] printFiles, System.Printing.PageOrientation orientation, bool deleteFile = true)
+        private static void PrintPdfManualDuplex(string[] printFiles, PrintDialog pd, System.Printing.PageOrientation orientation, bool deleteFile = true)
         {
-            PrintDialog pd = new PrintDialog();
-            if (pd.ShowDialog().GetValueOrDefault())
+            // pd was accepted by the user before its copies were charged, so they are printed as they stand.
             {
                 var pdfPrint = new PdfPrint(CompanyKey, LicenseKey);
+
+                pdfPrint.Copies = (short)(pd.PrintTicket.CopyCount ?? 1);
 
                 pdfPrint.IsLandscape = orientation == System.Printing.PageOrientation.Landscape;
                 pdfPrint.PrinterName = pd.PrintQueue.Name;

@@ -227,8 +227,8 @@ namespace Lifelong.Silverlight.Designer
             if (newCanvasItemControl != null)
             {
                 newCanvasItemControl.CurrentDesignType = CurrentDesignType;
-                // New items start not hit-testable. The adorner click handler selects only
-                // hit-testable items, so something else must enable this.
+                // New items start not hit-testable; CanvasItemControl_Loaded enables it once the
+                // item is on a canvas.
                 newCanvasItemControl.IsHitTestVisible = false;
             }
 
@@ -271,6 +271,9 @@ namespace Lifelong.Silverlight.Designer
 
         private void CanvasItemControl_Loaded(object sender, RoutedEventArgs e)
         {
+            // On a canvas the item takes mouse hits, so the canvas's hit test and the adorner press
+            // can select it. A deleted (hidden) item stays out.
+            IsHitTestVisible = Visibility != Visibility.Hidden;
         }
 
         public CanvasItemControl()
@@ -332,7 +335,7 @@ namespace Lifelong.Silverlight.Designer
                 }
                 Width = value;
                 CanvasItem.Width = this.Width;
-                FirePropertyChanged("CanvasItemWidth");
+                FirePropertyChanged("ObjectWidth");
             }
         }
 
@@ -592,8 +595,7 @@ namespace Lifelong.Silverlight.Designer
                 }
                 Height = value;
                 CanvasItem.Height = this.Height;
-                // Listeners must use "CanvasItemHeight", not the property name.
-                FirePropertyChanged("CanvasItemHeight");
+                FirePropertyChanged("ObjectHeight");
             }
         }
 
@@ -735,6 +737,7 @@ namespace Lifelong.Silverlight.Designer
                 this.DesignerCanvas.RemovedItems.Remove(this);
             }
             this.Visibility = Visibility.Visible;
+            this.IsHitTestVisible = true;
             // Pushes the restored values into position, size, angle and opacity. The setters check
             // for undo points again.
             BindData();
@@ -831,6 +834,7 @@ namespace Lifelong.Silverlight.Designer
                 CheckUndoPoint(); 
                 Canvas.SetZIndex(this, value);
                 CanvasItem.ZIndex = ZIndex;
+                FirePropertyChanged("ZIndex");
             }
         }
 
@@ -907,9 +911,10 @@ namespace Lifelong.Silverlight.Designer
             this.CanvasItem.MediaItemId = MediaItemId;
             this.CanvasItem.CanvasItemType = CurrentDesignType;
             this.CanvasItem.CanvasItemName = ItemName;
-            if (CanvasItem.IsNew)
+            if (CanvasItem.IsNew && !UI.UIHelper.ProjectObjects.CanvasItems.Contains(CanvasItem))
             {
-                // New items are added to the project's list before saving.
+                // New items are added to the project's list before saving, unless they were added
+                // when they were placed (a drop or a frame's photo).
                 UI.UIHelper.ProjectObjects.CanvasItems.Add(CanvasItem);
             }
             // Read before Save so the result reflects the state prior to saving.

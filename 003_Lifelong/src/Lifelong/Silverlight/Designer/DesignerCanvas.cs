@@ -67,11 +67,12 @@ namespace Lifelong.Silverlight.Designer
         public DesignerCanvas()
         {
             SnapsToDevicePixels = true;
+            // Clones (print copies) clip like the page on screen.
+            ClipToBounds = true;
             // When IsCloning is set, the canvas gets no cursor plane, click timer or mouse-down
             // handler. Drop, MouseUp and the grayscale effect still apply.
             if (!IsCloning)
             {
-                ClipToBounds = true;
                 CursorPlane = new Adorners.CursorPlane();
                 // After each hit-test pass, HandleMouseClick ignores clicks for 300 ms, until the
                 // timer stops.
@@ -299,10 +300,18 @@ namespace Lifelong.Silverlight.Designer
         /// <param name="e"></param>
         private void mediaItem_Loaded(object sender, EventArgs e)
         {
-            // Drag state and cursor are reset before any early return, so a drop onto a frame
-            // canvas or with no control still ends the drag.
+            // Drag state, cursor and the library window the item came from are restored before any
+            // early return, so a drop onto a frame canvas or with no control still ends the drag.
             DragHelper.IsDragInProgress = false;
             Mouse.OverrideCursor = null;
+            try
+            {
+                if (UIHelper.CurrentWindow != null)
+                {
+                    UIHelper.CurrentWindow.Show();
+                }
+            }
+            catch { }
             MediaItem media = sender as MediaItem;
             CanvasItemControl Control = DragHelper.CurrentCanvasItemControl;
             if (Control == null) return;
@@ -334,15 +343,6 @@ namespace Lifelong.Silverlight.Designer
                     option.Select(true);
                     CurrentDesigner.BringSelectionToFront();
                     UIHelper.ProjectObjects.CanvasItems.Add(option.CanvasItem);
-
-                    try
-                    {
-                        if (UIHelper.CurrentWindow != null)
-                        {
-                            UIHelper.CurrentWindow.Show();
-                        }
-                    }
-                    catch { }
                 }
                 if (Control.CurrentDesignType == CanvasItem.DesignType.Text)
                 {
@@ -451,10 +451,10 @@ namespace Lifelong.Silverlight.Designer
             {
                 if (CurrentSelection != null)
                 {
+                    // Switching CurrentDesigner deselects the previous canvas, which empties the
+                    // shared selection, so it is switched before the item is added.
+                    CurrentDesigner = CurrentSelection.ParentDesignerCanvas;
                     _currentSelection.Add(CurrentSelection);
-                    // Switching CurrentDesigner deselects the previous canvas and refreshes layers
-                    // and properties.
-                    CurrentDesigner = _currentSelection == null ? null : _currentSelection.ParentDesignerCanvas;
                     UIHelper.Designer.SetLayers();
                     if (UIHelper.PropertiesControl != null)
                     {

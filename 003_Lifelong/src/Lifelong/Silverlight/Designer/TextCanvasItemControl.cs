@@ -105,10 +105,21 @@ namespace Lifelong.Silverlight.Designer
             if (!String.IsNullOrEmpty(canvasItem.ActionText))
             {
                 DropShaddowTask task = new DropShaddowTask(UIHelper.CurrentCustomer.ShadowSetting);
-                RichTextBox.BitmapEffect = task.DropShadowEffect;
+                SetShadow(RichTextBox, task.DropShadowEffect);
             }
             else
-                RichTextBox.BitmapEffect = null;
+                SetShadow(RichTextBox, null);
+        }
+
+        /// <summary>
+        /// Puts the shadow (or none, for null) on the element. BitmapEffect keeps it for the code
+        /// that reads it back, but draws nothing since .NET 4, so the same shadow is drawn through
+        /// Effect; Softness 0..1 becomes a blur radius of 0..10 (the defaults 0.5 and 5 match).
+        /// </summary>
+        public static void SetShadow(UIElement element, DropShadowBitmapEffect shadow)
+        {
+            element.BitmapEffect = shadow;
+            element.Effect = shadow == null ? null : new DropShadowEffect() { Color = shadow.Color, Opacity = shadow.Opacity, ShadowDepth = shadow.ShadowDepth, Direction = shadow.Direction, BlurRadius = shadow.Softness * 10 };
         }
 
         private void currentMediaItem_Loaded(object sender, EventArgs e)
@@ -186,7 +197,7 @@ namespace Lifelong.Silverlight.Designer
             if (!String.IsNullOrEmpty(CanvasItem.ActionText))
             {
                 DropShaddowTask task = new DropShaddowTask(UIHelper.CurrentCustomer.ShadowSetting);
-                RichTextBox.BitmapEffect = task.DropShadowEffect;
+                SetShadow(RichTextBox, task.DropShadowEffect);
             }
         }
         void webClient_OpenReadCompleted(object sender, OpenReadCompletedEventArgs e)

@@ -286,6 +286,7 @@ namespace Lifelong.Silverlight.Designer
             CleanUp();
             this.Children.Clear();
 
+            DesignerCanvas.IsCloning = !this.IsDesigner;
             foreach (var pageCanvasSection in this.PageCanvasSections)
             {
                 if (pageCanvasSection.ShowInDesigner || !this.IsDesigner)
@@ -298,10 +299,13 @@ namespace Lifelong.Silverlight.Designer
                     // First throws when no page canvas matches the section's CanvasId.
                     designerCanvas.CurrentPageCanvas = BaseObjects.Default.PageCanvases.Where(pc => pc.PageCanvasId == pageCanvasSection.CanvasId).First();
                     designerCanvas.BindData();
-                    // Left pointing at the last canvas created.
-                    DesignerCanvas.CurrentDesigner = designerCanvas;
+                    // A designer page leaves it at its last canvas; a print copy leaves the page on
+                    // screen current.
+                    if (this.IsDesigner)
+                        DesignerCanvas.CurrentDesigner = designerCanvas;
                 }
             }
+            DesignerCanvas.IsCloning = false;
             // Raised with null event args, even when no section produced a canvas.
             if (LoadCompleted != null)
                 LoadCompleted(this, null);
@@ -476,6 +480,7 @@ namespace Lifelong.Silverlight.Designer
                 doc.PrintTicket = pd.PrintQueue.UserPrintTicket;
 
             VisualToXps(filePath, doc);
+            LifelongWpf.Classes.XPSDocPagePatching.PatchXPSDoc(filePath);
             pd.PrintTicket.CopyCount = 1;
             
 
@@ -713,7 +718,7 @@ namespace Lifelong.Silverlight.Designer
 
                 if (preview)
                     return;
-
+                LifelongWpf.Classes.XPSDocPagePatching.PatchXPSDoc(filePath);
 
                 // One-sided on the printer, since the sheets are turned by hand.
                 pd.PrintTicket.Duplexing = Duplexing.OneSided;
@@ -727,13 +732,18 @@ namespace Lifelong.Silverlight.Designer
                     pd.PrintTicket.PageOrientation = System.Printing.PageOrientation.Portrait;
                 }
 
+                // The copies chosen in this dialog are the ones charged and printed.
+                if (pd.ShowDialog() != true)
+                    return;
+
                 if (!UIHelper.CurrentCustomer.IsAdmin &&
                     !UIHelper.PrintConditionsCheck(pd, UIPages, true, onlyTop))
                 {
                     return;
                 }
 
-                PDFHelper.ManualDuplexPrintXpsAsPdf(filePath, pd.PrintTicket.PageOrientation.Value, true);
+                UIHelper.SavePrintHistoryRecord(UIPages, pd.PrintTicket.CopyCount ?? 1);
+                PDFHelper.ManualDuplexPrintXpsAsPdf(filePath, pd, pd.PrintTicket.PageOrientation.Value, true);
 
                 pd.PrintQueue.Dispose();
                 pd = null;
@@ -758,8 +768,8 @@ namespace Lifelong.Silverlight.Designer
                     UIHelper.DeletePrintFiles();
             }
 
-            // Reached only when the try block runs to its end. A preview or a failed condition
-            // check returns earlier and leaves these pages as they are.
+            // Reached only when the try block runs to its end. A preview, a cancelled dialog or a
+            // failed condition check returns earlier and leaves these pages as they are.
             foreach (UIPage page in UIPages)
             {
                 page.CleanUp();
@@ -778,7 +788,10 @@ namespace Lifelong.Silverlight.Designer
 
         public static void PrintDuplex(List<UIPage> Pages, string filePath, bool defaultDuplex, bool preview, bool onlyTop)
         {
-            PrintDuplexA(Pages, filePath, defaultDuplex, preview, onlyTop);
+            // The same static flag as PrintCanvas selects the rasterized path.
+            if (LifelongWpf.Classes.XPSRasterPagedPrint._printRasterized)
+                LifelongWpf.Classes.XPSRasterPagedPrintExtensions.PrintDuplexC(Pages, filePath, defaultDuplex, preview, onlyTop);
+            else PrintDuplexA(Pages, filePath, defaultDuplex, preview, onlyTop);
         }
 
         /// <summary>
@@ -808,6 +821,7 @@ namespace Lifelong.Silverlight.Designer
                 VisualToXps(filePath, doc);
                 if (preview)
                     return;
+                LifelongWpf.Classes.XPSDocPagePatching.PatchXPSDoc(filePath);
                 pd = new System.Windows.Controls.PrintDialog();
                 // Binds on the page's left edge: the sheet's long edge for portrait pages, its
                 // short edge for landscape ones.
@@ -825,13 +839,18 @@ namespace Lifelong.Silverlight.Designer
                     }
                 }
 
+                // The copies chosen in this dialog are the ones charged and printed.
+                if (pd.ShowDialog() != true)
+                    return;
+
                 if (!UIHelper.CurrentCustomer.IsAdmin &&
                     !UIHelper.PrintConditionsCheck(pd, Pages, true, onlyTop))
                 {
                     return;
                 }
 
-                PDFHelper.PrintXpsAsPdf(filePath, pd.PrintTicket.PageOrientation.Value, true, true);
+                UIHelper.SavePrintHistoryRecord(Pages, pd.PrintTicket.CopyCount ?? 1);
+                PDFHelper.PrintXpsAsPdf(filePath, pd, pd.PrintTicket.PageOrientation.Value, true, true);
 
                 pd.PrintQueue.Dispose();
                 pd = null;
@@ -1084,6 +1103,7 @@ namespace Lifelong.Silverlight.Designer
             thumbnail.Height = CurrentPage.DesignerHeight;
             thumbnail.CurrentPage = this.CurrentPage;
 
+            DesignerCanvas.IsCloning = true;
             foreach (PageCanvasSection pageCanvasSection in PageCanvasSections)
             {
                 DesignerCanvas designerCanvas = new DesignerCanvas();
@@ -1093,6 +1113,7 @@ namespace Lifelong.Silverlight.Designer
                 designerCanvas.CurrentPageCanvas = BaseObjects.Default.PageCanvases.Where(pc => pc.PageCanvasId == pageCanvasSection.CanvasId).First();
                 designerCanvas.BindData();
             }
+            DesignerCanvas.IsCloning = false;
             var group = new TransformGroup();
             var scaleTransform = new ScaleTransform();
             scaleTransform.ScaleX = 1;
@@ -1115,6 +1136,7 @@ namespace Lifelong.Silverlight.Designer
             newUIPage.Height = p.CurrentPage.DesignerHeight * .968;
             newUIPage.CurrentPage = p.CurrentPage;
 
+            DesignerCanvas.IsCloning = true;
             foreach (var pageCanvasSection in p.PageCanvasSections)
             {
                 if (pageCanvasSection.ShowInDesigner)
@@ -1128,6 +1150,7 @@ namespace Lifelong.Silverlight.Designer
                     designerCanvas.BindData();
                 }
             }
+            DesignerCanvas.IsCloning = false;
             return newUIPage;
         }
 
@@ -1168,6 +1191,7 @@ namespace Lifelong.Silverlight.Designer
             newUIPage.Height = p.CurrentPage.Height;
             newUIPage.CurrentPage = p.CurrentPage;
             IEnumerable<PageCanvasSection> temp = p.PageCanvasSections.Where(mpc => mpc.MarginId == UIHelper.MarginId);
+            DesignerCanvas.IsCloning = true;
             foreach (var pageCanvasSection in temp)
             {
                 if (pageCanvasSection.Print)
@@ -1181,6 +1205,7 @@ namespace Lifelong.Silverlight.Designer
                     designerCanvas.BindData();
                 }
             }
+            DesignerCanvas.IsCloning = false;
 
             var group = new TransformGroup();
             var scaleTransform = new ScaleTransform();            

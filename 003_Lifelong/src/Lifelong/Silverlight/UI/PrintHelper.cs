@@ -173,7 +173,7 @@ ExactSpelling = true, CallingConvention = CallingConvention.StdCall)]
                     double maxCopies = Math.Floor(credits / creditsPerPage);
                     if (maxCopies < 1) {
                         //regular out of credits
-                        System.Windows.MessageBox.Show(UIHelper.MainWindow, "Your monthly subscription expired on " + UIHelper.CurrentCustomer.EndDate.Value.ToShortDateString() + ",\r\n or you have no print credits available.\r\n  Please contact NorveNo at (555) 010-0142.");
+                        System.Windows.MessageBox.Show(UIHelper.MainWindow, (UIHelper.CurrentCustomer.EndDate.HasValue ? "Your monthly subscription expired on " + UIHelper.CurrentCustomer.EndDate.Value.ToShortDateString() + ",\r\n or you have" : "You have") + " no print credits available.\r\n  Please contact NorveNo at (555) 010-0142.");
                     } else {
                         var printWindow = new LifelongWpf.Windows.PrintConfirmationWindow(string.Format("Credits available to print no more than {0} copy(-ies).\r\nWould you like proceed?", maxCopies));
                         printWindow.ShowDialog();

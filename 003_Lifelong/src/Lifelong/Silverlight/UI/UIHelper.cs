@@ -366,12 +366,16 @@ namespace Lifelong.Silverlight.UI
         }
 
         /// <summary>
-        /// Chooses the print path (rasterized or vector) from the user's setting.
+        /// Lets the user choose the print path: rasterized (pages sent as images) or vector. The
+        /// last choice is kept in the user's settings and offered as the default.
         /// </summary>
         public static void PrintModeSelect()
         {
             bool rasterized;
             bool.TryParse(UserSettings.GetSetting("PrintRasterized", bool.FalseString), out rasterized);
+            rasterized = MessageBox.Show(MainWindow, "Print the pages as images?\r\nChoose Yes if text or pictures do not print correctly on your printer.",
+                "Print mode", MessageBoxButton.YesNo, MessageBoxImage.Question, rasterized ? MessageBoxResult.Yes : MessageBoxResult.No) == MessageBoxResult.Yes;
+            UserSettings.SetSetting("PrintRasterized", rasterized.ToString());
             XPSRasterPagedPrint._printRasterized = rasterized;
         }
 
@@ -389,11 +393,33 @@ namespace Lifelong.Silverlight.UI
         }
 
         /// <summary>
-        /// Label pages print like any other page.
+        /// Shows the label sheet with a Print check box on each label (each section of the page)
+        /// and prints the ticked labels; closing the window prints nothing.
         /// </summary>
         public static void PrintWithLabelChooser(UIPage page)
         {
-            Print(page);
+            page.BindData();
+            foreach (DesignerCanvas canvas in page.DesignerCanvases)
+                canvas.AddPrintCheckBox();
+
+            bool print = false;
+            System.Windows.Controls.Viewbox sheet = new System.Windows.Controls.Viewbox() { Child = page, Height = 600 };
+            System.Windows.Controls.Button printButton = new System.Windows.Controls.Button() { Content = "Print", Width = 80, Margin = new Thickness(4) };
+            System.Windows.Controls.StackPanel panel = new System.Windows.Controls.StackPanel();
+            panel.Children.Add(sheet);
+            panel.Children.Add(printButton);
+            LifelongWpf.UserControls.PopupWindowBase window = new LifelongWpf.UserControls.PopupWindowBase()
+            {
+                Title = "Tick the labels to print",
+                Content = panel,
+                SizeToContent = SizeToContent.WidthAndHeight
+            };
+            printButton.Click += delegate { print = true; window.Close(); };
+            window.ShowDialog();
+            sheet.Child = null;
+
+            if (print && page.PageCanvasSections.Any(s => s.Print))
+                Print(page);
         }
 
         /// <summary>

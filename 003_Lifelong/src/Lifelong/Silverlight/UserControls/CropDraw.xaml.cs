@@ -1,6 +1,12 @@
 using Adorners;
 using Adorners.Frames;
+using Border;
+using Clone;
+using Eraser;
 using Lifelong.Silverlight.Designer;
+using Lifelong.Silverlight.UI;
+using LifelongWpf.UserControls.ImageEditor;
+using LifelongWpf.UserControls.Mask;
 using Silverlight.Paint;
 using System;
 using System.Collections.Generic;
@@ -33,16 +39,122 @@ namespace Lifelong.Silverlight.UserControls
         private void Initialize()
         {
             ImageControl.Source = Image;
-            // The image is shown at its pixel size, so zoom comes only from the canvas transform.
-            // Image must be set before the window loads.
-            ImageControl.Stretch = System.Windows.Media.Stretch.None;
+            // The image is shown at its pixel size whatever its dpi, one unit a pixel, so zoom
+            // comes only from the canvas transform and the crop shape lies in pixels. Image must
+            // be set before the window loads.
+            ImageControl.Width = Image.PixelWidth;
+            ImageControl.Height = Image.PixelHeight;
+            ImageControl.Stretch = System.Windows.Media.Stretch.Fill;
             ResizeCanvas();
             this.AdjustZoom();
         }
 
+        /// <summary>
+        /// Hands the edited Image to the SaveImage handlers, as Crop does, and closes.
+        /// </summary>
         private void SaveButton_Click(object sender, RoutedEventArgs e)
         {
+            if (this.SaveImage != null)
+            {
+                this.SaveImage(this, null);
+            }
+            this.Close();
+        }
 
+        /// <summary>
+        /// A tool's result becomes the picture that is shown, cropped and saved.
+        /// </summary>
+        private void ShowEdited(BitmapSource image)
+        {
+            Image = new WriteableBitmap(image);
+            this.Initialize();
+        }
+
+        /// <summary>
+        /// The undo list is shared by the clone and eraser windows; each starts a new one from
+        /// the picture it opens with.
+        /// </summary>
+        private void StartPaintSequences()
+        {
+            PaintTask.PaintSequences.Clear();
+            PaintTask.PaintSequences.Add(new PaintSequence(Image));
+        }
+
+        private void CloneButton_Click(object sender, RoutedEventArgs e)
+        {
+            StartPaintSequences();
+            CloneControl clone = new CloneControl() { Owner = this };
+            clone.Image = MediaHelper.GetBitmap(Image);
+            clone.SaveImage += delegate { ShowEdited(MediaHelper.GetBitmapSource(clone.Image)); };
+            clone.ShowDialog();
+        }
+
+        private void EraserButton_Click(object sender, RoutedEventArgs e)
+        {
+            StartPaintSequences();
+            EraserControl eraser = new EraserControl() { Owner = this };
+            eraser.Image = MediaHelper.GetBitmap(Image);
+            eraser.SaveImage += delegate { ShowEdited(MediaHelper.GetBitmapSource(eraser.Image)); };
+            eraser.ShowDialog();
+        }
+
+        private void BorderButton_Click(object sender, RoutedEventArgs e)
+        {
+            EditorContainer container = new EditorContainer() { Title = "Border", Width = 800, Height = 600, Owner = this };
+            container.AddBorder(new BorderControl() { Image = MediaHelper.GetBitmap(Image) });
+            container.SaveBorder += delegate(object border, EventArgs args) { ShowEdited(MediaHelper.GetBitmapSource(((BorderControl)border).Image)); };
+            container.ShowDialog();
+        }
+
+        private void MaskButton_Click(object sender, RoutedEventArgs e)
+        {
+            EditorContainer container = new EditorContainer() { Title = "Mask", Width = 800, Height = 600, Owner = this };
+            container.AddMask(new MaskControl() { Image = MediaHelper.GetBitmap(Image) });
+            container.SaveMask += delegate(object mask, EventArgs args) { ShowEdited(MediaHelper.GetBitmapSource(((MaskControl)mask).Image)); };
+            container.ShowDialog();
+        }
+
+        private void SepiaButton_Click(object sender, RoutedEventArgs e)
+        {
+            ShowEdited(new SepiaTask().ApplyEffect(Image));
+        }
+
+        private void InvertButton_Click(object sender, RoutedEventArgs e)
+        {
+            ShowEdited(new InvertTask().ApplyEffect(Image));
+        }
+
+        private void GrayscaleButton_Click(object sender, RoutedEventArgs e)
+        {
+            ShowEdited(new GrayscaleTask().ApplyEffect(Image));
+        }
+
+        /// <summary>
+        /// The button's Tag is the amount added to each channel, e.g. "20" or "-20".
+        /// </summary>
+        private void BrightnessButton_Click(object sender, RoutedEventArgs e)
+        {
+            BitmapSource image = Image;
+            new BrightnessTask().ApplyEffect(double.Parse((string)((Button)sender).Tag, System.Globalization.CultureInfo.InvariantCulture), ref image);
+            ShowEdited(image);
+        }
+
+        /// <summary>
+        /// The button's Tag is the contrast change, e.g. "20" or "-20".
+        /// </summary>
+        private void ContrastButton_Click(object sender, RoutedEventArgs e)
+        {
+            WriteableBitmap image = Image;
+            new ContrastTask().ApplyEffect(double.Parse((string)((Button)sender).Tag, System.Globalization.CultureInfo.InvariantCulture), ref image);
+            ShowEdited(image);
+        }
+
+        /// <summary>
+        /// Tag "Y" flips top to bottom; no tag flips left to right.
+        /// </summary>
+        private void FlipButton_Click(object sender, RoutedEventArgs e)
+        {
+            ShowEdited(new FlipTask() { FlipY = "Y".Equals(((Button)sender).Tag) }.ApplyEffect(Image));
         }
 
         private void CloseButton_Click(object sender, RoutedEventArgs e)
@@ -108,6 +220,7 @@ namespace Lifelong.Silverlight.UserControls
             _adorner.Width = 0;
             _adorner.Height = 0;
             _adorner.SetCursor(cursorPane);
+            cursorPane.SetSystemCursorElement(ImageCanvas);
             _adorner.SetAdornerFrame(new CropFrame());
         }
 

@@ -140,6 +140,9 @@ namespace Lifelong.Silverlight.UserControls
 
         private void libraryPopup_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
+            // Closed without a pick (no tile chose Select): the frame keeps its photo.
+            if ((sender as LibraryPopup).MediaItemId == Guid.Empty)
+                return;
             // Both the control and the item get the id, so the shown picture and the saved state
             // agree.
             _photoCanvas.CurrentPhotoControl.MediaItemId = (sender as LibraryPopup).MediaItemId;
@@ -190,7 +193,7 @@ namespace Lifelong.Silverlight.UserControls
         /// </summary>
         private void PremierCircleButton_Click(object sender, RoutedEventArgs e)
         {
-            this.RectButton.IsChecked = false;
+            this.RectButton2.IsChecked = false;
 
             _photoCanvas.CurrentShapeControl.MediaItemId = ShapeCanvasItemControl.EllipseId;
             _photoCanvas.CurrentShapeControl.LoadMedia();
@@ -198,7 +201,7 @@ namespace Lifelong.Silverlight.UserControls
         }
         private void PremierRectButton_Click(object sender, RoutedEventArgs e)
         {
-            this.CircleButton.IsChecked = false;
+            this.CircleButton2.IsChecked = false;
             _photoCanvas.CurrentShapeControl.MediaItemId = ShapeCanvasItemControl.RectangleId;
             _photoCanvas.CurrentShapeControl.LoadMedia();
 

@@ -182,7 +182,6 @@ namespace Lifelong.Silverlight.UserControls
             ListBox _lb = UIHelper.FindVisualParent<ListBox>(this);
             if (_lb != null)
             {
-                _lb.Items.Remove(project);
                 Projects _ps = (Projects)_lb.ItemsSource;
                 _ps.Remove(project);
 

@@ -118,6 +118,8 @@ namespace Lifelong.Silverlight.UserControls
                 user.LoginKey = Guid.NewGuid();
                 user.SaveSession(true);
                 UIHelper.CurrentUser = user;
+                // Saved media links record who made them under this name.
+                Lifelong.BusinessTier.BusinessHelper.CurrentUserName = user.EmailAddress;
                 
                 Lifelong.BusinessTier.Customer customer = new Lifelong.BusinessTier.Customer();
                 customer.CustomerId = user.CustomerId;

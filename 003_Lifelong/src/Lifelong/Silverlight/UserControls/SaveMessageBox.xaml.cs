@@ -109,11 +109,10 @@ namespace Lifelong.Silverlight.UserControls
             // Active Inspiration has no Category
             if (mediaItem.MediaType != MediaItem.MediaTypes.AIStory)
             {
-                // Matched by the combo's display text; with no match the copy's CategoryId is left
-                // unset.
-                Category category = (from c in BaseObjects.Default.Categories
-                                     where c.CategoryName == CategoryComboBox.Text &&
-                                     c.MediaType == MediaItem.MediaTypes.CMap
+                // Matched by the combo's display text among the categories it shows; with no match
+                // the copy's CategoryId is left unset.
+                Category category = (from c in this.Categories
+                                     where c.CategoryName == CategoryComboBox.Text
                                      select c).FirstOrDefault();
 
                 if (category != null)

@@ -375,7 +375,7 @@ namespace LifelongWpf.UI.Commands
 			// The overlay gets a copy of the item's content and effect. Edits reach the item only
 			// through SaveTextData when the selection changes.
 			richTB.LoadXaml(textCanvasItemControl.RichTextBox.SaveXaml());
-			richTB.BitmapEffect = textCanvasItemControl.RichTextBox.BitmapEffect;
+			TextCanvasItemControl.SetShadow(richTB, textCanvasItemControl.RichTextBox.BitmapEffect as DropShadowBitmapEffect);
 			richTB.UpdateSelectionProperties(null);
 			richTB.RichTextBox.Focus();
 		}
@@ -425,7 +425,7 @@ namespace LifelongWpf.UI.Commands
 			{
 				if (TextEditOnly)
 				{
-					dstTextEditor.RichTextBox.BitmapEffect = effect.DropShadowEffect;
+					TextCanvasItemControl.SetShadow(dstTextEditor.RichTextBox, effect.DropShadowEffect);
 					// The shadow settings are stored as text on the canvas item next to its HTML.
 					dstTextEditor.CanvasItem.ActionText = effect.ToString();
 

@@ -3,6 +3,7 @@ using Lifelong.BusinessTier;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using Lifelong.Silverlight.PaintTasks;
+using Lifelong.Silverlight.Designer;
 using Telerik.Windows.Controls;
 
 
@@ -41,7 +42,7 @@ namespace Lifelong.Silverlight.UI.Commands
             {
                 if (Editor.BitmapEffect != null)
                 {
-                    Editor.BitmapEffect = null;
+                    TextCanvasItemControl.SetShadow(Editor, null);
                     CanvasItem.ActionText = string.Empty;
                 }
                 else
@@ -53,7 +54,7 @@ namespace Lifelong.Silverlight.UI.Commands
             {
                 if (Editor.RichTextBox.BitmapEffect != null)
                 {
-                    Editor.RichTextBox.BitmapEffect = null;
+                    TextCanvasItemControl.SetShadow(Editor.RichTextBox, null);
                     CanvasItem.ActionText = string.Empty;
                 }
                 else
@@ -75,7 +76,7 @@ namespace Lifelong.Silverlight.UI.Commands
             DropShaddowTask dst = new DropShaddowTask(UIHelper.CurrentCustomer.ShadowSetting);
 
 
-            Editor.RichTextBox.BitmapEffect = dst.DropShadowEffect;
+            TextCanvasItemControl.SetShadow(Editor.RichTextBox, dst.DropShadowEffect);
             CanvasItem.ActionText = dst.ToString();
 
 
@@ -86,7 +87,7 @@ namespace Lifelong.Silverlight.UI.Commands
             DropShaddowTask dst = new DropShaddowTask(UIHelper.CurrentCustomer.ShadowSetting);
 
 
-            Editor.BitmapEffect = dst.DropShadowEffect;
+            TextCanvasItemControl.SetShadow(Editor, dst.DropShadowEffect);
             CanvasItem.ActionText = dst.ToString();
         }
 

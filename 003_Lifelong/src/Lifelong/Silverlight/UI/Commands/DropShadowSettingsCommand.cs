@@ -33,13 +33,17 @@ namespace Lifelong.Silverlight.UI.Commands
             ss.ShowDialog();
 
             // ShowDialog blocks, so this runs after the dialog closes. The type match is exact,
-            // and only a shadow that is already on is rebuilt.
+            // and only a shadow that is already on is rebuilt, on the control that shows it: the
+            // editor itself on the page, its text box in the text editor window.
             foreach (LifelongCommand lc in TextEdit.TextCommandList)
             {
                 if (lc.GetType() == typeof(DropShadowCommand))
                 {
-
-                    if (Editor.RichTextBox.BitmapEffect != null)
+                    if (Editor.BitmapEffect != null)
+                    {
+                        (lc as DropShadowCommand).AddBitmapEffectOnDesignerEditor();
+                    }
+                    else if (Editor.RichTextBox.BitmapEffect != null)
                     {
                         (lc as DropShadowCommand).AddBitmapEffect();
                     }

@@ -13,7 +13,11 @@ namespace Lifelong.Silverlight.UI.Commands
 
         public override void OnExecuted(object sender, System.Windows.Input.ExecutedRoutedEventArgs e)
         {
-            // Executing only re-evaluates all commands and the page preview.
+            // Shows the print margins to choose from; the pages are then laid out again with the
+            // sections of the chosen margin, after the shown page is saved.
+            UIHelper.Designer.Save();
+            UIHelper.SelectMargin();
+            UIHelper.Designer.CurrentDesignerControl.BindProject(true);
             UIHelper.LifelongCommands.StateChanged();
         }
 
