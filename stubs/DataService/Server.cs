@@ -11,6 +11,7 @@ namespace DataServiceStandIn
     using System.Linq;
     using System.Net;
     using System.Text;
+    using System.Text.RegularExpressions;
     using System.Threading;
     using System.Xml.Linq;
     using Lifelong.BusinessTier;
@@ -211,6 +212,9 @@ namespace DataServiceStandIn
                 return Answer(table, rows);
             }
 
+            if (parts[0] == "Projects" && (verb == "SaveCopy" || verb == "SaveText"))
+                return CopyProject(table, values[names.IndexOf("SourceProjectId")], values[names.IndexOf("ProjectId")], verb == "SaveText", now);
+
             // Login finds the user by address and password, and records the version that logged in.
             bool login = verb == "Login";
             bool search = verb.Contains("Search");
@@ -223,7 +227,7 @@ namespace DataServiceStandIn
                         continue;
                     string field = Field(row, names[i]), value = values[i] ?? string.Empty;
                     match &= search && names[i] == "Keywords"
-                        ? field.IndexOf(value, StringComparison.OrdinalIgnoreCase) >= 0
+                        ? Regex.IsMatch(field, "^" + Regex.Escape(value).Replace("%", ".*") + "$", RegexOptions.IgnoreCase | RegexOptions.Singleline)
                         : string.Equals(field, value, StringComparison.OrdinalIgnoreCase) && (names[i] != "Password" || field == value);
                 }
                 if (!match)
@@ -255,6 +259,39 @@ namespace DataServiceStandIn
                 rows.Add(row);
             }
             return Answer(table, rows);
+        }
+
+        /// <summary>
+        /// Copies the source project's canvas items (only its text items for a text layout) into
+        /// the target, items inside a copied frame staying inside its copy; a whole copy takes the
+        /// source's borders too. Answers the target project.
+        /// </summary>
+        private string CopyProject(XElement projects, string source, string target, bool textOnly, string now)
+        {
+            XElement items = Table("CanvasItems");
+            List<XElement> copied = items.Elements("row").Where(r => string.Equals(Field(r, "ProjectId"), source, StringComparison.OrdinalIgnoreCase)
+                && (!textOnly || Field(r, "CanvasItemType") == ((int)CanvasItem.DesignType.Text).ToString())).ToList();
+            Dictionary<string, string> ids = copied.ToDictionary(r => Field(r, "CanvasItemId").ToLowerInvariant(), r => Guid.NewGuid().ToString());
+            foreach (XElement row in copied)
+            {
+                XElement copy = new XElement(row);
+                string canvas = Field(row, "CanvasId").ToLowerInvariant();
+                copy.SetAttributeValue("CanvasItemId", ids[Field(row, "CanvasItemId").ToLowerInvariant()]);
+                copy.SetAttributeValue("CanvasId", ids.ContainsKey(canvas) ? ids[canvas] : Field(row, "CanvasId"));
+                copy.SetAttributeValue("ProjectId", target);
+                copy.SetAttributeValue("CreatedDate", now);
+                copy.SetAttributeValue("ModifiedDate", now);
+                items.Add(copy);
+            }
+            Func<string, XElement> project = id => projects.Elements("row").FirstOrDefault(r => string.Equals(Field(r, "ProjectId"), id, StringComparison.OrdinalIgnoreCase));
+            List<XElement> rows = new List<XElement>();
+            if (project(target) != null)
+            {
+                if (!textOnly && project(source) != null)
+                    project(target).SetAttributeValue("Borders", Field(project(source), "Borders"));
+                rows.Add(project(target));
+            }
+            return Answer(projects, rows);
         }
 
         /// <summary>

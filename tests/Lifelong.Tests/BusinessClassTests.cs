@@ -100,9 +100,14 @@ namespace Lifelong.Tests
             Assert.Equal("Feathered", read.GetBorder(FolderCanvasId));
             Assert.Equal(string.Empty, read.GetBorder(Guid.NewGuid()));
 
+            CanvasItem item = new CanvasItem { CanvasItemId = Guid.NewGuid(), ProjectId = project.ProjectId, Html = "<p/>" };
+            item.Save();
+            Assert.True(ServiceFixture.WaitFor(() => Row("CanvasItems", "CanvasItemId", item.CanvasItemId) != null));
             Project copy = new Project { ProjectId = Guid.NewGuid(), ProductId = FolderId, CustomerId = ServiceFixture.CustomerId, PersonId = personId, ProjectName = "Rose 2" };
             Read(h => copy.Loaded += h, () => copy.SaveCopy(project.ProjectId));
             Assert.False(copy.IsNew);
+            Assert.Equal("Feathered", copy.GetBorder(FolderCanvasId));
+            Assert.Equal("<p/>", (string)Row("CanvasItems", "ProjectId", copy.ProjectId).Attribute("Html"));
             Projects both = new Projects();
             Read(h => both.Loaded += h, () => both.ReadByPerson(personId));
             Assert.Equal(new[] { "Rose", "Rose 2" }, both.Select(p => p.ProjectName).OrderBy(n => n));
@@ -144,6 +149,7 @@ namespace Lifelong.Tests
             Assert.True(section.ShowInDesigner);
             Assert.True(section.Print);
             Assert.All(sections, s => Assert.Equal(ServiceFixture.CustomerId, s.MarginId));
+            Assert.DoesNotContain(sections, s => s.PageId == new Guid("5e3d6a1c-0003-4000-8000-000000000002"));
 
             PageCanvasSections otherMargin = new PageCanvasSections();
             Read(h => otherMargin.Loaded += h, () => otherMargin.ReadByMarginIdAndProductId(Guid.NewGuid(), FolderId));

@@ -116,9 +116,15 @@ namespace Lifelong.Tests
             item.Delete();
             Assert.True(ServiceFixture.WaitFor(() => Row("CanvasItems", "CanvasItemId", item.CanvasItemId) == null));
 
-            MediaItem media = new MediaItem { MediaItemId = Guid.NewGuid(), MediaName = "Rose" };
+            MediaItem media = new MediaItem { MediaItemId = Guid.NewGuid(), MediaName = "Rose", Keywords = "rose garden", MediaType = MediaItem.MediaTypes.Photo };
             media.Save();
             Assert.True(ServiceFixture.WaitFor(() => Row("MediaItems", "MediaItemId", media.MediaItemId) != null));
+            MediaItems found = new MediaItems();
+            loaded.Reset();
+            found.Loaded += delegate { loaded.Set(); };
+            found.ReadBySearch("%GARDEN%", Guid.Empty, MediaItem.MediaTypes.Photo, ServiceFixture.CustomerId, false);
+            Assert.True(loaded.WaitOne(10000));
+            Assert.Equal(media.MediaItemId, found.Single().MediaItemId);
             MediaItem readMedia = new MediaItem { MediaItemId = media.MediaItemId };
             readMedia.ReadById();
             Assert.Equal("Rose", readMedia.MediaName);

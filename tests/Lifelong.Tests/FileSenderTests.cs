@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Security.Cryptography;
 using System.Threading;
 using System.Windows.Threading;
 using Lifelong.BusinessTier;
@@ -55,7 +56,7 @@ namespace Lifelong.Tests
 
             Assert.Equal(FileSender.SendStatus.Success, result.Status);
             Assert.Equal(file, service.Server.Files[media.MediaItemId.ToString()]);
-            Assert.Equal(Utility.GetSHA256Hash(file).Replace("/", "_"), media.Hash);
+            Assert.Equal(Convert.ToBase64String(SHA256.Create().ComputeHash(file)).Replace("/", "_"), media.Hash);
             Assert.True(ServiceFixture.WaitFor(() => service.Server.Table("MediaItems").Elements("row")
                 .Any(r => (string)r.Attribute("Hash") == media.Hash)));
         }

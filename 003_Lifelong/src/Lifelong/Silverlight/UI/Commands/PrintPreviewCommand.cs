@@ -23,11 +23,14 @@ namespace Lifelong.Silverlight.UI.Commands
             UIHelper.SelectMargin();
             UIHelper.LifelongCommands.StateChanged();
             string fileName = PrintHelper.GetPrintFile();
-            // Writes the print file with the first flag true, as PDF export does, then shows it in
-            // the program's XPS viewer; the print files are deleted once the viewer is closed.
+            // Writes the print file with the first flag true, as PDF export does, then opens it in
+            // the shell's default viewer.
             UIPage.PrintDuplex(fileName, true, false);
-            new LifelongWpf.UserControls.XPSDocumentViewer() { FilePath = fileName, Owner = UIHelper.MainWindow }.ShowDialog();
+            System.Diagnostics.Process.Start(fileName);
             UIHelper.LifelongCommands.StateChanged();
+            // The 5-second wait sits between launching the viewer and deleting the print files;
+            // shortening it gives the viewer less time to open the file.
+            System.Threading.Thread.Sleep(5000);
             UIHelper.DeletePrintFiles(null);
         }
 

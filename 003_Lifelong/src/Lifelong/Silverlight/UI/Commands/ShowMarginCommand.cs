@@ -13,11 +13,7 @@ namespace Lifelong.Silverlight.UI.Commands
 
         public override void OnExecuted(object sender, System.Windows.Input.ExecutedRoutedEventArgs e)
         {
-            // Shows the print margins to choose from; the pages are then laid out again with the
-            // sections of the chosen margin, after the shown page is saved.
-            UIHelper.Designer.Save();
-            UIHelper.SelectMargin();
-            UIHelper.Designer.CurrentDesignerControl.BindProject(true);
+            // Executing only re-evaluates all commands and the page preview.
             UIHelper.LifelongCommands.StateChanged();
         }
 
