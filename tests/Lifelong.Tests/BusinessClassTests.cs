@@ -23,17 +23,6 @@ namespace Lifelong.Tests
             this.service = service;
         }
 
-        private XElement Row(string table, Func<XElement, bool> match)
-        {
-            lock (service.Server.Table(table).Parent)
-                return service.Server.Table(table).Elements("row").FirstOrDefault(match);
-        }
-
-        private XElement Row(string table, string column, Guid id)
-        {
-            return Row(table, r => (string)r.Attribute(column) == id.ToString());
-        }
-
         private static void Read(Action<EventHandler> subscribe, Action read)
         {
             ManualResetEvent loaded = new ManualResetEvent(false);
@@ -45,7 +34,7 @@ namespace Lifelong.Tests
         [Fact]
         public void ACustomerIsReadWithItsEndDateAndItsCreditsAreReduced()
         {
-            XElement row = Row("Customers", "CustomerId", ServiceFixture.CustomerId);
+            XElement row = service.Row("Customers", "CustomerId", ServiceFixture.CustomerId);
             lock (row.Parent.Parent)
             {
                 row.SetAttributeValue("EndDate", "2031-05-01T00:00:00");
@@ -61,7 +50,7 @@ namespace Lifelong.Tests
             Assert.Equal(5, customer.Credits);
             customer.ReduceCredits(1.5);
             Assert.Equal(3.5, customer.Credits);
-            Assert.Equal("3.5", (string)Row("Customers", "CustomerId", ServiceFixture.CustomerId).Attribute("Credits"));
+            Assert.Equal("3.5", (string)service.Row("Customers", "CustomerId", ServiceFixture.CustomerId).Attribute("Credits"));
         }
 
         [Fact]
@@ -77,7 +66,7 @@ namespace Lifelong.Tests
 
             book.IsAvailable = false;
             book.SaveAvailable(ServiceFixture.CustomerId);
-            Assert.True(ServiceFixture.WaitFor(() => (string)Row("CustomerProducts", "ProductId", book.ProductId).Attribute("IsAvailable") == "False"));
+            Assert.True(ServiceFixture.WaitFor(() => (string)service.Row("CustomerProducts", "ProductId", book.ProductId).Attribute("IsAvailable") == "False"));
 
             Products again = new Products();
             Read(h => again.Loaded += h, () => again.ReadByCustomerId(ServiceFixture.CustomerId, false));
@@ -91,7 +80,7 @@ namespace Lifelong.Tests
             Guid personId = Guid.NewGuid();
             Project project = new Project { ProjectId = Guid.NewGuid(), ProductId = FolderId, CustomerId = ServiceFixture.CustomerId, PersonId = personId, ProjectName = "Rose" };
             project.SetBorder(FolderCanvasId, "Feathered");
-            Assert.True(ServiceFixture.WaitFor(() => Row("Projects", "ProjectId", project.ProjectId) != null));
+            Assert.True(ServiceFixture.WaitFor(() => service.Row("Projects", "ProjectId", project.ProjectId) != null));
 
             Projects projects = new Projects();
             Read(h => projects.Loaded += h, () => projects.ReadByPerson(personId));
@@ -102,12 +91,12 @@ namespace Lifelong.Tests
 
             CanvasItem item = new CanvasItem { CanvasItemId = Guid.NewGuid(), ProjectId = project.ProjectId, Html = "<p/>" };
             item.Save();
-            Assert.True(ServiceFixture.WaitFor(() => Row("CanvasItems", "CanvasItemId", item.CanvasItemId) != null));
+            Assert.True(ServiceFixture.WaitFor(() => service.Row("CanvasItems", "CanvasItemId", item.CanvasItemId) != null));
             Project copy = new Project { ProjectId = Guid.NewGuid(), ProductId = FolderId, CustomerId = ServiceFixture.CustomerId, PersonId = personId, ProjectName = "Rose 2" };
             Read(h => copy.Loaded += h, () => copy.SaveCopy(project.ProjectId));
             Assert.False(copy.IsNew);
             Assert.Equal("Feathered", copy.GetBorder(FolderCanvasId));
-            Assert.Equal("<p/>", (string)Row("CanvasItems", "ProjectId", copy.ProjectId).Attribute("Html"));
+            Assert.Equal("<p/>", (string)service.Row("CanvasItems", "ProjectId", copy.ProjectId).Attribute("Html"));
             Projects both = new Projects();
             Read(h => both.Loaded += h, () => both.ReadByPerson(personId));
             Assert.Equal(new[] { "Rose", "Rose 2" }, both.Select(p => p.ProjectName).OrderBy(n => n));
@@ -124,7 +113,7 @@ namespace Lifelong.Tests
             PersonFieldValues values = new PersonFieldValues();
             values.Add(new PersonFieldValue { PersonFieldValueId = Guid.NewGuid(), PersonFieldId = birthPlace.PersonFieldId, PersonId = person.PersonId, Value = "Springfield" });
             values.Save();
-            Assert.True(ServiceFixture.WaitFor(() => Row("PersonFieldValues", "PersonId", person.PersonId) != null && Row("Persons", "PersonId", person.PersonId) != null));
+            Assert.True(ServiceFixture.WaitFor(() => service.Row("PersonFieldValues", "PersonId", person.PersonId) != null && service.Row("Persons", "PersonId", person.PersonId) != null));
 
             Persons persons = new Persons();
             Read(h => persons.Loaded += h, () => persons.ReadByCustomer(ServiceFixture.CustomerId));
@@ -161,7 +150,7 @@ namespace Lifelong.Tests
         {
             UserPrintHistoryRecord record = new UserPrintHistoryRecord { CustomerId = ServiceFixture.CustomerId, CustomerUserId = ServiceFixture.UserId, PageId = FolderPageId, PageTitle = "Page 1", Copies = 2 };
             record.Save();
-            Assert.True(ServiceFixture.WaitFor(() => Row("UserPrintHistory", "UserPrintHistoryRecordId", record.UserPrintHistoryRecordId) != null));
+            Assert.True(ServiceFixture.WaitFor(() => service.Row("UserPrintHistory", "UserPrintHistoryRecordId", record.UserPrintHistoryRecordId) != null));
 
             UserPrintHistory history = new UserPrintHistory();
             Read(h => history.Loaded += h, () => history.ReadByCustomerId(ServiceFixture.CustomerId));

@@ -16,12 +16,6 @@ namespace Lifelong.Tests
             this.service = service;
         }
 
-        private XElement Row(string table, string column, Guid id)
-        {
-            lock (service.Server.Table(table).Parent)
-                return service.Server.Table(table).Elements("row").FirstOrDefault(r => (string)r.Attribute(column) == id.ToString());
-        }
-
         [Fact]
         public void LoginFindsTheUserOnlyWithTheRightPassword()
         {
@@ -60,7 +54,7 @@ namespace Lifelong.Tests
             first.Logout += delegate { loggedOut.Set(); };
             first.SaveSession(false);
             Assert.True(loggedOut.WaitOne(10000));
-            Assert.Equal(second.LoginKey.ToString(), (string)Row("CustomerUsers", "CustomerUserId", ServiceFixture.UserId).Attribute("LoginKey"));
+            Assert.Equal(second.LoginKey.ToString(), (string)service.Row("CustomerUsers", "CustomerUserId", ServiceFixture.UserId).Attribute("LoginKey"));
         }
 
         [Fact]
@@ -82,7 +76,7 @@ namespace Lifelong.Tests
         {
             Margin margin = new Margin { MarginId = Guid.NewGuid(), MarginName = "Wide", CustomerId = ServiceFixture.CustomerId };
             margin.Save();
-            Assert.True(ServiceFixture.WaitFor(() => Row("Margins", "MarginId", margin.MarginId) != null));
+            Assert.True(ServiceFixture.WaitFor(() => service.Row("Margins", "MarginId", margin.MarginId) != null));
 
             Margin read = new Margin { MarginId = margin.MarginId };
             read.ReadById();
@@ -98,7 +92,7 @@ namespace Lifelong.Tests
             Assert.Contains(margins, m => m.MarginId == margin.MarginId);
 
             read.DeleteById();
-            Assert.True(ServiceFixture.WaitFor(() => Row("Margins", "MarginId", margin.MarginId) == null));
+            Assert.True(ServiceFixture.WaitFor(() => service.Row("Margins", "MarginId", margin.MarginId) == null));
         }
 
         [Fact]
@@ -106,7 +100,7 @@ namespace Lifelong.Tests
         {
             CanvasItem item = new CanvasItem { CanvasItemId = Guid.NewGuid(), ProjectId = Guid.NewGuid(), Html = "<p/>" };
             item.Save();
-            Assert.True(ServiceFixture.WaitFor(() => Row("CanvasItems", "CanvasItemId", item.CanvasItemId) != null));
+            Assert.True(ServiceFixture.WaitFor(() => service.Row("CanvasItems", "CanvasItemId", item.CanvasItemId) != null));
             CanvasItems items = new CanvasItems();
             ManualResetEvent loaded = new ManualResetEvent(false);
             items.Loaded += delegate { loaded.Set(); };
@@ -114,11 +108,11 @@ namespace Lifelong.Tests
             Assert.True(loaded.WaitOne(10000));
             Assert.Equal("<p/>", items.Single().Html);
             item.Delete();
-            Assert.True(ServiceFixture.WaitFor(() => Row("CanvasItems", "CanvasItemId", item.CanvasItemId) == null));
+            Assert.True(ServiceFixture.WaitFor(() => service.Row("CanvasItems", "CanvasItemId", item.CanvasItemId) == null));
 
             MediaItem media = new MediaItem { MediaItemId = Guid.NewGuid(), MediaName = "Rose", Keywords = "rose garden", MediaType = MediaItem.MediaTypes.Photo };
             media.Save();
-            Assert.True(ServiceFixture.WaitFor(() => Row("MediaItems", "MediaItemId", media.MediaItemId) != null));
+            Assert.True(ServiceFixture.WaitFor(() => service.Row("MediaItems", "MediaItemId", media.MediaItemId) != null));
             MediaItems found = new MediaItems();
             loaded.Reset();
             found.Loaded += delegate { loaded.Set(); };
@@ -129,7 +123,7 @@ namespace Lifelong.Tests
             readMedia.ReadById();
             Assert.Equal("Rose", readMedia.MediaName);
             readMedia.Delete();
-            Assert.True(ServiceFixture.WaitFor(() => Row("MediaItems", "MediaItemId", media.MediaItemId) == null));
+            Assert.True(ServiceFixture.WaitFor(() => service.Row("MediaItems", "MediaItemId", media.MediaItemId) == null));
         }
 
         [Fact]
@@ -169,8 +163,8 @@ namespace Lifelong.Tests
         public void AnErrorReportIsStored()
         {
             new ErrorMessage().SendError("Boom", ServiceFixture.UserId);
-            Assert.True(ServiceFixture.WaitFor(() => Row("ErrorMessages", "CustomerUserId", ServiceFixture.UserId) != null));
-            Assert.Equal("Boom", (string)Row("ErrorMessages", "CustomerUserId", ServiceFixture.UserId).Attribute("ErrorMessage"));
+            Assert.True(ServiceFixture.WaitFor(() => service.Row("ErrorMessages", "CustomerUserId", ServiceFixture.UserId) != null));
+            Assert.Equal("Boom", (string)service.Row("ErrorMessages", "CustomerUserId", ServiceFixture.UserId).Attribute("ErrorMessage"));
         }
     }
 }

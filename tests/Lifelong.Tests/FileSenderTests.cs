@@ -57,8 +57,7 @@ namespace Lifelong.Tests
             Assert.Equal(FileSender.SendStatus.Success, result.Status);
             Assert.Equal(file, service.Server.Files[media.MediaItemId.ToString()]);
             Assert.Equal(Convert.ToBase64String(SHA256.Create().ComputeHash(file)).Replace("/", "_"), media.Hash);
-            Assert.True(ServiceFixture.WaitFor(() => service.Server.Table("MediaItems").Elements("row")
-                .Any(r => (string)r.Attribute("Hash") == media.Hash)));
+            Assert.True(ServiceFixture.WaitFor(() => service.Row("MediaItems", r => (string)r.Attribute("Hash") == media.Hash) != null));
         }
 
         [Fact]

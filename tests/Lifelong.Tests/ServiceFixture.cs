@@ -1,9 +1,11 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using System.Xml.Linq;
 using DataServiceStandIn;
 using Lifelong.BusinessTier.com.eltador.www;
 using Xunit;
@@ -36,6 +38,20 @@ namespace Lifelong.Tests
             Server = new Server(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data.xml"));
             Server.Start(Url);
             DataService.ServiceUrl = Url + "DataService.asmx";
+        }
+
+        /// <summary>
+        /// The first row of a stand-in table that matches, read under the stand-in's lock.
+        /// </summary>
+        public XElement Row(string table, Func<XElement, bool> match)
+        {
+            lock (Server.Table(table).Parent)
+                return Server.Table(table).Elements("row").FirstOrDefault(match);
+        }
+
+        public XElement Row(string table, string column, Guid id)
+        {
+            return Row(table, r => (string)r.Attribute(column) == id.ToString());
         }
 
         /// <summary>
