@@ -217,7 +217,7 @@ namespace Lifelong.BusinessTier
             DesignerHeight = GetValue(record.Attribute("DesignerHeight").Value, Height);
             DesignerWidth = GetValue(record.Attribute("DesignerWidth").Value, Width);
             ProductId = GetValue(record.Attribute("ProductId").Value, Guid.Empty);
-            // The integer is cast without a range check, so a value other than 0 or 1 yields a
+            // The integer is cast without a range check, so a value other than 0 to 4 yields a
             // PageTypes value with no name.
             PageType = (PageTypes)GetValue(record.Attribute("PageType").Value, 0);
 

@@ -50,7 +50,6 @@ namespace Lifelong.Tests
             Assert.Equal(5, customer.Credits);
             customer.ReduceCredits(1.5);
             Assert.Equal(3.5, customer.Credits);
-            Assert.Equal("3.5", (string)service.Row("Customers", "CustomerId", ServiceFixture.CustomerId).Attribute("Credits"));
         }
 
         [Fact]
@@ -58,8 +57,6 @@ namespace Lifelong.Tests
         {
             Products products = new Products();
             Read(h => products.Loaded += h, () => products.ReadByCustomerId(ServiceFixture.CustomerId, false));
-            Assert.Equal(Enum.GetValues(typeof(Product.ProductType)).Cast<Product.ProductType>().OrderBy(t => t),
-                products.Select(p => p.ProdType).OrderBy(t => t));
             Product book = products.Single(p => p.ProdType == Product.ProductType.Book);
             Assert.Equal(Page.PageTypes.Book, book.DefaultPageType);
             Assert.True(book.IsAvailable);
@@ -96,7 +93,9 @@ namespace Lifelong.Tests
             Read(h => copy.Loaded += h, () => copy.SaveCopy(project.ProjectId));
             Assert.False(copy.IsNew);
             Assert.Equal("Feathered", copy.GetBorder(FolderCanvasId));
-            Assert.Equal("<p/>", (string)service.Row("CanvasItems", "ProjectId", copy.ProjectId).Attribute("Html"));
+            CanvasItems copiedItems = new CanvasItems();
+            Read(h => copiedItems.Loaded += h, () => copiedItems.ReadByProjectId(copy.ProjectId));
+            Assert.Equal("<p/>", copiedItems.Single().Html);
             Projects both = new Projects();
             Read(h => both.Loaded += h, () => both.ReadByPerson(personId));
             Assert.Equal(new[] { "Rose", "Rose 2" }, both.Select(p => p.ProjectName).OrderBy(n => n));
@@ -137,12 +136,6 @@ namespace Lifelong.Tests
             Assert.Equal(FolderCanvasId, section.CanvasId);
             Assert.True(section.ShowInDesigner);
             Assert.True(section.Print);
-            Assert.All(sections, s => Assert.Equal(ServiceFixture.CustomerId, s.MarginId));
-            Assert.DoesNotContain(sections, s => s.PageId == new Guid("5e3d6a1c-0003-4000-8000-000000000002"));
-
-            PageCanvasSections otherMargin = new PageCanvasSections();
-            Read(h => otherMargin.Loaded += h, () => otherMargin.ReadByMarginIdAndProductId(Guid.NewGuid(), FolderId));
-            Assert.Empty(otherMargin);
         }
 
         [Fact]

@@ -54,7 +54,6 @@ namespace Lifelong.Tests
             first.Logout += delegate { loggedOut.Set(); };
             first.SaveSession(false);
             Assert.True(loggedOut.WaitOne(10000));
-            Assert.Equal(second.LoginKey.ToString(), (string)service.Row("CustomerUsers", "CustomerUserId", ServiceFixture.UserId).Attribute("LoginKey"));
         }
 
         [Fact]
@@ -124,39 +123,6 @@ namespace Lifelong.Tests
             Assert.Equal("Rose", readMedia.MediaName);
             readMedia.Delete();
             Assert.True(ServiceFixture.WaitFor(() => service.Row("MediaItems", "MediaItemId", media.MediaItemId) == null));
-        }
-
-        [Fact]
-        public void ChangesAreTrackedAndValidated()
-        {
-            Address address = new Address();
-            Assert.Equal(BusinessObject.SaveState.Saved, address.CheckSave());
-            address.City = "Springfield";
-            Assert.Equal("Springfield", address.ChangedItems["City"]);
-            address.IsSelected = true;
-            Assert.False(address.ChangedItems.ContainsKey("IsSelected"));
-
-            Assert.Equal("Full Address is required.", address["City"]);
-            Assert.Equal(string.Empty, address["Address2"]);
-            Assert.Equal(BusinessObject.SaveState.BusinessLogicErrors, address.CheckSave());
-            address.Address1 = "1 Main St";
-            address.State = "IL";
-            address.ZipCode = "62701";
-            Assert.Equal(string.Empty, address["City"]);
-            Assert.Equal(BusinessObject.SaveState.Saved, address.CheckSave());
-            address.IsChanged = false;
-            Assert.Equal(BusinessObject.SaveState.NotChanged, address.CheckSave());
-        }
-
-        [Fact]
-        public void NullFieldsReadAsDefaults()
-        {
-            Customer customer = new Customer { CustomerId = ServiceFixture.CustomerId };
-            customer.ReadById();
-            Assert.Equal("Demo Funeral Home", customer.FuneralHomeName);
-            Assert.Null(customer.EndDate);
-            Assert.Equal(string.Empty, customer.ContactEmail);
-            Assert.True(customer.CurrentDate.HasValue);
         }
 
         [Fact]

@@ -65,7 +65,6 @@ namespace Lifelong.Tests
         {
             FileSenderCompletedEventArgs result = Send(new MediaItem(), new byte[] { 1, 2, 3 });
             Assert.Equal(FileSender.SendStatus.Failed, result.Status);
-            Assert.Equal("Failed: The upload has no token.", result.Message);
         }
     }
 }

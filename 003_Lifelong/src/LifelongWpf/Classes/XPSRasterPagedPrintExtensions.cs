@@ -9,7 +9,7 @@ using System.Windows.Controls;
 using System.Printing;
 using System.Windows.Controls.Primitives;
 using Lifelong.BusinessTier;
-using static Lifelong.BusinessTier.Product;
+using ProductType = Lifelong.BusinessTier.Product.ProductType;
 using Lifelong.Silverlight.Designer;
 using System.Windows.Xps.Packaging;
 using System.Windows.Markup;

@@ -53,7 +53,6 @@ namespace LifelongWpf.UserControls
             UIHelper.LifelongCommands.Add(new PrintDuplexCommand(PrintDuplexMenu));
             UIHelper.LifelongCommands.Add(new PrintManualDuplexCommand(PrintManualDuplexMenu));            
             UIHelper.LifelongCommands.Add(new PrintPDFCommand(PrintPDFMenu));
-            UIHelper.LifelongCommands.Add(new ShowMarginCommand(ShowMarginButton));
             UIHelper.LifelongCommands.Add(new SendToBackCommand(SendToBackButton));            
             UIHelper.LifelongCommands.Add(new BringToFrontCommand(BringToFrontButton));                       
             UIHelper.LifelongCommands.Add(new PasteCommand(PasteButton));    

@@ -120,6 +120,8 @@ namespace Lifelong.Silverlight
 
         private void HookManager_KeyPress(object sender, System.Windows.Forms.KeyPressEventArgs e)
         {
+            Gma.UserActivityMonitor.HookManager.KeyPress -= new System.Windows.Forms.KeyPressEventHandler(HookManager_KeyPress);
+            Gma.UserActivityMonitor.HookManager.KeyDown -= new System.Windows.Forms.KeyEventHandler(HookManager_KeyUp);
         }
 
         void DesignerPage_Unloaded(object sender, RoutedEventArgs e)
@@ -619,7 +621,7 @@ namespace Lifelong.Silverlight
                 try
                 {
                         ServicePointManager.ServerCertificateValidationCallback = new System.Net.Security.RemoteCertificateValidationCallback(AcceptAllCertifications);
-                        HttpWebRequest request = (HttpWebRequest)WebRequest.Create(System.Configuration.ConfigurationManager.AppSettings["SupportUrl"]);
+                        HttpWebRequest request = (HttpWebRequest)WebRequest.Create("https://get.teamviewer.com/examplesupport");
                         request.UserAgent = "Mozilla/4.0 (compatible; MSIE 6.0; Windows NT 5.1; .NET CLR 1.0.3705)";
                         WebResponse response = request.GetResponse();
 
@@ -660,7 +662,7 @@ namespace Lifelong.Silverlight
                         response.Close();
 
 
-                        request = (HttpWebRequest)WebRequest.Create(System.Configuration.ConfigurationManager.AppSettings["SupportDesignUrl"]);
+                        request = (HttpWebRequest)WebRequest.Create("https://get.teamviewer.com/api/CustomDesign");
                         request.UserAgent = "Mozilla/4.0 (compatible; MSIE 6.0; Windows NT 5.1; .NET CLR 1.0.3705)";
                         request.Method = "POST";
                         request.ContentType = "application/json; charset=utf-8";

@@ -99,28 +99,25 @@ namespace WpfApp1.PDF
 
         private static void PrintPdf(string filePath, PrintDialog pd, System.Printing.PageOrientation orientation, bool duplex, bool deleteFile = true)
         {
-            // pd was accepted by the user before its copies were charged, so they are printed as they stand.
-            {
-                var pdfPrint = new PdfPrint(CompanyKey, LicenseKey);
-                var isLandscape = (orientation == System.Printing.PageOrientation.Landscape);
+            var pdfPrint = new PdfPrint(CompanyKey, LicenseKey);
+            var isLandscape = (orientation == System.Printing.PageOrientation.Landscape);
 
-                // If the ticket gives no copy count, one copy is printed.
-                pdfPrint.Copies = (short)(pd.PrintTicket.CopyCount ?? 1);
-                pdfPrint.DuplexType = duplex ? (isLandscape ? System.Drawing.Printing.Duplex.Horizontal : System.Drawing.Printing.Duplex.Vertical) : System.Drawing.Printing.Duplex.Simplex;
-                pdfPrint.IsLandscape = isLandscape;
-                pdfPrint.PrinterName = pd.PrintQueue.Name;
-                pdfPrint.Collate = pd.PrintTicket.Collation == System.Printing.Collation.Collated;
-                pdfPrint.PrintInColor = true;
-                pdfPrint.Scale = PdfPrint.ScaleTypes.ActualSize;
-                var status = pdfPrint.PrintWithAdobe(filePath);
-                if (status == PdfPrint.Status.OK)
-                {
-                    System.Windows.MessageBox.Show("Printing PDF");
-                }
-                else
-                {
-                    System.Windows.MessageBox.Show("Failed to print PDF. Status=" + status.ToString());
-                }
+            // If the ticket gives no copy count, one copy is printed.
+            pdfPrint.Copies = (short)(pd.PrintTicket.CopyCount ?? 1);
+            pdfPrint.DuplexType = duplex ? (isLandscape ? System.Drawing.Printing.Duplex.Horizontal : System.Drawing.Printing.Duplex.Vertical) : System.Drawing.Printing.Duplex.Simplex;
+            pdfPrint.IsLandscape = isLandscape;
+            pdfPrint.PrinterName = pd.PrintQueue.Name;
+            pdfPrint.Collate = pd.PrintTicket.Collation == System.Printing.Collation.Collated;
+            pdfPrint.PrintInColor = true;
+            pdfPrint.Scale = PdfPrint.ScaleTypes.ActualSize;
+            var status = pdfPrint.PrintWithAdobe(filePath);
+            if (status == PdfPrint.Status.OK)
+            {
+                System.Windows.MessageBox.Show("Printing PDF");
+            }
+            else
+            {
+                System.Windows.MessageBox.Show("Failed to print PDF. Status=" + status.ToString());
             }
             // The PDF is removed even when printing failed.
             if (deleteFile && System.IO.File.Exists(filePath))
@@ -132,35 +129,32 @@ namespace WpfApp1.PDF
 
         private static void PrintPdfManualDuplex(string[] printFiles, PrintDialog pd, System.Printing.PageOrientation orientation, bool deleteFile = true)
         {
-            // pd was accepted by the user before its copies were charged, so they are printed as they stand.
+            var pdfPrint = new PdfPrint(CompanyKey, LicenseKey);
+
+            pdfPrint.Copies = (short)(pd.PrintTicket.CopyCount ?? 1);
+
+            pdfPrint.IsLandscape = orientation == System.Printing.PageOrientation.Landscape;
+            pdfPrint.PrinterName = pd.PrintQueue.Name;
+            // This is always simplex, because the back sides come from the second pass.
+            pdfPrint.DuplexType = System.Drawing.Printing.Duplex.Simplex;
+            pdfPrint.PrintInColor = true;
+            pdfPrint.Scale = PdfPrint.ScaleTypes.ActualSize;
+
+            // Index 0 must be the odd file and index 1 the even file, matching the order
+            // SplitXps returns.
+            for (int i = 0; i < 2; i++)
             {
-                var pdfPrint = new PdfPrint(CompanyKey, LicenseKey);
-
-                pdfPrint.Copies = (short)(pd.PrintTicket.CopyCount ?? 1);
-
-                pdfPrint.IsLandscape = orientation == System.Printing.PageOrientation.Landscape;
-                pdfPrint.PrinterName = pd.PrintQueue.Name;
-                // This is always simplex, because the back sides come from the second pass.
-                pdfPrint.DuplexType = System.Drawing.Printing.Duplex.Simplex;
-                pdfPrint.PrintInColor = true;
-                pdfPrint.Scale = PdfPrint.ScaleTypes.ActualSize;
-
-                // Index 0 must be the odd file and index 1 the even file, matching the order
-                // SplitXps returns.
-                for (int i = 0; i < 2; i++)
+                var printFile = printFiles[i];
+                pdfPrint.PrintWithAdobe(printFile);
+                if (deleteFile && System.IO.File.Exists(printFile))
                 {
-                    var printFile = printFiles[i];
-                    pdfPrint.PrintWithAdobe(printFile);
-                    if (deleteFile && System.IO.File.Exists(printFile))
-                    {
-                        System.IO.File.Delete(printFile);
-                    }
-                    // The message box blocks until OK, so the even pages are sent only after the
-                    // user has reloaded the printed sheets.
-                    if (i == 0)
-                    {
-                        System.Windows.MessageBox.Show("After all pages have printed, re-load them and then press OK to continue.", "Continue printing");
-                    }
+                    System.IO.File.Delete(printFile);
+                }
+                // The message box blocks until OK, so the even pages are sent only after the
+                // user has reloaded the printed sheets.
+                if (i == 0)
+                {
+                    System.Windows.MessageBox.Show("After all pages have printed, re-load them and then press OK to continue.", "Continue printing");
                 }
             }
         }

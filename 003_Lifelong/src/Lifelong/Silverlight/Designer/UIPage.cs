@@ -640,7 +640,7 @@ namespace Lifelong.Silverlight.Designer
         }
 
         /// <summary>
-        /// Prints every Portrait page in PageIndex order with printer duplexing on. The pages are
+        /// Prints every Book page in PageIndex order with printer duplexing on. The pages are
         /// released after the call, whether it printed or only previewed.
         /// </summary>
         public static void PrintDuplex(string fileName, bool preview, bool onlyTop)
@@ -1162,7 +1162,7 @@ namespace Lifelong.Silverlight.Designer
         {
             //if it's a back adjacent canvas, find the front and adjust the uipage
             UIPage p = this;
-            // A back-adjacent page is printed as the Portrait page that shares its first section's
+            // A back-adjacent page is printed as the Book page that shares its first section's
             // canvas. First throws when the page has no section for the current margin.
             if (CurrentPage.PageType == Lifelong.BusinessTier.Page.PageTypes.BackAdjacentPortrait)
             {
@@ -1178,7 +1178,7 @@ namespace Lifelong.Silverlight.Designer
                         {
                             p = new UIPage();
                             p.CurrentPage = page;                          
-                            // The break leaves only the inner loop, so the Portrait page of the
+                            // The break leaves only the inner loop, so the Book page of the
                             // last matching section is the one kept.
                             break;
                         }

@@ -66,7 +66,7 @@ namespace Lifelong.Silverlight.UI
         /// Dialogs switch this off while they are open, so the Delete key in their boxes does not
         /// delete items on the page.
         /// </summary>
-        public static bool AllowDelete { get; set; } = true;
+        public static bool AllowDelete = true;
 
         public static bool NonDraftPrint { get; set; }
         public static bool EditTemplate { get; set; }
@@ -103,9 +103,9 @@ namespace Lifelong.Silverlight.UI
             set { _marginId = value; }
         }
 
-        public static LifelongCommands LifelongCommands { get; } = new LifelongCommands();
-        public static PersonObjects PersonObjects { get; } = new PersonObjects();
-        public static ProjectObjects ProjectObjects { get; } = new ProjectObjects();
+        public static readonly LifelongCommands LifelongCommands = new LifelongCommands();
+        public static readonly PersonObjects PersonObjects = new PersonObjects();
+        public static readonly ProjectObjects ProjectObjects = new ProjectObjects();
 
         /// <summary>
         /// The pages of the current product.

@@ -96,7 +96,7 @@ namespace Lifelong.Silverlight.UserControls
             try
             {
                 // Any failure to start the browser is swallowed, and the user sees nothing.
-                System.Diagnostics.Process.Start("iexplore.exe", System.Configuration.ConfigurationManager.AppSettings["OrdersUrl"]);
+                System.Diagnostics.Process.Start("iexplore.exe", "http://orders.example");
             }
             catch (Exception)
             {
