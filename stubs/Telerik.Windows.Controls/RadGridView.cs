@@ -11,6 +11,8 @@ namespace Telerik.Windows.Controls
 
         public RadGridView()
         {
+            // Like the real grid, it shows no blank new-item row.
+            CanUserAddRows = false;
             columns.CollectionChanged += Columns_CollectionChanged;
         }
 

@@ -1,4 +1,5 @@
 // Stand-in for Telerik RadControls for WPF: RadMenuItem (whose Click hands a RadRoutedEventArgs) and RadContextMenu.
+using System.Windows;
 using System.Windows.Controls;
 
 namespace Telerik.Windows.Controls
@@ -22,9 +23,14 @@ namespace Telerik.Windows.Controls
     }
 
     /// <summary>
-    /// A menu that a drop-down button shows in its drop-down.
+    /// A menu that a drop-down button shows in its drop-down: its items stand one below the other.
     /// </summary>
-    public class RadContextMenu : ContextMenu
+    public class RadContextMenu : Menu
     {
+        public RadContextMenu()
+        {
+            IsMainMenu = false;
+            ItemsPanel = new ItemsPanelTemplate(new FrameworkElementFactory(typeof(StackPanel)));
+        }
     }
 }
