@@ -53,6 +53,8 @@ namespace Lifelong.Silverlight
             DesignerModeComboBox.SelectedIndex = (int)UIHelper.CurrentProduct.DefaultPageType;
             UIHelper.Designer = this;
             Loaded += new RoutedEventHandler(MainPage_Loaded);
+            // The project's sections and items arrive after the page is built.
+            UIHelper.ProjectObjects.Loaded += new EventHandler(ProjectObjects_Loaded);
             MouseUp += new MouseButtonEventHandler(DesignerPage_MouseUp);
             SetButtonVisibility();
 
@@ -124,6 +126,8 @@ namespace Lifelong.Silverlight
 
         void DesignerPage_Unloaded(object sender, RoutedEventArgs e)
         {
+            UIHelper.ProjectObjects.Loaded -= new EventHandler(ProjectObjects_Loaded);
+
             if (hook.IsInstalled)
             {
                 hook.Uninstall();
@@ -131,6 +135,18 @@ namespace Lifelong.Silverlight
 
             Gma.UserActivityMonitor.HookManager.KeyPress -= new System.Windows.Forms.KeyPressEventHandler(HookManager_KeyPress);
             Gma.UserActivityMonitor.HookManager.KeyDown -= new System.Windows.Forms.KeyEventHandler(HookManager_KeyUp);
+        }
+
+        /// <summary>
+        /// Raised on the UI thread (the data service's answers come back on the thread that asked)
+        /// each time the project's three reads are in; the open designer binds them.
+        /// </summary>
+        void ProjectObjects_Loaded(object sender, EventArgs e)
+        {
+            if (CurrentDesignerControl != null)
+            {
+                CurrentDesignerControl.BindProject(false);
+            }
         }
 
         void hook_MouseUp(object sender, MouseHookEventArgs e)

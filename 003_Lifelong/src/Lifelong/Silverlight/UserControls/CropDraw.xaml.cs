@@ -221,7 +221,8 @@ namespace Lifelong.Silverlight.UserControls
             _adorner.Height = 0;
             _adorner.SetCursor(cursorPane);
             cursorPane.SetSystemCursorElement(ImageCanvas);
-            _adorner.SetAdornerFrame(new CropFrame());
+            // The ellipse crop, checked before this runs, gets the oval frame.
+            _adorner.SetAdornerFrame(EllipseCropButton.IsChecked == true ? (IAdornerFrame)new CropOvalFrame() : new CropFrame());
         }
 
         /// <summary>

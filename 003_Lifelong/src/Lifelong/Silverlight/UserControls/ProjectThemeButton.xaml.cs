@@ -359,8 +359,9 @@ namespace Lifelong.Silverlight.UserControls
             // Cached images are cleared before another project is opened.
             Silverlight.UI.LifelongImage.LifelongImages.Clear();
 
-            // Admins open the theme itself. Other users get their own copy of it.
-            if (UIHelper.CurrentCustomer.IsAdmin)
+            // Admins open the theme itself. Other users get their own copy of it, and a person's
+            // project (the person's product list) is opened as it is, with its person.
+            if (UIHelper.CurrentCustomer.IsAdmin && (this.DataContext as Project).PersonId == Guid.Empty)
             {
                 this.ShowProjectTheme();
             }

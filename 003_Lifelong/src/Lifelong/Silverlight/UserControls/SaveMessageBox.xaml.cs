@@ -143,6 +143,7 @@ namespace Lifelong.Silverlight.UserControls
                 && !Lifelong.Silverlight.UI.UIHelper.CurrentCustomer.IsAdmin)
             {
                 CustomerMediaItem cmi = new CustomerMediaItem();
+                cmi.CustomerMediaItemId = Guid.NewGuid();
                 cmi.MediaItemId = mediaItem.MediaItemId;
                 cmi.CustomerId = Lifelong.Silverlight.UI.UIHelper.CurrentCustomer.CustomerId;
 

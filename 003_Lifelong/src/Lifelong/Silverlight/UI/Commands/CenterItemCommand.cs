@@ -31,6 +31,11 @@ namespace Lifelong.Silverlight.UI.Commands
             CanvasItemControl first = selection[0];
             first.X = first.X + (canvas.Width - (right - left)) / 2 - left;
             first.Y = first.Y + (canvas.Height - (bottom - top)) / 2 - top;
+            // The moved item's handles follow it; the rest of the selection refreshes its own.
+            if (first.Adorner != null)
+            {
+                first.Adorner.SetAdornedObject(first);
+            }
             UIHelper.LifelongCommands.StateChanged();
         }
 

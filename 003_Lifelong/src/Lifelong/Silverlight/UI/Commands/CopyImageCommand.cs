@@ -1,5 +1,8 @@
 using System.Windows;
+using System.Windows.Documents;
 using System.Windows.Input;
+using System.Windows.Markup;
+using System.Windows.Media.Imaging;
 using Lifelong.Silverlight.Designer;
 using Telerik.Windows.Controls;
 
@@ -20,7 +23,25 @@ namespace Lifelong.Silverlight.UI.Commands
         {
             // The selection is cleared first, so no handles appear on the picture.
             UIHelper.Designer.CurrentDesignerControl.UIPage.ClearSelection();
-            Clipboard.SetImage(MediaHelper.CaptureScreen(UIHelper.Designer.CurrentDesignerControl.UIPage, 1));
+            BitmapSource picture = MediaHelper.CaptureScreen(UIHelper.Designer.CurrentDesignerControl.UIPage, 1);
+
+            // Non-admin customers get the print preview's watermark on the picture too: it is laid
+            // on a page of the picture's size as the preview lays it, and that page is copied.
+            if (!UIHelper.CurrentCustomer.IsAdmin)
+            {
+                FixedPage page = new FixedPage() { Width = picture.Width, Height = picture.Height };
+                page.Children.Add(new System.Windows.Controls.Image() { Source = picture });
+                PageContent pageContent = new PageContent();
+                ((IAddChild)pageContent).AddChild(page);
+                FixedDocument doc = new FixedDocument();
+                doc.Pages.Add(pageContent);
+                UIPage.ApplyWaterMark(doc);
+                // The page is off screen, so it is laid out here before it is drawn.
+                page.Measure(new Size(page.Width, page.Height));
+                page.Arrange(new Rect(0, 0, page.Width, page.Height));
+                picture = MediaHelper.CaptureScreen(page, 1);
+            }
+            Clipboard.SetImage(picture);
             UIHelper.LifelongCommands.StateChanged();
         }
 
