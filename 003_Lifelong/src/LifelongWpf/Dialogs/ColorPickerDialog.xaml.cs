@@ -51,7 +51,7 @@ namespace LifelongWpf.Dialogs
             if (isNew && !UIHelper.CurrentCustomer.IsAdmin)
             {
                 CustomerMediaItem cmi = new CustomerMediaItem();
-                cmi.CustomerMediaItemId = Guid.NewGuid();
+                cmi.CustomerMediaItemId = System.Guid.NewGuid();
                 cmi.MediaItemId = CurrentMediaItem.MediaItemId;
                 cmi.CustomerId = UIHelper.CurrentCustomer.CustomerId;
                 cmi.Save();
