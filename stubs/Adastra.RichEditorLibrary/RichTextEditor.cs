@@ -74,11 +74,16 @@ namespace Adastra.RichEditorLibrary
         }
 
         /// <summary>
-        /// Replaces the content with XAML written by SaveXaml.
+        /// Replaces the content with XAML written by SaveXaml; empty text gives an empty document.
         /// </summary>
         public void LoadXaml(string xaml)
         {
-            using (var stream = new MemoryStream(Encoding.UTF8.GetBytes(xaml ?? string.Empty)))
+            if (string.IsNullOrEmpty(xaml))
+            {
+                Document.Blocks.Clear();
+                return;
+            }
+            using (var stream = new MemoryStream(Encoding.UTF8.GetBytes(xaml)))
             {
                 new TextRange(Document.ContentStart, Document.ContentEnd).Load(stream, DataFormats.Xaml);
             }

@@ -197,18 +197,50 @@ namespace DataServiceStandIn
             string[] columns = ((string)table.Attribute("columns")).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
             string now = DateTime.Now.ToString("s", CultureInfo.InvariantCulture);
 
+            Func<string, string> parameter = name => names.Contains(name) ? values[names.IndexOf(name)] ?? string.Empty : string.Empty;
             if (verb == "Save")
             {
-                XElement row = table.Elements("row").FirstOrDefault(r => Field(r, names[0]) == values[0]);
+                // A row is keyed by the table's key columns (else the first parameter); its whole
+                // columns keep whole numbers. A new customer product row keeps the product's own columns.
+                string[] key = ((string)table.Attribute("key") ?? names[0]).Split(' '), whole = ((string)table.Attribute("whole") ?? string.Empty).Split(' ');
+                XElement row = table.Elements("row").FirstOrDefault(r => key.All(k => Field(r, k) == values[names.IndexOf(k)]));
                 if (row == null)
                 {
-                    row = new XElement("row", new XAttribute("CreatedDate", now));
+                    XElement product = parts[0] == "CustomerProducts" ? table.Elements("row").FirstOrDefault(r => Same(Field(r, "ProductId"), parameter("ProductId"))) : null;
+                    row = product == null ? new XElement("row") : new XElement(product);
+                    row.SetAttributeValue("CreatedDate", now);
                     table.Add(row);
                 }
                 for (int i = 0; i < names.Count; i++)
-                    row.SetAttributeValue(names[i], values[i] ?? "{null}");
+                    row.SetAttributeValue(names[i], values[i] == null ? "{null}" : whole.Contains(names[i])
+                        ? Math.Round(double.Parse(values[i], CultureInfo.InvariantCulture)).ToString(CultureInfo.InvariantCulture) : values[i]);
                 row.SetAttributeValue("ModifiedDate", now);
                 rows.Add(row);
+                return Answer(table, rows);
+            }
+
+            if (verb == "MarkRead")
+            {
+                // Records that the customer read the message.
+                ExecuteXml("[CustomerMessages_Save]", names, values);
+                return Answer(null, rows);
+            }
+
+            if (query == "[CustomerProducts_ReadByCustomerId]")
+            {
+                // Every product once: the customer's row, else the product unavailable to the customer.
+                foreach (IGrouping<string, XElement> product in table.Elements("row").GroupBy(r => Field(r, "ProductId").ToLowerInvariant()))
+                {
+                    XElement row = product.FirstOrDefault(r => Same(Field(r, "CustomerId"), parameter("CustomerId")));
+                    if (row == null)
+                    {
+                        row = new XElement(product.First());
+                        row.SetAttributeValue("CustomerProductId", null);
+                        row.SetAttributeValue("CustomerId", null);
+                        row.SetAttributeValue("IsAvailable", false.ToString());
+                    }
+                    rows.Add(row);
+                }
                 return Answer(table, rows);
             }
 
@@ -223,14 +255,14 @@ namespace DataServiceStandIn
                 bool match = true;
                 for (int i = 0; i < names.Count; i++)
                 {
-                    if (!columns.Contains(names[i]) || (login && names[i] == "Version") || (verb == "SaveSession" && names[i] != "CustomerUserId"))
+                    if (!columns.Contains(names[i]) || (login && names[i] == "Version") || (verb == "SaveSession" && names[i] != "CustomerUserId") || verb == "ReadShape")
                         continue;
                     string field = Field(row, names[i]), value = values[i] ?? string.Empty;
                     match &= search && names[i] == "Keywords"
                         ? Regex.IsMatch(field, "^" + Regex.Escape(value).Replace("%", ".*") + "$", RegexOptions.IgnoreCase | RegexOptions.Singleline)
                         : string.Equals(field, value, StringComparison.OrdinalIgnoreCase) && (names[i] != "Password" || field == value);
                 }
-                if (!match)
+                if (!match || !Joined(query, row, parameter))
                     continue;
 
                 if (verb.StartsWith("Delete"))
@@ -256,9 +288,57 @@ namespace DataServiceStandIn
                     row.SetAttributeValue("LoginKey", key);
                     row.SetAttributeValue("ModifiedDate", now);
                 }
+                else if (query == "[Pages_ReadByCustomerId]")
+                {
+                    // The customer's own title and order of the page, where stored.
+                    XElement mine = Table("CustomerPages").Elements("row").FirstOrDefault(r => Same(Field(r, "PageId"), Field(row, "PageId")) && Same(Field(r, "CustomerId"), parameter("CustomerId")));
+                    XElement answer = new XElement(row);
+                    foreach (string column in new[] { "PageTitle", "PageIndex" })
+                        if (mine != null && Field(mine, column).Length > 0)
+                            answer.SetAttributeValue(column, Field(mine, column));
+                    rows.Add(answer);
+                    continue;
+                }
                 rows.Add(row);
             }
             return Answer(table, rows);
+        }
+
+        /// <summary>
+        /// The rules of the reads that look into other tables: whether the row belongs in the answer.
+        /// </summary>
+        private bool Joined(string query, XElement row, Func<string, string> parameter)
+        {
+            // Whether the table has a row whose column holds the id (and, if named, whose "by" column holds that parameter).
+            Func<string, string, string, string, bool> any = (table, column, id, by) => Table(table).Elements("row").Any(
+                r => Same(Field(r, column), id) && (by == null || Same(Field(r, by), parameter(by))));
+            switch (query)
+            {
+                case "[Messages_ReadByCustomer]":
+                    // Leaves out what the customer has read.
+                    return !any("CustomerMessages", "MessageId", Field(row, "MessageId"), "CustomerId");
+                case "[Projects_ReadByProductIdAndCategoryId]":
+                    // Themes: projects made for no person.
+                    return Field(row, "PersonId").Length == 0 || new Guid(Field(row, "PersonId")) == Guid.Empty;
+                case "[MediaItems_ReadByProjectId]":
+                    // The items that the project's canvas items use.
+                    return any("CanvasItems", "MediaItemId", Field(row, "MediaItemId"), "ProjectId");
+                case "[MediaItems_ReadBySearch]":
+                    // My mode: the customer's own items; else the shared ones, which no customer keeps as its own.
+                    return bool.Parse(parameter("IsMyMode")) ? any("CustomerMediaItems", "MediaItemId", Field(row, "MediaItemId"), "CustomerId")
+                        : Field(row, "IsAdmin") == true.ToString() || !any("CustomerMediaItems", "MediaItemId", Field(row, "MediaItemId"), null);
+                case "[CanvasItems_ReadAllShapes]":
+                    // Shape-style items, whose CanvasId is the media item they style.
+                    return any("MediaItems", "MediaItemId", Field(row, "CanvasId"), null);
+                case "[CanvasItems_ReadShape]":
+                    return Same(Field(row, "CanvasId"), parameter("MediaItemId"));
+            }
+            return true;
+        }
+
+        private static bool Same(string a, string b)
+        {
+            return string.Equals(a, b, StringComparison.OrdinalIgnoreCase);
         }
 
         /// <summary>
