@@ -97,7 +97,8 @@ namespace Lifelong.Tests
         [Fact]
         public void ACanvasItemAndAMediaItemAreSavedAndDeleted()
         {
-            CanvasItem item = new CanvasItem { CanvasItemId = Guid.NewGuid(), ProjectId = Guid.NewGuid(), Html = "<p/>" };
+            // An adorner drag leaves a fractional width, which the service keeps whole.
+            CanvasItem item = new CanvasItem { CanvasItemId = Guid.NewGuid(), ProjectId = Guid.NewGuid(), Html = "<p/>", Width = 213.6 };
             item.Save();
             Assert.True(ServiceFixture.WaitFor(() => service.Row("CanvasItems", "CanvasItemId", item.CanvasItemId) != null));
             CanvasItems items = new CanvasItems();
@@ -106,6 +107,7 @@ namespace Lifelong.Tests
             items.ReadByProjectId(item.ProjectId);
             Assert.True(loaded.WaitOne(10000));
             Assert.Equal("<p/>", items.Single().Html);
+            Assert.Equal(Math.Round(item.Width), items.Single().Width);
             item.Delete();
             Assert.True(ServiceFixture.WaitFor(() => service.Row("CanvasItems", "CanvasItemId", item.CanvasItemId) == null));
 
