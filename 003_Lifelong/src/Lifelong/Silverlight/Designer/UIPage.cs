@@ -788,8 +788,9 @@ namespace Lifelong.Silverlight.Designer
 
         public static void PrintDuplex(List<UIPage> Pages, string filePath, bool defaultDuplex, bool preview, bool onlyTop)
         {
-            // The same static flag as PrintCanvas selects the rasterized path.
-            if (LifelongWpf.Classes.XPSRasterPagedPrint._printRasterized)
+            // The same static flag as PrintCanvas selects the rasterized path for prints; a preview
+            // stays on PrintDuplexA, which keeps its file.
+            if (LifelongWpf.Classes.XPSRasterPagedPrint._printRasterized && !preview)
                 LifelongWpf.Classes.XPSRasterPagedPrintExtensions.PrintDuplexC(Pages, filePath, defaultDuplex, preview, onlyTop);
             else PrintDuplexA(Pages, filePath, defaultDuplex, preview, onlyTop);
         }
