@@ -299,6 +299,14 @@ namespace DataServiceStandIn
                     rows.Add(answer);
                     continue;
                 }
+                else if (query == "[MediaItems_ReadBySearch]")
+                {
+                    // Added: whether the searching customer keeps the item.
+                    XElement answer = new XElement(row);
+                    answer.SetAttributeValue("IsAdded", Table("CustomerMediaItems").Elements("row").Any(r => Same(Field(r, "MediaItemId"), Field(row, "MediaItemId")) && Same(Field(r, "CustomerId"), parameter("CustomerId"))).ToString());
+                    rows.Add(answer);
+                    continue;
+                }
                 rows.Add(row);
             }
             return Answer(table, rows);

@@ -13,7 +13,7 @@ namespace Lifelong.Tests
     public class BusinessClassTests : IClassFixture<ServiceFixture>
     {
         private static readonly Guid FolderId = new Guid("5e3d6a1c-0001-4000-8000-000000000001");
-        private static readonly Guid FolderPageId = new Guid("5e3d6a1c-0003-4000-8000-000000000001");
+        private static readonly Guid FolderPageId = new Guid("5e3d6a1c-0300-4000-8000-000000000001");
         private static readonly Guid FolderCanvasId = new Guid("5e3d6a1c-0004-4000-8000-000000000001");
 
         private readonly ServiceFixture service;
