@@ -303,7 +303,7 @@ namespace DataServiceStandIn
                 {
                     // Added: whether the searching customer keeps the item.
                     XElement answer = new XElement(row);
-                    answer.SetAttributeValue("IsAdded", Table("CustomerMediaItems").Elements("row").Any(r => Same(Field(r, "MediaItemId"), Field(row, "MediaItemId")) && Same(Field(r, "CustomerId"), parameter("CustomerId"))).ToString());
+                    answer.SetAttributeValue("IsAdded", Has("CustomerMediaItems", "MediaItemId", Field(row, "MediaItemId"), "CustomerId", parameter).ToString());
                     rows.Add(answer);
                     continue;
                 }
@@ -317,9 +317,7 @@ namespace DataServiceStandIn
         /// </summary>
         private bool Joined(string query, XElement row, Func<string, string> parameter)
         {
-            // Whether the table has a row whose column holds the id (and, if named, whose "by" column holds that parameter).
-            Func<string, string, string, string, bool> any = (table, column, id, by) => Table(table).Elements("row").Any(
-                r => Same(Field(r, column), id) && (by == null || Same(Field(r, by), parameter(by))));
+            Func<string, string, string, string, bool> any = (table, column, id, by) => Has(table, column, id, by, parameter);
             switch (query)
             {
                 case "[Messages_ReadByCustomer]":
@@ -342,6 +340,14 @@ namespace DataServiceStandIn
                     return Same(Field(row, "CanvasId"), parameter("MediaItemId"));
             }
             return true;
+        }
+
+        /// <summary>
+        /// Whether the table has a row whose column holds the id (and, if named, whose "by" column holds that parameter).
+        /// </summary>
+        private bool Has(string table, string column, string id, string by, Func<string, string> parameter)
+        {
+            return Table(table).Elements("row").Any(r => Same(Field(r, column), id) && (by == null || Same(Field(r, by), parameter(by))));
         }
 
         private static bool Same(string a, string b)
