@@ -135,9 +135,8 @@ namespace Border
 
         private void Grid_PreviewMouseWheel(object sender, MouseWheelEventArgs e)
         {
-            // A standard wheel notch reports 120, so this is the number of notches. Only its sign
-            // is tested below.
-            this._delta = e.Delta / 120;
+            // Only the sign of the turn is kept, so a turn smaller than a notch (120) zooms too.
+            this._delta = Math.Sign(e.Delta);
             if (this._delta < 0)
             {
                 this._scale -= 0.1;
