@@ -87,6 +87,10 @@ namespace Adorners
 					sysCursor = Cursors.Wait;
 					break;
 
+				case CursorType.SystemStylus:
+					sysCursor = Cursors.Pen;
+					break;
+
 				case CursorType.Size:
 					_currentCursor = pathSize;
 					_translate = pathSizeTranslate;
@@ -125,7 +129,7 @@ namespace Adorners
 					break;
 
 				default:
-					// SystemEraser and SystemStylus have no case here and end up in this throw.
+					// SystemEraser has no case here, as WPF has no eraser cursor, and ends up in this throw.
 					throw new ArgumentException("Unknown cursor type: " + type.ToString());
 			}
 

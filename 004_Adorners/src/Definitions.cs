@@ -9,7 +9,7 @@ namespace Adorners
 		Default,
 		SystemArrow,
 		/// <summary>
-		/// CursorPlane.Show throws for SystemEraser and SystemStylus.
+		/// CursorPlane.Show throws for SystemEraser.
 		/// </summary>
 		SystemEraser,
 		SystemHand,
