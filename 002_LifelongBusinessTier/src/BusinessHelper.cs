@@ -57,9 +57,14 @@ namespace Lifelong.BusinessTier
                     else
                     {
                         ILoadable fetchObj = e.UserState as ILoadable;
-                        // An empty result string leaves the target object unchanged rather than
-                        // being parsed.
-                        if (e.Result.Length > 0)
+                        // A call that still fails after its retries ends the load with no document,
+                        // so the object stops loading and its observers run. An empty result
+                        // string leaves the target object unchanged rather than being parsed.
+                        if (e.Error != null)
+                        {
+                            fetchObj.Load(null);
+                        }
+                        else if (e.Result.Length > 0)
                         {
                             XDocument doc = XDocument.Parse(e.Result);
                             fetchObj.Load(doc);
@@ -97,8 +102,15 @@ namespace Lifelong.BusinessTier
                 paramValues[i] = ParamList[i].ParameterValue;
             }
 
-            // Fire-and-forget: no completion handler is attached, so errors and returned data are
-            // not seen here.
+            // Fire-and-forget: returned data is not seen here. A call that fails marks a business
+            // object changed again, so its edits are not taken as saved.
+            client.ExecuteXmlCompleted += delegate(object sender, ExecuteXmlCompletedEventArgs e)
+            {
+                if (e.Error != null && workObj is BusinessObject)
+                {
+                    ((BusinessObject)workObj).IsChanged = true;
+                }
+            };
             client.ExecuteXmlAsync(Query, paramNames, paramValues);
         }
     }

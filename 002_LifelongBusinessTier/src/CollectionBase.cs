@@ -102,13 +102,19 @@ namespace Lifelong.BusinessTier
                 }
 
                 // The flag is cleared and observers told even when the document is null, so
-                // waiting handlers always run once a load completes without an exception.
+                // waiting handlers always run once a load completes.
                 _isLoading = false;
                 NotifyObservers();
             }
             catch (Exception e)
             {
                 Console.Write(e.ToString());
+                // A record that fails to read ends the load with the items read before it.
+                if (_isLoading)
+                {
+                    _isLoading = false;
+                    NotifyObservers();
+                }
             }
         }
 
@@ -123,7 +129,7 @@ namespace Lifelong.BusinessTier
 
         /// <summary>
         /// A handler added after loading runs at once and also stays in the list, so a later Fetch
-        /// and Load runs it again.
+        /// and Load runs it again. Loaded is raised here only when the data is already in.
         /// </summary>
         public void AddLoadHandler(ILoadHandler observer)
         {
@@ -134,7 +140,7 @@ namespace Lifelong.BusinessTier
             {
                 observer.Execute(this);
             }
-            if (Loaded != null)
+            if (_isLoading == false && Loaded != null)
             {
                 Loaded(this, null);
             }

@@ -239,7 +239,17 @@ namespace Lifelong.BusinessTier
         private void WriteToRequestStream(IAsyncResult result)
         {
             WebRequest webRequest = (WebRequest)result.AsyncState;
-            Stream postStream = webRequest.EndGetRequestStream(result);
+            Stream postStream;
+            try
+            {
+                postStream = webRequest.EndGetRequestStream(result);
+            }
+            catch (WebException ex)
+            {
+                // An unreachable server ends the upload as Failed, as a failed response does.
+                OnCompleted(ex);
+                return;
+            }
 
             //Build the stream data and write it to the handler. 
             byte[] messageFragment = System.Text.Encoding.UTF8.GetBytes(_Message);
@@ -278,6 +288,9 @@ namespace Lifelong.BusinessTier
                         break;
                     case "finishresponse":
                         ProcessFinishResponse(resultXml);
+                        break;
+                    default:
+                        OnCompleted(SendStatus.Failed, null, "Invalid response from server");
                         break;
                 }
 

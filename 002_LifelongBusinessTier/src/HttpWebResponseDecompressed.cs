@@ -116,5 +116,10 @@ namespace Lifelong.BusinessTier
             return m_response.GetResponseStream();
         }
 
+        public override void Close()
+        {
+            this.m_response.Close();
+        }
+
     }
 }

@@ -1,8 +1,12 @@
 using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Linq;
 using System.Threading;
 using System.Xml.Linq;
 using Lifelong.BusinessTier;
+using Lifelong.BusinessTier.com.eltador.www;
 using Xunit;
 
 namespace Lifelong.Tests
@@ -95,6 +99,45 @@ namespace Lifelong.Tests
         }
 
         [Fact]
+        public void AFailedReadStillEndsAndAFailedSaveLeavesTheEditUnsaved()
+        {
+            // A record that can't be read ends the read with the records before it.
+            Guid customer = Guid.NewGuid();
+            lock (service.Server.Table("Margins").Parent)
+                service.Server.Table("Margins").Add(new XElement("row", new XAttribute("MarginId", "none"), new XAttribute("CustomerId", customer)));
+            Margins margins = new Margins();
+            ManualResetEvent loaded = new ManualResetEvent(false);
+            margins.Loaded += delegate { loaded.Set(); };
+            margins.ReadByCustomer(customer);
+            Assert.True(loaded.WaitOne(10000));
+            Assert.False(margins.CheckLoading());
+
+            // A save whose service goes away before answering is not taken as done, and a read
+            // from a service that can't be reached ends after its retries.
+            string url = DataService.ServiceUrl;
+            TcpListener silent = new TcpListener(IPAddress.Loopback, 0);
+            silent.Start();
+            DataService.ServiceUrl = "http://127.0.0.1:" + ((IPEndPoint)silent.LocalEndpoint).Port + "/DataService.asmx";
+            try
+            {
+                Address address = new Address { AddressId = Guid.NewGuid(), City = "Springfield" };
+                address.Save();
+                silent.Stop();
+                Assert.True(ServiceFixture.WaitFor(() => address.IsChanged));
+
+                margins = new Margins();
+                loaded.Reset();
+                margins.Loaded += delegate { loaded.Set(); };
+                margins.ReadByCustomer(ServiceFixture.CustomerId);
+                Assert.True(loaded.WaitOne(20000));
+            }
+            finally
+            {
+                DataService.ServiceUrl = url;
+            }
+        }
+
+        [Fact]
         public void ACanvasItemAndAMediaItemAreSavedAndDeleted()
         {
             // An adorner drag leaves a fractional width, which the service keeps whole.
@@ -125,6 +168,15 @@ namespace Lifelong.Tests
             Assert.Equal("Rose", readMedia.MediaName);
             readMedia.Delete();
             Assert.True(ServiceFixture.WaitFor(() => service.Row("MediaItems", "MediaItemId", media.MediaItemId) == null));
+        }
+
+        [Fact]
+        public void TheUnzippingResponseClosesTheResponseItWraps()
+        {
+            HttpWebResponseDecompressed response = new HttpWebResponseDecompressed(WebRequest.Create(service.Url + "Printers/printers.html"));
+            Stream body = response.GetResponseStream();
+            response.Close();
+            Assert.ThrowsAny<InvalidOperationException>(() => body.ReadByte());
         }
 
         [Fact]

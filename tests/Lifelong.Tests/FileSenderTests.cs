@@ -36,11 +36,11 @@ namespace Lifelong.Tests
             this.service = service;
         }
 
-        private FileSenderCompletedEventArgs Send(MediaItem media, byte[] file)
+        private FileSenderCompletedEventArgs Send(MediaItem media, byte[] file, string uri = null)
         {
             FileSenderCompletedEventArgs result = null;
             ManualResetEvent completed = new ManualResetEvent(false);
-            FileSender sender = new FileSender(dispatcher) { Uri = new Uri(service.Url + "FileReceiver.ashx"), ImageMetaInfo = media };
+            FileSender sender = new FileSender(dispatcher) { Uri = new Uri(uri ?? service.Url + "FileReceiver.ashx"), ImageMetaInfo = media };
             sender.Completed += delegate(object s, FileSenderCompletedEventArgs e) { result = e; completed.Set(); };
             sender.Send(file);
             Assert.True(completed.WaitOne(20000));
@@ -64,6 +64,12 @@ namespace Lifelong.Tests
         public void AChunkTheServerRefusesFailsTheUpload()
         {
             FileSenderCompletedEventArgs result = Send(new MediaItem(), new byte[] { 1, 2, 3 });
+            Assert.Equal(FileSender.SendStatus.Failed, result.Status);
+
+            // A server that can't be reached, or that answers with another page, fails it too.
+            result = Send(new MediaItem(), new byte[] { 1, 2, 3 }, "http://127.0.0.1:" + ServiceFixture.FreePort() + "/FileReceiver.ashx");
+            Assert.Equal(FileSender.SendStatus.Failed, result.Status);
+            result = Send(new MediaItem(), new byte[] { 1, 2, 3 }, service.Url + "Printers/printers.html");
             Assert.Equal(FileSender.SendStatus.Failed, result.Status);
         }
     }

@@ -30,14 +30,22 @@ namespace Lifelong.Tests
 
         public ServiceFixture()
         {
+            Url = "http://127.0.0.1:" + FreePort() + "/";
+            Server = new Server(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data.xml"));
+            Server.Start(Url);
+            DataService.ServiceUrl = Url + "DataService.asmx";
+        }
+
+        /// <summary>
+        /// A loopback port that nothing listens on yet.
+        /// </summary>
+        public static int FreePort()
+        {
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
-            Url = "http://127.0.0.1:" + port + "/";
-            Server = new Server(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data.xml"));
-            Server.Start(Url);
-            DataService.ServiceUrl = Url + "DataService.asmx";
+            return port;
         }
 
         /// <summary>
