@@ -21,9 +21,12 @@ namespace Lifelong.Silverlight
         /// </summary>
         public void Fetch()
         {
+            // Reset so callers see a loading state until the reads of this call finish.
+            IsLoaded = false;
             // Cleared so the wait covers only the reads started by this call.
             LoadableObjects.Clear();
             Projects Projects = new Projects();
+            PersonProjects = Projects;
             Projects.Loaded += new EventHandler(Item_Loaded);
 
             LoadableObjects.Add(Projects);

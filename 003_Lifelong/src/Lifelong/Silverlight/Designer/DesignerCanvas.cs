@@ -598,7 +598,7 @@ namespace Lifelong.Silverlight.Designer
             result.Height = this.Height;
             result.Width = this.Width;
 
-            foreach (CanvasItemControl Control in Children)
+            foreach (CanvasItemControl Control in Children.OfType<CanvasItemControl>())
             {
                 result.AddItem(CanvasItemControl.CloneCanvasItemControl(Control),-1);
             }

@@ -216,19 +216,19 @@ namespace Lifelong.Silverlight.Designer
 
                 }
 
-                // X1 always keeps the stored start X, and the other coordinates scale about
-                // padding_line. With scale 2 and initEndP.X 155, X2 = (155-55)*2+55 = 255. Without
-                // Alt, X uses scaleW and Y uses scaleH independently.
+                // Every coordinate scales about padding_line. With scale 2 and initEndP.X 155,
+                // X2 = (155-55)*2+55 = 255. Without Alt, X uses scaleW and Y uses scaleH
+                // independently.
                 if (kb == ModifierKeys.Alt)
                 {
-                    lineTmp.X1 = initStartP.X;
+                    lineTmp.X1 = (initStartP.X - padding_line) * scale + padding_line;
                     lineTmp.X2 = (initEndP.X - padding_line) * scale + padding_line;
                     lineTmp.Y1 = (initStartP.Y - padding_line) * scale + padding_line;
                     lineTmp.Y2 = (initEndP.Y - padding_line) * scale + padding_line;
                 }
                 else
                 {
-                    lineTmp.X1 = initStartP.X;
+                    lineTmp.X1 = (initStartP.X - padding_line) * scaleW + padding_line;
                     lineTmp.Y1 = (initStartP.Y - padding_line) * scaleH + padding_line;
                     lineTmp.X2 = (initEndP.X - padding_line) * scaleW + padding_line;
                     lineTmp.Y2 = (initEndP.Y - padding_line) * scaleH + padding_line;
@@ -240,8 +240,9 @@ namespace Lifelong.Silverlight.Designer
                 shapeLine.EndPoint = new Point(lineTmp.X2, lineTmp.Y2);
                 SetShapeProperties(shapeLine);
                 #endregion
-                // Returning here skips the reset at the end of the method, so the flag stays false
-                // for lines only.
+                // Undoes the false set by SetShapeProperties, as the end of the method does for
+                // rectangles and ellipses, so the next size change is handled.
+                bProcessSizeChangeHandle = true;
                 return;
 
             }

@@ -91,6 +91,7 @@ namespace  Lifelong.Silverlight.Designer
       #endregion
       public FrameCanvas(Guid ID, CanvasItem ParentCanvasItem, FrameMode CurrentFrameMode)
       {
+          this.ID = ID;
           this.CurrentFrameMode = CurrentFrameMode;
           this.ParentCanvasItem = ParentCanvasItem;
 

@@ -189,7 +189,8 @@ namespace Lifelong.Silverlight.UserControls
         }
 
         /// <summary>
-        /// Unlike the clip-tab shape buttons, these rebuild the canvas after loading the new shape.
+        /// Unlike the clip-tab shape buttons, these save and rebuild the canvas after loading the
+        /// new shape.
         /// </summary>
         private void PremierCircleButton_Click(object sender, RoutedEventArgs e)
         {
@@ -197,6 +198,7 @@ namespace Lifelong.Silverlight.UserControls
 
             _photoCanvas.CurrentShapeControl.MediaItemId = ShapeCanvasItemControl.EllipseId;
             _photoCanvas.CurrentShapeControl.LoadMedia();
+            this.Save();
             this.BindData();
         }
         private void PremierRectButton_Click(object sender, RoutedEventArgs e)
@@ -205,6 +207,7 @@ namespace Lifelong.Silverlight.UserControls
             _photoCanvas.CurrentShapeControl.MediaItemId = ShapeCanvasItemControl.RectangleId;
             _photoCanvas.CurrentShapeControl.LoadMedia();
 
+            this.Save();
             this.BindData();
         }
     }

@@ -34,7 +34,7 @@ namespace Lifelong.Silverlight.UserControls
             }
 
             // Only the entry whose canvas item is the first selected item is highlighted.
-            LayerGrid.Background = DesignerCanvas.CurrentSelection[0].ID == _li.CanvasItemControl.ID
+            LayerGrid.Background = _li != null && DesignerCanvas.CurrentSelection[0].ID == _li.CanvasItemControl.ID
                                                  ? new SolidColorBrush(Color.FromArgb(255, 167, 205, 240))
                                                  : new SolidColorBrush(Colors.White);
 

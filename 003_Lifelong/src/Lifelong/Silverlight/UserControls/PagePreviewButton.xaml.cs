@@ -136,6 +136,12 @@ namespace Lifelong.Silverlight.UserControls
 
             // The tile must sit inside a ListBoxItem whose DataContext is a Page.
             ListBoxItem item = UIHelper.FindVisualParent<ListBoxItem>(this);
+            // The page bound before (a reload or a recycled container) stops reporting to this tile.
+            if (this.CurrentPage != null)
+            {
+                this.CurrentPage.PropertyChanged -= this.CurrentPage_PropertyChanged;
+            }
+
             this.CurrentPage = item.DataContext as Page;
             // CurrentPage must be assigned before the text and check box are set below. Their
             // change handlers write straight back to CurrentPage.

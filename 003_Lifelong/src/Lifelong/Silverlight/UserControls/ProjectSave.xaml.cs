@@ -53,7 +53,7 @@ namespace Lifelong.Silverlight.UserControls
 
             foreach (Category cat in this.Categories)
             {
-                if (cat.CategoryId == UIHelper.ProjectObjects.Project.CategoryId)
+                if (UIHelper.ProjectObjects.Project != null && cat.CategoryId == UIHelper.ProjectObjects.Project.CategoryId)
                 {
                     this.CategoryComboBox.SelectedValue = cat;
                     break;

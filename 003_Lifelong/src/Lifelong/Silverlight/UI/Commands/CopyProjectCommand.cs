@@ -20,15 +20,21 @@ namespace Lifelong.Silverlight.UI.Commands
         {
             ProjectSave projectWindow = new ProjectSave();
             projectWindow.CopyProjectId = UIHelper.ProjectObjects.Project.ProjectId;
+            BusinessTier.Project openProject = UIHelper.ProjectObjects.Project;
             BusinessTier.Project p = new BusinessTier.Project();
             p.ProjectId = Guid.NewGuid();
-            // Unlike Save As, the new project becomes current before the dialog opens, whatever
-            // the dialog returns, and PersonId is not carried over.
+            // Unlike Save As, the new project becomes current before the dialog opens, which saves
+            // the copy into it, and PersonId is not carried over.
             UIHelper.ProjectObjects.Project = p;
             projectWindow.Title = "Copy Project";
             projectWindow.Width = 400;
             projectWindow.Height = 175;
-            projectWindow.ShowDialog();
+            bool? result = projectWindow.ShowDialog();
+            // Cancel or closing (false or null) brings the open project back.
+            if (result != true)
+            {
+                UIHelper.ProjectObjects.Project = openProject;
+            }
             UIHelper.LifelongCommands.StateChanged();
         }
 

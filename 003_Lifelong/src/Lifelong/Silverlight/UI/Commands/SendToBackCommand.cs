@@ -19,9 +19,9 @@ namespace Lifelong.Silverlight.UI.Commands
 
         public override bool OnCanCommandExecute(object sender)
         {
-            // Enabled whenever CurrentSelection is non-null; an empty selection is still passed
-            // on.
-            return DesignerCanvas.CurrentSelection != null;
+            // Enabled whenever CurrentSelection is non-null and a designer is active; an empty
+            // selection is still passed on.
+            return DesignerCanvas.CurrentSelection != null && DesignerCanvas.CurrentDesigner != null;
         }
     }
 }
