@@ -215,11 +215,6 @@ namespace Lifelong.Silverlight.Designer
                 DoEffects();
                 ReplaceText();
             }
-            else
-            {
-                // The item stays empty, so the customer is told the text did not load.
-                MessageBox.Show("The text of this item could not be loaded.");
-            }
         }
 
         public override void Clone(CanvasItemControl item)

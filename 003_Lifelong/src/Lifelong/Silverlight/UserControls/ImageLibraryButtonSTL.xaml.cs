@@ -48,12 +48,6 @@ namespace Lifelong.Silverlight.UserControls
         /// </summary>
         private static volatile int thread_count = 0;
 
-        /// <summary>
-        /// Set under the lock once this tile has released its slot, so a later release by the
-        /// thread or a download event does not free another tile's slot.
-        /// </summary>
-        private bool slot_released;
-
         Thread thr;
 
 
@@ -240,7 +234,6 @@ namespace Lifelong.Silverlight.UserControls
                     if (thread_count == 0)
                     {
                         thread_count++;
-                        slot_released = false;
                         break;
                     }
                 }
@@ -299,7 +292,7 @@ namespace Lifelong.Silverlight.UserControls
             bool isdownloading = false;
             int k = 0;
             // The body runs at most once. If the image is still downloading, the events release
-            // the slot; otherwise it is released here, unless an event already has.
+            // the slot; otherwise it is released here.
             while (isdownloading != true)
             {
                 this.Dispatcher.Invoke(new Action(() =>
@@ -318,11 +311,6 @@ namespace Lifelong.Silverlight.UserControls
                 {
                     lock (lockobj)
                     {
-                        if (slot_released)
-                        {
-                            break;
-                        }
-                        slot_released = true;
 
                         if (thread_count == 1)
                         {
@@ -351,11 +339,6 @@ namespace Lifelong.Silverlight.UserControls
         {
             lock (lockobj)
             {
-                if (slot_released)
-                {
-                    return;
-                }
-                slot_released = true;
                 if (thread_count == 1)
                 {
                     thread_count--;
@@ -376,11 +359,6 @@ namespace Lifelong.Silverlight.UserControls
         {
             lock (lockobj)
             {
-                if (slot_released)
-                {
-                    return;
-                }
-                slot_released = true;
                 if (thread_count == 1)
                 {
                     thread_count--;
