@@ -20,8 +20,9 @@ namespace Lifelong.Silverlight.UI.Commands
 
         public override bool OnCanCommandExecute(object sender)
         {
-            // Enabled whenever the selection collection exists, even if it is empty.
-            return DesignerCanvas.CurrentSelection != null;
+            // Enabled whenever the selection collection exists, even if it is empty, and a
+            // designer is active.
+            return DesignerCanvas.CurrentSelection != null && DesignerCanvas.CurrentDesigner != null;
         }
     }
 }
