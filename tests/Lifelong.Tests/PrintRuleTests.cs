@@ -43,7 +43,7 @@ namespace Lifelong.Tests
                 {
                     XElement[] glyphs = XDocument.Load(stream).Root.Elements(Xps + "Glyphs").ToArray();
                     Assert.Equal("1925a", (string)glyphs[0].Attribute("UnicodeString"));
-                    Assert.Equal(";;;,5000;", (string)glyphs[0].Attribute("Indices"));
+                    Assert.Equal(";;;;,5000", (string)glyphs[0].Attribute("Indices"));
                     Assert.Equal("John", (string)glyphs[1].Attribute("UnicodeString"));
                     Assert.Null(glyphs[1].Attribute("Indices"));
                 }

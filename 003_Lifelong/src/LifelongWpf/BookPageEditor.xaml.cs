@@ -41,6 +41,10 @@ namespace LifelongWpf
         /// </summary>
         private void PageEdit_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
+            // Cleared here too, so closing from the title bar also leaves the previews out of
+            // edit and print mode, before the project is bound again.
+            PagePreviewButton.IsEditMode = false;
+            PagePreviewButton.IsPrintMode = false;
             if (!Cancel)
             {
                 Save();

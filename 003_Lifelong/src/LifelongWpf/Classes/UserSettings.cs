@@ -15,11 +15,13 @@ namespace LifelongWpf.Classes {
     public static class LifelongSerializer {
         /// <summary>
         /// Throws if the text is not XML for T. The string is encoded as UTF-8 before parsing.
+        /// The character references that ToXml writes for control characters are read back as the
+        /// characters they stand for.
         /// </summary>
         public static T ToObject<T>( this string xml ) {
             var sw = new System.Xml.Serialization.XmlSerializer( typeof( T ) );
             using( var ms = new MemoryStream( Encoding.UTF8.GetBytes( xml ) ) ) {
-                return (T) sw.Deserialize( ms );
+                return (T) sw.Deserialize( System.Xml.XmlReader.Create( ms, new System.Xml.XmlReaderSettings { CheckCharacters = false } ) );
             }
         }
         /// <summary>
@@ -105,6 +107,10 @@ namespace LifelongWpf.Classes {
 
         public void Save() {
             var uiSerialized = this.ToXml();
+            // A list that cannot be serialized gives ToXml's placeholder, which must not replace
+            // the settings already in the file.
+            if( uiSerialized.StartsWith( "<unserializable object " ) )
+                return;
             File.WriteAllText(UIHelper.SettingsPath + "userSettings.xml", uiSerialized);
         }
 

@@ -176,9 +176,9 @@ namespace LifelongWpf.Classes {
             DocumentPage docp = _fixDocSeq.DocumentPaginator.GetPage(pageNumber);
             try {
                 Canvas canvasPage = new Canvas();
-                // With BitmapCacheOption.None, the frame reads pixels from ms on demand, so the
-                // image depends on what _msGlobal holds when it is drawn.
-                img = BitmapDecoder.Create(ms, BitmapCreateOptions.None, BitmapCacheOption.None).Frames[0];
+                // With BitmapCacheOption.OnLoad, the frame reads all its pixels from ms here, so
+                // a later page rendered into _msGlobal does not change this one.
+                img = BitmapDecoder.Create(ms, BitmapCreateOptions.None, BitmapCacheOption.OnLoad).Frames[0];
                 Image imgPage = new Image();
                 imgPage.Source = img;
                 imgPage.Width = docp.Size.Width;
@@ -283,8 +283,15 @@ namespace LifelongWpf.Classes {
         /// third call leaves _pagePrint at 3 and sets HasMorePages to false.
         /// </summary>
         public void PrintPage(object sender, PrintPageEventArgs e) {
+            // Without the XPS file there is no page to print, so the job is cancelled.
+            if (!_xpsFileExist) {
+                e.Cancel = true;
+                return;
+            }
             GetTifPageFromXps2(_xpsDocument, _fixDocSeq, _rasterDpi, _pagePrint);
-            e.Graphics.DrawImage(System.Drawing.Image.FromStream(_msGlobal), new System.Drawing.PointF(0, 0));
+            using (System.Drawing.Image pageImage = System.Drawing.Image.FromStream(_msGlobal)) {
+                e.Graphics.DrawImage(pageImage, new System.Drawing.PointF(0, 0));
+            }
             if (PageCount > ++_pagePrint) {
                 e.HasMorePages = true;
             } else {

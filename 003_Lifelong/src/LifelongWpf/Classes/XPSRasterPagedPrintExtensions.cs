@@ -154,7 +154,7 @@ namespace LifelongWpf.Classes
                     // pt requests a media size equal to the page scaled by 0.96. It is merged into
                     // the queue ticket below.
                     PrintTicket pt = new PrintTicket();
-                    pt.PageMediaSize = new PageMediaSize(PageMediaSizeName.JapanLPhoto, local_page.CurrentPage.Width * 0.96, local_page.CurrentPage.Height * 0.96);
+                    pt.PageMediaSize = new PageMediaSize(local_page.CurrentPage.Width * 0.96, local_page.CurrentPage.Height * 0.96);
 
                     // Looks for a printer media size that matches the page within 10 units either
                     // way, in either orientation. The first match wins. For example, media of 816
@@ -248,10 +248,11 @@ namespace LifelongWpf.Classes
                     }
 
 
+                    XPSRasterPagedPrint xrpp = null;
                     try
                     {
                         // Reads the XPS file written above.
-                        XPSRasterPagedPrint xrpp = new XPSRasterPagedPrint(filePath);
+                        xrpp = new XPSRasterPagedPrint(filePath);
                         try
                         {
                             pd.PrintDocument(xrpp, "Lifelong Publisher");
@@ -344,7 +345,12 @@ namespace LifelongWpf.Classes
                     }
                     finally
                     {
-                        // Runs after success, cancel or failure alike.
+                        // Runs after success, cancel or failure alike. A failed print still holds
+                        // the XPS file open, so it is released before the files are deleted.
+                        if (xrpp != null)
+                        {
+                            xrpp.Dispose();
+                        }
                         UIHelper.DeletePrintFiles();
                     }
                 }
@@ -410,6 +416,7 @@ namespace LifelongWpf.Classes
             // directly, not copies, and the finally block detaches and cleans them up. A non-print
             // run needs at least one page, because Pages[0] decides the orientation.
             PrintDialog pd = null;
+            XPSRasterPagedPrint xrpp = null;
             FixedDocument printDoc = new FixedDocument();
             try
             {
@@ -525,7 +532,7 @@ namespace LifelongWpf.Classes
                         }
                     }
 
-                    XPSRasterPagedPrint xrpp = new XPSRasterPagedPrint(filePath);
+                    xrpp = new XPSRasterPagedPrint(filePath);
                     try
                     {
                         pd.PrintDocument(xrpp, "Lifelong Publisher Duplex");
@@ -583,6 +590,7 @@ namespace LifelongWpf.Classes
                     }
                     
                     xrpp.Dispose();
+                    xrpp = null;
                     pd.PrintQueue.Dispose();
                     // Clearing pd stops the catch and finally blocks from using the disposed
                     // queue.
@@ -604,6 +612,12 @@ namespace LifelongWpf.Classes
                 if (pd != null && pd.PrintQueue != null)
                 {
                     pd.PrintQueue.Dispose();
+                }
+                // A failed print still holds the XPS file open; it is released before the files
+                // are deleted below.
+                if (xrpp != null)
+                {
+                    xrpp.Dispose();
                 }
                 // Runs for preview, print and failure alike. Each UIPage is cleaned up and
                 // detached from its fixed page so it can be reused or collected.

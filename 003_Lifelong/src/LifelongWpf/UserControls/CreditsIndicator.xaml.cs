@@ -47,7 +47,7 @@ namespace LifelongWpf.UserControls
                 if (d < 0) d = 0;
                 tbCreditsAmmount.Text = string.Format("{0:f2}", d);
             }
-            if (Lifelong.Silverlight.UI.UIHelper.CurrentCustomer.EndDate != null)
+            if (Lifelong.Silverlight.UI.UIHelper.CurrentCustomer != null && Lifelong.Silverlight.UI.UIHelper.CurrentCustomer.EndDate != null)
             {
                     // An end date later than CurrentDate hides the credit count and shows the
                     // expiry date instead. After that date the credit count is shown again.

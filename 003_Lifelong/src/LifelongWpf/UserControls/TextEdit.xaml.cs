@@ -39,7 +39,7 @@ namespace LifelongWpf.UserControls
 
     /// <summary>
     /// Deleting stays off while this window is open and is turned back on in TextEdit_Closed. The
-    /// window stays disabled until BindData runs.
+    /// window stays disabled until BindData runs, or until the body that BindData downloads arrives.
     /// </summary>
     public TextEdit()
     {
@@ -155,6 +155,8 @@ namespace LifelongWpf.UserControls
         // doesn't save unedited text.
         _isChanged = false; 
       }
+      // Editing starts once the download is over, so typed text is not replaced by the body.
+      IsEnabled = true;
     }
 
     void InitializeData()
@@ -258,8 +260,8 @@ namespace LifelongWpf.UserControls
         mywebClient.OpenReadAsync(u);
       }
 
-      // Enabled before the download finishes, so editing can begin on an empty body.
-      IsEnabled = true;
+      // With a download under way, the window is enabled when it completes.
+      IsEnabled = TextEditOnly;
     }
 
     public TextCanvasItemControl CurrentCanvasControl
@@ -420,8 +422,9 @@ namespace LifelongWpf.UserControls
 
     private void C1ToolbarButton_Click(object sender, RoutedEventArgs e)
     {
-      Save();
-      _isChanged = false;
+      // A refused save keeps the window open with its edits still marked as changed.
+      if (Save())
+        _isChanged = false;
     }
 
     private static LifelongCommands _lifelongCommands;

@@ -20,9 +20,11 @@ namespace LifelongWpf.UserControls
         /// </summary>
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            var document = new XpsDocument(FilePath, FileAccess.ReadWrite);
+            var document = new XpsDocument(FilePath, FileAccess.Read);
             xpsDocViewer.Document = document.GetFixedDocumentSequence() as IDocumentPaginatorSource;
-            document.Close();
+            // The viewer loads pages as they are shown, so the package stays open until the window
+            // closes.
+            Closed += (s, args) => document.Close();
         }
     }
 }

@@ -126,6 +126,9 @@ namespace LifelongWpf.UserControls
         /// </summary>
         private void Save()
         {
+            // With no matching PersonField there is no caption to store the text in.
+            if (this.PersonFieldCaption == null)
+                return;
             this.PersonFieldCaption.PersonFieldCaptionValue = this.textBox.Text;
             this.PersonFieldCaption.Save();
             this.textBlock.Text = this.textBox.Text;

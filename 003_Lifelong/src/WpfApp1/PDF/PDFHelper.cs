@@ -145,10 +145,17 @@ namespace WpfApp1.PDF
             for (int i = 0; i < 2; i++)
             {
                 var printFile = printFiles[i];
-                pdfPrint.PrintWithAdobe(printFile);
+                var status = pdfPrint.PrintWithAdobe(printFile);
                 if (deleteFile && System.IO.File.Exists(printFile))
                 {
                     System.IO.File.Delete(printFile);
+                }
+                // A failed pass is reported and ends the job, so the user is not asked to reload
+                // sheets that never printed.
+                if (status != PdfPrint.Status.OK)
+                {
+                    System.Windows.MessageBox.Show("Failed to print PDF. Status=" + status.ToString());
+                    break;
                 }
                 // The message box blocks until OK, so the even pages are sent only after the
                 // user has reloaded the printed sheets.

@@ -432,7 +432,7 @@ namespace Lifelong.Silverlight.Designer
                 // The custom ticket carries the page size in WPF units. It is merged into the user
                 // ticket after the media search below.
                 PrintTicket customPrintTicket = new PrintTicket();
-                customPrintTicket.PageMediaSize = new PageMediaSize(PageMediaSizeName.JapanLPhoto, (uiPage.CurrentPage.Width * .96), (uiPage.CurrentPage.Height * .96));
+                customPrintTicket.PageMediaSize = new PageMediaSize((uiPage.CurrentPage.Width * .96), (uiPage.CurrentPage.Height * .96));
 
                 // Looks for a paper size within 10 page units of the page. Media sizes are in 1/96
                 // inch, and dividing by .96 brings them back to page units. For example, a media
@@ -512,9 +512,10 @@ namespace Lifelong.Silverlight.Designer
                 if (pd.PrintTicket != null && pd.PrintTicket.CopyCount.HasValue)
                     UIHelper.SavePrintHistoryRecord(uiPage.CurrentPage, pd.PrintTicket.CopyCount.Value);
 
+                XpsDocument xpsd = null;
                 try
                 {
-                    XpsDocument xpsd = new XpsDocument(filePath, System.IO.FileAccess.ReadWrite);
+                    xpsd = new XpsDocument(filePath, System.IO.FileAccess.ReadWrite);
                     FixedDocumentSequence fixedDocSeq = xpsd.GetFixedDocumentSequence();
                     // On the first queue error, empty ticket fields are filled with defaults and
                     // the job is sent once more. Fields the user already set are kept. A second
@@ -590,7 +591,11 @@ namespace Lifelong.Silverlight.Designer
                 }
                 finally
                 {
-                    // Runs on every outcome of the accepted-dialog branch, including errors.
+                    // Runs on every outcome of the accepted-dialog branch, including errors. A
+                    // failed print leaves the XpsDocument open, so it is closed before the files are
+                    // deleted.
+                    if (xpsd != null)
+                        xpsd.Close();
                     UIHelper.DeletePrintFiles();
                 }
             }

@@ -245,7 +245,8 @@ namespace LifelongWpf.UI.Commands
 					if (group != null)
 						group.Visibility = Visibility.Visible;
 				}
-				_ribbonTab.Visibility = Visibility.Collapsed;
+				if (_ribbonTab != null)
+					_ribbonTab.Visibility = Visibility.Collapsed;
 
 				foreach (Lifelong.Silverlight.UI.Commands.LifelongCommand command in TextEdit.TextCommandList)
 				{
