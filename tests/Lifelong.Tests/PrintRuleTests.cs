@@ -18,7 +18,8 @@ namespace Lifelong.Tests
 
         /// <summary>
         /// The XPS glyph patch that runs on a print file before it is printed: a run of digits gets
-        /// the extra trailing glyph, a run of text is left as it was.
+        /// the extra trailing glyph, moved on by its last digit's advance; a run of text is left as
+        /// it was.
         /// </summary>
         [Fact]
         public void PatchXPSDocAddsTheTrailingGlyphToDigitRunsOnly()
@@ -32,7 +33,8 @@ namespace Lifelong.Tests
                     using (Stream stream = part.GetStream())
                         new XElement(Xps + "FixedPage", new XAttribute("Width", 816), new XAttribute("Height", 1056),
                             new XElement(Xps + "Glyphs", new XAttribute("OriginY", 20), new XAttribute("UnicodeString", "1925")),
-                            new XElement(Xps + "Glyphs", new XAttribute("OriginY", 40), new XAttribute("UnicodeString", "John"))).Save(stream);
+                            new XElement(Xps + "Glyphs", new XAttribute("OriginY", 40), new XAttribute("UnicodeString", "John")),
+                            new XElement(Xps + "Glyphs", new XAttribute("OriginY", 60), new XAttribute("UnicodeString", "12"), new XAttribute("Indices", ",56;,56"))).Save(stream);
                 }
 
                 Assembly.Load("LifelongPublisher").GetType("LifelongWpf.Classes.XPSDocPagePatching")
@@ -43,9 +45,11 @@ namespace Lifelong.Tests
                 {
                     XElement[] glyphs = XDocument.Load(stream).Root.Elements(Xps + "Glyphs").ToArray();
                     Assert.Equal("1925a", (string)glyphs[0].Attribute("UnicodeString"));
-                    Assert.Equal(";;;;,5000", (string)glyphs[0].Attribute("Indices"));
+                    Assert.Equal(";;;,5000;", (string)glyphs[0].Attribute("Indices"));
                     Assert.Equal("John", (string)glyphs[1].Attribute("UnicodeString"));
                     Assert.Null(glyphs[1].Attribute("Indices"));
+                    // A last digit that has its own advance takes 5000 in its place.
+                    Assert.Equal(",56;,5000;", (string)glyphs[2].Attribute("Indices"));
                 }
             }
             finally

@@ -67,7 +67,7 @@ namespace LifelongWpf.Classes {
         /// <summary>
         /// First pads Indices to one ';'-separated entry per character, then appends one character
         /// and its entry. Example: UnicodeString "12" with no Indices gives Indices ";" and then
-        /// ";;,5000", and UnicodeString becomes "12a".
+        /// ";,5000;", and UnicodeString becomes "12a".
         /// </summary>
         private void FixDigitsGlyphs(XmlNode xn) {
             // Only reached after CheckDigitsGlyphs found a UnicodeString, so xunistr is not null
@@ -84,12 +84,16 @@ namespace LifelongWpf.Classes {
             } else {
                 xindices.Value = CreateFullStringIdices(ustr.ToString(), xindices.Value);
             }
-            // Padding must happen before the append so that the new ",5000" entry, after its own
-            // ';' separator, lines up with the appended "a". In XPS Indices syntax, ",5000" leaves
-            // the glyph index to the character map and sets an advance width of 5000 hundredths of
-            // the em size.
+            // Padding must happen before the append so that ",5000" lands on the last character's
+            // entry, and the appended "a" gets the empty entry after it. In XPS Indices syntax,
+            // ",5000" leaves the glyph index to the character map and sets an advance width of
+            // 5000 hundredths of the em size, which moves the "a" that far on. An advance the last
+            // entry already has is replaced, so it doesn't become a third field.
             idxs.Append(xindices.Value);
-            idxs.Append(ustr.Length > 0 ? ";,5000" : ",5000"); // add additional character to fix printing bug
+            string entries = idxs.ToString();
+            int comma = entries.IndexOf(',', entries.LastIndexOf(';') + 1);
+            if (comma >= 0) idxs.Length = comma;
+            idxs.Append(",5000;"); // add additional character to fix printing bug
             ustr.Append("a"); // add additional character to fix printing bug
             xunistr.Value = ustr.ToString();
             xindices.Value = idxs.ToString();
