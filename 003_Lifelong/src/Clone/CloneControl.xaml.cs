@@ -318,9 +318,9 @@ namespace Clone
              // Slider 0..20 maps to _coeff 0..1, and the menu shows it back as _coeff * 20.
              _coeff = 0.05 * this.HardnessSlider.Value;
 
-             // The text handlers set _textChanged just before moving the slider, so the slider
-             // does not overwrite what was typed with the suffixed text. One flag is shared by all
-             // three pairs.
+             // The text handlers set _textChanged just before moving the slider and clear it right
+             // after, so the slider does not overwrite what was typed with the suffixed text. One
+             // flag is shared by all three pairs.
              if (!_textChanged)
              {
                  this.HardnessTextBox.Text = ((int)this.HardnessSlider.Value).ToString() + " %";
@@ -343,6 +343,7 @@ namespace Clone
                 if (maskHardness > this.HardnessSlider.Maximum) maskHardness = this.HardnessSlider.Maximum;
                 _textChanged = true;
                 this.HardnessSlider.Value = maskHardness;
+                _textChanged = false;
                 this.HardnessTextBox.Text = maskHardness.ToString();
             }
         }
@@ -555,6 +556,7 @@ namespace Clone
                 if (_maskSize > MasterDiameterSlider.Maximum) _maskSize = (int)MasterDiameterSlider.Maximum;
                 _textChanged = true;
                 MasterDiameterSlider.Value = _maskSize;
+                _textChanged = false;
                 MasterDiameterTextBox.Text = _maskSize.ToString();
             }
         }
@@ -591,9 +593,9 @@ namespace Clone
 
         private void RootGrid_MouseWheel(object sender, MouseWheelEventArgs e)
         {
-            // Only the sign of the step is used. Each event changes zoom by 10 %, and a step of 0
-            // counts as zooming in.
-            _delta = e.Delta / 120;
+            // Only the sign of the delta is used, so a part of a notch counts as a whole one. Each
+            // event changes zoom by 10 %.
+            _delta = Math.Sign(e.Delta);
 
             if (_delta < 0)
             {
@@ -647,6 +649,7 @@ namespace Clone
                 if (zoomDoubleValue > this.ZoomSlider.Maximum) zoomDoubleValue = (int)this.ZoomSlider.Maximum;
                 _textChanged = true;
                 this.ZoomSlider.Value = zoomDoubleValue;
+                _textChanged = false;
                 this.ZoomTextbox.Text = zoomDoubleValue.ToString();
             }
         }

@@ -333,6 +333,7 @@ namespace Eraser
 
                 _textChanged = true;
                 HardnessSlider.Value = val;
+                _textChanged = false;
                 HardnessTextBox.Text = val.ToString();
             }
 
@@ -536,6 +537,7 @@ namespace Eraser
 
                 _textChanged = true;
                 MasterDiameterSlider.Value = _maskSize;
+                _textChanged = false;
                 MasterDiameterTextBox.Text = _maskSize.ToString();
             }
 
@@ -543,7 +545,7 @@ namespace Eraser
 
         private void RootGrid_KeyUp(object sender, KeyEventArgs e)
         {
-            if (Keyboard.IsKeyUp(Key.LeftCtrl) || Keyboard.IsKeyUp(Key.RightCtrl))
+            if (Keyboard.IsKeyUp(Key.LeftCtrl) && Keyboard.IsKeyUp(Key.RightCtrl))
                 _isCtrl = false;
         }
 
@@ -551,7 +553,7 @@ namespace Eraser
         {
             // Each wheel step changes the zoom by 0.1 whatever the delta size, with 0.1 as the
             // lower limit.
-            _delta = e.Delta / 120;
+            _delta = Math.Sign(e.Delta);
             if (_delta < 0) _scale -= 0.1;
             else _scale += 0.1;
             if (_scale < 0.1) _scale = 0.1;

@@ -80,10 +80,14 @@ namespace Lifelong.Silverlight
 
         /// <summary>
         /// Must run before _currentIndex changes. It stores the editor text into the message at the
-        /// current index and, for non-admins, marks that message read.
+        /// current index and, for non-admins, marks that message read. While the list is still
+        /// loading there is no such message and nothing is done.
         /// </summary>
         private void UnBindData()
         {
+            if (this._currentIndex >= this._messages.Count)
+                return;
+
             if (!UIHelper.CurrentCustomer.IsAdmin)
                 new Messages().MarkRead(UIHelper.CurrentCustomer.CustomerId, _messages[this._currentIndex].MessageId);
 

@@ -316,7 +316,7 @@ namespace Lifelong.Silverlight
         /// </summary>
         private void PageViewListBox_PageChanged(object sender, RadRoutedEventArgs e)
         {
-            if (UIHelper.Designer.PageListBox.Items.Count >= Math.Max(0, PageViewListBox.RightPageIndex))
+            if (UIHelper.Designer.PageListBox.Items.Count > Math.Max(0, PageViewListBox.RightPageIndex))
             {
                 var index = Math.Max(0, PageViewListBox.RightPageIndex);
                 if (UIHelper.Designer.PageListBox.SelectedIndex != index - 1)

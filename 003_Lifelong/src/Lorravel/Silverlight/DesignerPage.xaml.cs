@@ -122,8 +122,13 @@ namespace Lifelong.Silverlight
 
         private void HookManager_KeyPress(object sender, System.Windows.Forms.KeyPressEventArgs e)
         {
-            Gma.UserActivityMonitor.HookManager.KeyPress -= new System.Windows.Forms.KeyPressEventHandler(HookManager_KeyPress);
-            Gma.UserActivityMonitor.HookManager.KeyDown -= new System.Windows.Forms.KeyEventHandler(HookManager_KeyUp);
+            // The global hooks are let go only by a page that is no longer shown; the shown page
+            // keeps its Delete key handler.
+            if (!this.IsLoaded)
+            {
+                Gma.UserActivityMonitor.HookManager.KeyPress -= new System.Windows.Forms.KeyPressEventHandler(HookManager_KeyPress);
+                Gma.UserActivityMonitor.HookManager.KeyDown -= new System.Windows.Forms.KeyEventHandler(HookManager_KeyUp);
+            }
         }
 
         void DesignerPage_Unloaded(object sender, RoutedEventArgs e)
@@ -567,7 +572,7 @@ namespace Lifelong.Silverlight
                 {
                     UIHelper.ProjectObjects.Project.Save();
                 }
-                else
+                else if (mr == MessageBoxResult.No)
                 {
                     UIHelper.Designer = null;
                 }
@@ -631,7 +636,7 @@ namespace Lifelong.Silverlight
                 LifelongWpf.UserControls.BrowserWindow wb = new LifelongWpf.UserControls.BrowserWindow() { Height = 100, Width = 220, WindowStartupLocation = WindowStartupLocation.CenterOwner, Owner = UIHelper.MainWindow as System.Windows.Window };
                 wb.SetText("Please wait...");
                 wb.Show();
-                UIHelper.MainWindow.Dispatcher.BeginInvoke(new Action(
+                System.Threading.Tasks.Task.Run(new Action(
                 () =>
                 {
                 try
@@ -713,20 +718,25 @@ namespace Lifelong.Silverlight
                         response = request.GetResponse();
                         string temporaryFilePath = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "tv_qs.exe");
                         var branding_response_stream = System.IO.File.Create(temporaryFilePath);
-                        byte[] buffer = new byte[response.ContentLength];
-                        int bytes_read = 0;
-                        do { bytes_read += response.GetResponseStream().Read(buffer, bytes_read, (buffer.Length - bytes_read)); } while (bytes_read < buffer.Length);
+                        var downloaded = new MemoryStream();
+                        response.GetResponseStream().CopyTo(downloaded);
+                        if (response.ContentLength >= 0 && downloaded.Length < response.ContentLength)
+                        {
+                            branding_response_stream.Close();
+                            throw new WebException("The download ended early.");
+                        }
+                        byte[] buffer = downloaded.ToArray();
                         response.Close();
 
                         branding_response_stream.Write(buffer, 0, buffer.Length);
                         branding_response_stream.Close();
                         Process.Start(temporaryFilePath);
                         System.Threading.Thread.Sleep(5000);
-                        wb.Close();
+                        wb.Dispatcher.BeginInvoke(new Action(() => wb.Close()));
                     }
                     catch (Exception)
                     {
-                        wb.SetText("Sorry, we can not access a website.");
+                        wb.Dispatcher.BeginInvoke(new Action(() => wb.SetText("Sorry, we can not access a website.")));
                     }
                 }
                  ));

@@ -137,7 +137,7 @@ namespace Silverlight.Paint
         {
             int Stride = 0;
             var currentBytes = MediaHelper.GetPixels(CurrentImage, ref Stride);
-            var textSize = new Size(Width - 4, Height - 4);
+            var textSize = new Size(Math.Max(Width - 4, 0), Math.Max(Height - 4, 0));
             var textSize2 = new Size(Width, Height);
             var rect = new Rect(textSize);
             var rect2 = new Rect(textSize2);
@@ -153,8 +153,9 @@ namespace Silverlight.Paint
 
                     var offset = ((offx + StartX) * 4) + (Stride * (StartY+offy));
 
-                    // Pixels whose offset would be negative are left out.
-                    if (offset >= 0)
+                    // Pixels whose offset would be negative, or that lie past the right or bottom
+                    // edge of the image, are left out.
+                    if (offset >= 0 && offx + StartX < CurrentImage.PixelWidth && StartY + offy < CurrentImage.PixelHeight)
                     {
                         //Test if inside ellipse
                         var inside = true;
@@ -196,8 +197,8 @@ namespace Silverlight.Paint
 
                             Color color = MediaHelper.GetColorFromBytes(currentBytes, offset);
                             // This test is the reverse of CropOutside: the pixel is on or inside
-                            // the edge.
-                            if (distanceEdge >= distanceFromCenter)
+                            // the edge. The centre pixel has no edge point (NaN) and is inside.
+                            if (distanceEdge >= distanceFromCenter || distanceFromCenter == 0.0)
                             {
                                 // A pixel 0.5 inside the edge keeps 50% alpha. A pixel exactly on
                                 // the edge gets distance 1 and becomes fully transparent.

@@ -47,9 +47,9 @@ namespace Silverlight.Paint
                     // Source pixel shifted by the crop origin: offX 0 with StartX 10 reads source
                     // column 10.
                     var offset = ((offX + StartX) * 4) + (Stride * (StartY+offY));
-                    // Source offsets at or past the end of the buffer are skipped, and that output
-                    // pixel keeps what was read from the new bitmap.
-                    if (currentBytes.Length > offset)
+                    // Source pixels past the right edge or at or past the end of the buffer are
+                    // skipped, and that output pixel keeps what was read from the new bitmap.
+                    if (currentBytes.Length > offset && offX + StartX < CurrentImage.PixelWidth)
                     {
                         var newOffset = (offX * 4) + (Stride2 * offY);
                     
@@ -76,9 +76,12 @@ namespace Silverlight.Paint
                 {
 
                     var offset = ((offX + StartX) * 4) + (Stride * (StartY+offY));
-                    // Every pixel of the rectangle becomes Colors.Transparent; the rest of the
-                    // image is kept.
-                    MediaHelper.SetBytesFromColor(Colors.Transparent, ref currentBytes, offset);
+                    // Every pixel of the rectangle that lies inside the image becomes
+                    // Colors.Transparent; the rest of the image is kept.
+                    if (offX + StartX < CurrentImage.PixelWidth && StartY + offY < CurrentImage.PixelHeight)
+                    {
+                        MediaHelper.SetBytesFromColor(Colors.Transparent, ref currentBytes, offset);
+                    }
 
                 }
             }

@@ -85,8 +85,18 @@ namespace Lifelong.Silverlight.UserControls
             }
             else
             {
-                customer.Login(emailAddressTextBox.Text, passwordTexBox.Password, UIHelper.GetVersion());
-                SetupCustomer(customer);
+                try
+                {
+                    customer.Login(emailAddressTextBox.Text, passwordTexBox.Password, UIHelper.GetVersion());
+                    SetupCustomer(customer);
+                }
+                catch
+                {
+                    // A failed server call leaves the screen usable so the user can try again.
+                    this.IsEnabled = true;
+                    UIHelper.HideBusyWindow();
+                    throw;
+                }
             }
             UIHelper.HideBusyWindow();
         }

@@ -213,11 +213,14 @@ namespace Lifelong.Silverlight.UserControls
 
         private void Home_Click(object sender, RoutedEventArgs e)
         {
-            // Saving runs first. If the name is empty, the message shows and nothing is saved, but
-            // the start screen still replaces this one. If the save succeeds, the product list is
-            // shown briefly and then replaced.
+            // Saving runs first. If the name is empty, the message shows, nothing is saved and
+            // this screen stays with its edits. If the save succeeds, the product list is shown
+            // briefly and then replaced.
             Button_Click(null, null);
-            UIHelper.MainWindow.SwitchControl(new ProjectStartSelection()); 
+            if (!string.IsNullOrEmpty(UIHelper.PersonObjects.Person.PersonName))
+            {
+                UIHelper.MainWindow.SwitchControl(new ProjectStartSelection()); 
+            }
             return;
         }
 
