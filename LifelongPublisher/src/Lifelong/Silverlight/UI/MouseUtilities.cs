@@ -4,7 +4,7 @@ using System.Windows.Media;
 using System.Windows;
 
 
-namespace Lifelong.Siverlight.UI
+namespace Lifelong.Silverlight.UI
 {
     public class MouseUtilities
     {
