@@ -82,7 +82,7 @@ namespace Border
 
             this.solidBorder.Stroke = Brushes.Red;
             borderColor = SD.Color.Red;
-            this.superCombo.SelectedItem = "Red";
+            this.colorCombo.SelectedItem = "Red";
         }
 
         /// <summary>
@@ -93,14 +93,14 @@ namespace Border
         {
             get
             {
-                SD.Bitmap aUnusedBitmap = new SD.Bitmap(this.wbmp.PixelWidth, this.wbmp.PixelHeight);
-                var bitmapData = aUnusedBitmap.LockBits(
+                SD.Bitmap copy = new SD.Bitmap(this.wbmp.PixelWidth, this.wbmp.PixelHeight);
+                var bitmapData = copy.LockBits(
                     new SD.Rectangle(0, 0, this.bitmap.Width, this.bitmap.Height),
                     ImageLockMode.WriteOnly,
                     SD.Imaging.PixelFormat.Format32bppArgb);
                 Marshal.Copy(this.rgba, 0, bitmapData.Scan0, bitmapData.Stride * bitmapData.Height);
-                aUnusedBitmap.UnlockBits(bitmapData);
-                return aUnusedBitmap;
+                copy.UnlockBits(bitmapData);
+                return copy;
             }
             set
             {
@@ -384,10 +384,10 @@ namespace Border
                     }
                 }
 
-                var point = new SD.Rectangle(x, y, this.origBitmap.Width, this.origBitmap.Height);
+                var destRect = new SD.Rectangle(x, y, this.origBitmap.Width, this.origBitmap.Height);
                 var srcRect = new SD.Rectangle(0, 0, this.origBitmap.Width, this.origBitmap.Height);
 
-                g.DrawImage(this.origBitmap, point, srcRect, SD.GraphicsUnit.Pixel);
+                g.DrawImage(this.origBitmap, destRect, srcRect, SD.GraphicsUnit.Pixel);
                 this.Image = newBitmap;
             }
         }
@@ -429,11 +429,11 @@ namespace Border
 
         private void borderColor_ColorChanged(object sender, RoutedEventArgs e)
         {
-            if (this.superCombo.SelectedValue == null)
+            if (this.colorCombo.SelectedValue == null)
                 return;
             // Combo items are colour names such as "Red". FromName resolves them to a known
             // colour.
-            var col = SD.Color.FromName(this.superCombo.SelectedValue as string);
+            var col = SD.Color.FromName(this.colorCombo.SelectedValue as string);
             borderColor = SD.Color.FromArgb((int)col.A, (int)col.R, (int)col.G, (int)col.B);
             DrawBorders();
         }
