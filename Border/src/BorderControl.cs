@@ -185,7 +185,7 @@ namespace Border
 
             // Checked and Unchecked both route here. The checkbox state decides whether all four
             // sides are switched on or off.
-            if (this.allSides.IsChecked.Value == true)
+            if (this.allSides.IsChecked.Value)
             {
                 foreach (var key in this.borderPositionsDic.Keys.ToArray())
                 {
@@ -269,7 +269,7 @@ namespace Border
             if (rect != null)
             {
                 var solidColorBr = rect.Fill as SolidColorBrush;
-                borderColor = SD.Color.FromArgb((int)solidColorBr.Color.A, (int)solidColorBr.Color.R, (int)solidColorBr.Color.G, (int)solidColorBr.Color.B);
+                borderColor = SD.Color.FromArgb(solidColorBr.Color.A, solidColorBr.Color.R, solidColorBr.Color.G, solidColorBr.Color.B);
                 DrawBorders();
             }
         }
@@ -374,7 +374,7 @@ namespace Border
                     {
                         foreach (var line in borderPositionsDic)
                         {
-                            if (line.Value == true)
+                            if (line.Value)
                                 DrawBorder(line.Key.Tag.ToString(), g, pen);
                         }
                         // The picture is shifted past the left and top frames. With a 5-pixel left
@@ -410,8 +410,8 @@ namespace Border
             // Under the "no frame" style, enabled sides add no size.
             if (borderStyle != System.Drawing.Drawing2D.DashStyle.Custom)
             {
-                combinedWidth = this.borderPositionsDic[this.leftBorder] ? combinedWidth + this.borderWidth : combinedWidth + 0;
-                combinedWidth = this.borderPositionsDic[this.rightBorder] ? combinedWidth + this.borderWidth : combinedWidth + 0;
+                combinedWidth = this.borderPositionsDic[this.leftBorder] ? combinedWidth + this.borderWidth : combinedWidth;
+                combinedWidth = this.borderPositionsDic[this.rightBorder] ? combinedWidth + this.borderWidth : combinedWidth;
             }
             return combinedWidth;
         }
@@ -421,8 +421,8 @@ namespace Border
             int combinedHeight = this.origBitmap.Height;
             if (borderStyle != System.Drawing.Drawing2D.DashStyle.Custom)
             {
-                combinedHeight = this.borderPositionsDic[this.topBorder] ? combinedHeight + this.borderWidth : combinedHeight + 0;
-                combinedHeight = this.borderPositionsDic[this.bottomBorder] ? combinedHeight + this.borderWidth : combinedHeight + 0;
+                combinedHeight = this.borderPositionsDic[this.topBorder] ? combinedHeight + this.borderWidth : combinedHeight;
+                combinedHeight = this.borderPositionsDic[this.bottomBorder] ? combinedHeight + this.borderWidth : combinedHeight;
             }
             return combinedHeight;
         }
@@ -434,7 +434,7 @@ namespace Border
             // Combo items are colour names such as "Red". FromName resolves them to a known
             // colour.
             var col = SD.Color.FromName(this.colorCombo.SelectedValue as string);
-            borderColor = SD.Color.FromArgb((int)col.A, (int)col.R, (int)col.G, (int)col.B);
+            borderColor = SD.Color.FromArgb(col.A, col.R, col.G, col.B);
             DrawBorders();
         }
 
