@@ -13,10 +13,10 @@ namespace Lifelong.BusinessTier
         /// <summary>
         /// Sends only the customer id to the read procedure.
         /// </summary>
-        public void ReadByCustomerId(Guid Cystiner)
+        public void ReadByCustomerId(Guid customerId)
         {
             List<ObjectParameter> parmList = new List<ObjectParameter>();
-            parmList.Add(ObjectParameter.GetObjectParameter("@CustomerId", Cystiner));
+            parmList.Add(ObjectParameter.GetObjectParameter("@CustomerId", customerId));
             Fetch("[CustomerPages_ReadByCustomerId]", parmList);
         }
     }

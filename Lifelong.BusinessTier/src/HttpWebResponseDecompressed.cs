@@ -73,15 +73,15 @@ namespace Lifelong.BusinessTier
 
         public override System.IO.Stream GetResponseStream()
         {
-            System.IO.Stream DecompressedStream = null;
+            System.IO.Stream gzipStream = null;
 
             // Create Decompression Stream
             // based on the Content Encoding
             if (m_response.ContentEncoding == "gzip")
-                DecompressedStream = new System.IO.Compression.GZipStream(m_response.GetResponseStream(),
+                gzipStream = new System.IO.Compression.GZipStream(m_response.GetResponseStream(),
                                                  System.IO.Compression.CompressionMode.Decompress);
 
-            if (DecompressedStream != null)
+            if (gzipStream != null)
             {
                 m_decompressedStream = new System.IO.MemoryStream();
 
@@ -92,7 +92,7 @@ namespace Lifelong.BusinessTier
                 byte[] buffer = new byte[bufferSize];
                 while (true)
                 {
-                    size = DecompressedStream.Read(buffer, 0, bufferSize);
+                    size = gzipStream.Read(buffer, 0, bufferSize);
                     if (size > 0)
                     {
                         m_decompressedStream.Write(buffer, 0, size);
@@ -105,7 +105,7 @@ namespace Lifelong.BusinessTier
                 // Rewinds to the start so the caller reads from the first byte rather than from
                 // the end of the buffer.
                 m_decompressedStream.Seek(0, System.IO.SeekOrigin.Begin);
-                DecompressedStream.Close();
+                gzipStream.Close();
 
                 // return the decompressed stream
                 return m_decompressedStream;
