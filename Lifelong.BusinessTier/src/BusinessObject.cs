@@ -47,8 +47,7 @@ namespace Lifelong.BusinessTier
             get { return _createdDate; }
             set
             {
-                DateTime? v = value;
-                SetPropertyChanged("CreatedDate", ref _createdDate, ref v);
+                SetPropertyChanged("CreatedDate", ref _createdDate, ref value);
             }
         }
 
@@ -57,8 +56,7 @@ namespace Lifelong.BusinessTier
             get { return _modifiedDate; }
             set
             {
-                DateTime? v = value;
-                SetPropertyChanged("ModifiedDate", ref _modifiedDate, ref v);
+                SetPropertyChanged("ModifiedDate", ref _modifiedDate, ref value);
             }
         }
 
@@ -67,10 +65,9 @@ namespace Lifelong.BusinessTier
             get { return _isSelected; }
             set
             {
-                bool v = value;
                 // Passing false keeps selection out of ChangedItems, but the object is still
                 // marked changed.
-                SetPropertyChanged("IsSelected", ref _isSelected, ref v, false);
+                SetPropertyChanged("IsSelected", ref _isSelected, ref value, false);
             }
         }
 
