@@ -28,10 +28,10 @@ namespace Lifelong.Silverlight.UserControls
         public CropDraw()
         {
             InitializeComponent();
-            this.Loaded += new RoutedEventHandler(ImageDraw_Loaded);
+            this.Loaded += new RoutedEventHandler(CropDraw_Loaded);
         }
 
-        public void ImageDraw_Loaded(object sender, RoutedEventArgs e)
+        public void CropDraw_Loaded(object sender, RoutedEventArgs e)
         {
             Initialize();
         }
@@ -247,7 +247,7 @@ namespace Lifelong.Silverlight.UserControls
         /// The shape is re-inserted just before the last child, which puts it above the image but
         /// below whatever was last. Then the drag starts.
         /// </summary>
-        private void ellpise_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        private void ellipse_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             Ellipse ell = (Ellipse)sender;
             ImageCanvas.Children.Remove(ell);
@@ -378,7 +378,7 @@ namespace Lifelong.Silverlight.UserControls
                     _ellipse.Width = 50;
                     _ellipse.Fill = new System.Windows.Media.SolidColorBrush(System.Windows.Media.Colors.White);
                     _ellipse.Opacity = .5;
-                    _ellipse.MouseLeftButtonDown += new MouseButtonEventHandler(ellpise_MouseLeftButtonDown);
+                    _ellipse.MouseLeftButtonDown += new MouseButtonEventHandler(ellipse_MouseLeftButtonDown);
                 }
                 return _ellipse;
             }

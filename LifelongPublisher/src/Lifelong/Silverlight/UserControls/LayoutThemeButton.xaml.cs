@@ -44,11 +44,11 @@ namespace Lifelong.Silverlight.UserControls
         public LayoutThemeButton()
         {
             InitializeComponent();
-            this.Loaded += ImageLibraryButton_Loaded;
+            this.Loaded += LayoutThemeButton_Loaded;
         }
 
 
-        void ImageLibraryButton_Loaded(object sender, RoutedEventArgs e)
+        void LayoutThemeButton_Loaded(object sender, RoutedEventArgs e)
         {
             var ListBoxItem = UIHelper.FindVisualParent<ListBoxItem>(this);
             LoadButton.Visibility = Visibility.Visible;

@@ -69,7 +69,7 @@ namespace Lifelong.Silverlight.UserControls
         public ProjectThemeButton()
         {
             this.InitializeComponent();
-            this.Loaded += (this.ImageLibraryButton_Loaded);
+            this.Loaded += (this.ProjectThemeButton_Loaded);
         }
 
         /// <summary>
@@ -89,7 +89,7 @@ namespace Lifelong.Silverlight.UserControls
         }
 
         /// <summary>
-        /// The image library button_ loaded.
+        /// The project theme button_ loaded.
         /// </summary>
         /// <param name="sender">
         /// The sender.
@@ -97,7 +97,7 @@ namespace Lifelong.Silverlight.UserControls
         /// <param name="e">
         /// The e.
         /// </param>
-        private void ImageLibraryButton_Loaded(object sender, RoutedEventArgs e)
+        private void ProjectThemeButton_Loaded(object sender, RoutedEventArgs e)
         {
             var item = UIHelper.FindVisualParent<ListBoxItem>(this);
             // In my-theme mode, Delete is always shown and Add never is. Load appears only when a

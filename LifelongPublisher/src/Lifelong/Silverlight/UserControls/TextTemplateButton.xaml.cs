@@ -24,12 +24,12 @@ namespace Lifelong.Silverlight.UserControls
         {
             InitializeComponent();
 
-            Loaded += ImageLibraryButton_Loaded;
-            MouseEnter += ImageLibraryButton_MouseEnter;
-            MouseLeave += ImageLibraryButton_MouseLeave;
+            Loaded += TextTemplateButton_Loaded;
+            MouseEnter += TextTemplateButton_MouseEnter;
+            MouseLeave += TextTemplateButton_MouseLeave;
         }
 
-        private void ImageLibraryButton_MouseLeave(object sender, System.Windows.Input.MouseEventArgs e)
+        private void TextTemplateButton_MouseLeave(object sender, System.Windows.Input.MouseEventArgs e)
         {
             // Clear only if this is still the current button. A Leave that arrives after another
             // button's Enter must not undo that Enter.
@@ -37,12 +37,12 @@ namespace Lifelong.Silverlight.UserControls
                 CurrentButton = null;
         }
 
-        private void ImageLibraryButton_MouseEnter(object sender, System.Windows.Input.MouseEventArgs e)
+        private void TextTemplateButton_MouseEnter(object sender, System.Windows.Input.MouseEventArgs e)
         {
             CurrentButton = this;
         }
 
-        private void ImageLibraryButton_Loaded(object sender, RoutedEventArgs e)
+        private void TextTemplateButton_Loaded(object sender, RoutedEventArgs e)
         {
             // Both parents are found through the visual tree. If the button is not inside a
             // ListBoxItem inside a TextLibrary, nothing is set up and the XAML defaults stay.
