@@ -15,7 +15,7 @@ namespace Lifelong.Silverlight.UserControls
     /// </summary>
     public partial class ImageLibrary : UserControl, ILibrary
     {
-        DragDropManager<Image> Items;
+        DragDropManager<Image> dragDropManager;
 
         /// <summary>
         /// IsEditable, IsMyMode and CurrentMediaType are set before the control loads; the first
@@ -42,9 +42,9 @@ namespace Lifelong.Silverlight.UserControls
         /// </summary>
         public void Search()
         {
-            var _imageLibrary = new MediaItems();
-            _imageLibrary.Loaded += this.mediaItems_Loaded;
-            _imageLibrary.ReadBySearch("%" + this.KeywordTextBox.Text.Trim() + "%", Guid.Empty, this.CurrentMediaType, UIHelper.CurrentCustomer.CustomerId, this.IsMyMode);
+            var mediaItems = new MediaItems();
+            mediaItems.Loaded += this.mediaItems_Loaded;
+            mediaItems.ReadBySearch("%" + this.KeywordTextBox.Text.Trim() + "%", Guid.Empty, this.CurrentMediaType, UIHelper.CurrentCustomer.CustomerId, this.IsMyMode);
         }
 
         public bool CheckEditable()
@@ -76,8 +76,8 @@ namespace Lifelong.Silverlight.UserControls
 
         private void ImageLibrary_Loaded(object sender, RoutedEventArgs e)
         {
-            this.Items = new DragDropManager<Image>(this.MediaItemList);
-            this.Items.CurrentDesignType = this.CurrentMediaType == MediaItem.MediaTypes.Shape ? CanvasItem.DesignType.Shape : CanvasItem.DesignType.Image;
+            this.dragDropManager = new DragDropManager<Image>(this.MediaItemList);
+            this.dragDropManager.CurrentDesignType = this.CurrentMediaType == MediaItem.MediaTypes.Shape ? CanvasItem.DesignType.Shape : CanvasItem.DesignType.Image;
             // Becomes null when this control is not the direct content of a Window.
             UIHelper.CurrentWindow = this.Parent as Window;
             this.Search();

@@ -111,9 +111,9 @@ namespace Lifelong.Silverlight.UserControls
         /// </summary>
         private void ImageLibraryButtonSTL_Loaded(object sender, RoutedEventArgs e)
         {
-            var ListBoxItem = UIHelper.FindVisualParent<ListBoxItem>(this);
+            var listBoxItem = UIHelper.FindVisualParent<ListBoxItem>(this);
 
-            if (ListBoxItem == null)
+            if (listBoxItem == null)
                 return;
 
             if (CurrentLibrary == null)
@@ -154,22 +154,22 @@ namespace Lifelong.Silverlight.UserControls
                 MainButton.Content = "Select";
             }
 
-            var newdata = (ListBoxItem.DataContext as MediaItemGroup);
+            var mediaItemGroup = (listBoxItem.DataContext as MediaItemGroup);
             // A null or non-numeric Tag throws here and the tile stays unpopulated.
             try
             {
-                int id = int.Parse(Tag.ToString());
-                if (ListBoxItem.Style == null)
+                int index = int.Parse(Tag.ToString());
+                if (listBoxItem.Style == null)
                 {
-                    ListBoxItem.Style =
+                    listBoxItem.Style =
                         Application.Current.Resources["ListBoxItemStyleTransparent"] as Style;
                 }
 
-                if (newdata != null)
+                if (mediaItemGroup != null)
                 {
-                    if (newdata.Count > id)
+                    if (mediaItemGroup.Count > index)
                     {
-                        MediaItem = newdata[id];
+                        MediaItem = mediaItemGroup[index];
                         Image.Tag = MediaItem;
                         MouseLeftButtonUp += ImageLibraryButtonSTL_MouseLeftButtonUp;
 
@@ -177,11 +177,11 @@ namespace Lifelong.Silverlight.UserControls
                         {
                             // FileSize is in bytes and 1048576 is 1024 × 1024, so 2621440 bytes
                             // shows as "2.50 MB".
-                            this.NameTextBox.Text = ((double)newdata[id].FileSize / 1048576).ToString("N2") + " MB " + newdata[id].MediaName;
+                            this.NameTextBox.Text = ((double)mediaItemGroup[index].FileSize / 1048576).ToString("N2") + " MB " + mediaItemGroup[index].MediaName;
                         }
                         else
                         {
-                            this.NameTextBox.Text = newdata[id].MediaName;
+                            this.NameTextBox.Text = mediaItemGroup[index].MediaName;
                         }
 
                         if (MediaItem.IsAdded)
@@ -195,7 +195,7 @@ namespace Lifelong.Silverlight.UserControls
                         // ThreadingImageDownload.
                         thr = new Thread(this.ThreadingImageDownload);
 
-                        thr.Name = "Serial Images load " + id.ToString();
+                        thr.Name = "Serial Images load " + index.ToString();
 
                         thr.Start();
                     }
@@ -240,10 +240,10 @@ namespace Lifelong.Silverlight.UserControls
             }
 
             bool exception = false;
-            BitmapImage imgsource2 = null;
+            BitmapImage requestedImage = null;
 
             // BitmapImage and the Image control belong to the UI thread. Invoke blocks, so
-            // imgsource2 and exception are set once it returns.
+            // requestedImage and exception are set once it returns.
             this.Dispatcher.Invoke(new Action(() =>
                                                   {
                                                       try
@@ -259,7 +259,7 @@ namespace Lifelong.Silverlight.UserControls
 
                                                           this.Visibility = Visibility.Visible;
 
-                                                          imgsource2 = imgsource;
+                                                          requestedImage = imgsource;
                                                       }
                                                       catch (Exception)
                                                       {
@@ -297,7 +297,7 @@ namespace Lifelong.Silverlight.UserControls
             {
                 this.Dispatcher.Invoke(new Action(() =>
                 {
-                    isdownloading = imgsource2.IsDownloading;
+                    isdownloading = requestedImage.IsDownloading;
                 }), null);
 
                 if (isdownloading)
@@ -387,9 +387,9 @@ namespace Lifelong.Silverlight.UserControls
                     new SolidColorBrush(Colors.White);
             }
 
-            var ListBoxItem = UIHelper.FindVisualParent<ListBoxItem>(this);
-            var PhotoLibrary = UIHelper.FindVisualParent<ImageLibrary>(this);
-            var mi = (ListBoxItem.DataContext as MediaItemGroup)[int.Parse(Tag.ToString())];
+            var listBoxItem = UIHelper.FindVisualParent<ListBoxItem>(this);
+            var imageLibrary = UIHelper.FindVisualParent<ImageLibrary>(this);
+            var mi = (listBoxItem.DataContext as MediaItemGroup)[int.Parse(Tag.ToString())];
 
             LayoutRoot.Background = new SolidColorBrush(Color.FromArgb(255, 203, 230, 239));
 
@@ -400,12 +400,12 @@ namespace Lifelong.Silverlight.UserControls
         {
             if (IsEditable)
             {
-                var ListBoxItem = UIHelper.FindVisualParent<ListBoxItem>(this);
-                var PhotoLibrary = UIHelper.FindVisualParent<ImageLibrary>(this);
-                var newdata = (ListBoxItem.DataContext as MediaItemGroup);
+                var listBoxItem = UIHelper.FindVisualParent<ListBoxItem>(this);
+                var imageLibrary = UIHelper.FindVisualParent<ImageLibrary>(this);
+                var mediaItemGroup = (listBoxItem.DataContext as MediaItemGroup);
 
                 MediaItem mi = null;
-                mi = newdata[int.Parse(Tag.ToString())];
+                mi = mediaItemGroup[int.Parse(Tag.ToString())];
 
                 ImageEdit oImageEditWindow = new ImageEdit
                 {

@@ -50,19 +50,19 @@ namespace Lifelong.Silverlight.UserControls
 
         void LayoutThemeButton_Loaded(object sender, RoutedEventArgs e)
         {
-            var ListBoxItem = UIHelper.FindVisualParent<ListBoxItem>(this);
+            var listBoxItem = UIHelper.FindVisualParent<ListBoxItem>(this);
             LoadButton.Visibility = Visibility.Visible;
 
-            if (ListBoxItem == null)
+            if (listBoxItem == null)
                 return;
 
-            var project = ListBoxItem.DataContext as Project;
+            var project = listBoxItem.DataContext as Project;
             // The tile binds directly to the Project held by its ListBoxItem.
             this.DataContext = project;
 
-            if (ListBoxItem.Style == null)
+            if (listBoxItem.Style == null)
             {
-                ListBoxItem.Style =
+                listBoxItem.Style =
                     Application.Current.Resources["ListBoxItemStyleTransparent"] as Style;
             }
 
@@ -96,8 +96,8 @@ namespace Lifelong.Silverlight.UserControls
                 var lbi = UIHelper.FindVisualParent<ListBoxItem>(this);
                 var project = lbi.DataContext as Project;
 
-                LayoutLibrary ll = UIHelper.FindVisualParent<LayoutLibrary>(this);
-                ll.CurrentProject.SaveText(project.ProjectId);
+                LayoutLibrary layoutLibrary = UIHelper.FindVisualParent<LayoutLibrary>(this);
+                layoutLibrary.CurrentProject.SaveText(project.ProjectId);
             DispatcherTimer dt = new DispatcherTimer();
             dt.Interval = new TimeSpan(0, 0, 2);
             dt.Tick += new EventHandler(timer_Tick);
@@ -150,17 +150,17 @@ namespace Lifelong.Silverlight.UserControls
             try
             {
                 ((DispatcherTimer)sender).Stop();
-                LayoutLibrary ll = UIHelper.FindVisualParent<LayoutLibrary>(this);
-                ll.LayoutSet = true;
+                LayoutLibrary layoutLibrary = UIHelper.FindVisualParent<LayoutLibrary>(this);
+                layoutLibrary.LayoutSet = true;
                 // Clearing first means the next assignment always changes the value, even when the
                 // same project is assigned again.
                 UIHelper.ProjectObjects.Project = null;
-                UIHelper.ProjectObjects.Project = ll.CurrentProject;
+                UIHelper.ProjectObjects.Project = layoutLibrary.CurrentProject;
                 Mouse.OverrideCursor = null;
 
-                if (ll != null)
+                if (layoutLibrary != null)
                 {
-                    ll.Close();
+                    layoutLibrary.Close();
                 }
             }
             catch { }
@@ -176,8 +176,8 @@ namespace Lifelong.Silverlight.UserControls
 
         private void DeleteButton_Click(object sender, RoutedEventArgs e)
         {
-            var ListBoxItem = UIHelper.FindVisualParent<ListBoxItem>(this);
-            var project = ListBoxItem.DataContext as Project;
+            var listBoxItem = UIHelper.FindVisualParent<ListBoxItem>(this);
+            var project = listBoxItem.DataContext as Project;
             project.Delete();
             ListBox _lb = UIHelper.FindVisualParent<ListBox>(this);
             if (_lb != null)

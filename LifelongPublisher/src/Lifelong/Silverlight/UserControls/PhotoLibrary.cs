@@ -41,9 +41,9 @@ public partial class PhotoLibrary : UserControl, ILibrary
         /// </summary>
         public void Search()
         {
-            var _imageLibrary = new MediaItems();
-            _imageLibrary.Loaded += this.mediaItems_Loaded;
-            _imageLibrary.ReadBySearch("%", UIHelper.PersonObjects.Person.PersonId, this.CurrentMediaType, Guid.Empty, false);
+            var mediaItems = new MediaItems();
+            mediaItems.Loaded += this.mediaItems_Loaded;
+            mediaItems.ReadBySearch("%", UIHelper.PersonObjects.Person.PersonId, this.CurrentMediaType, Guid.Empty, false);
         }
 
         public bool CheckEditable()
@@ -65,7 +65,7 @@ public partial class PhotoLibrary : UserControl, ILibrary
         }
         
         public MediaItem.MediaTypes CurrentMediaType = MediaItem.MediaTypes.Photo;
-        DragDropManager<Image> Items;
+        DragDropManager<Image> dragDropManager;
 
         private void mediaItems_Loaded(object sender, EventArgs e)
         {
@@ -77,8 +77,8 @@ public partial class PhotoLibrary : UserControl, ILibrary
 
         private void PhotoLibrary_Loaded(object sender, RoutedEventArgs e)
         {
-            this.Items = new DragDropManager<Image>(this.MediaItemList);
-            this.Items.CurrentDesignType = CanvasItem.DesignType.Image;
+            this.dragDropManager = new DragDropManager<Image>(this.MediaItemList);
+            this.dragDropManager.CurrentDesignType = CanvasItem.DesignType.Image;
             // Becomes null when this control is not the direct content of a Window.
             UIHelper.CurrentWindow = this.Parent as Window;
             this.Search();

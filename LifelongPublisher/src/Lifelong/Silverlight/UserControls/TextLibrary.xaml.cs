@@ -12,7 +12,7 @@ namespace Lifelong.Silverlight.UserControls
     /// </summary>
     public partial class TextLibrary : Window
     {
-        DragDropManager<TextBlock> Items;
+        DragDropManager<TextBlock> dragDropManager;
 
         public TextLibrary()
         {
@@ -28,8 +28,8 @@ namespace Lifelong.Silverlight.UserControls
         private void TextLibrary_Loaded(object sender, RoutedEventArgs e)
         {
             // A tile keeps its MediaItem in the Tag of its name, so the name is what is dragged.
-            Items = new DragDropManager<TextBlock>(TextListBox);
-            Items.CurrentDesignType = CanvasItem.DesignType.Text;
+            dragDropManager = new DragDropManager<TextBlock>(TextListBox);
+            dragDropManager.CurrentDesignType = CanvasItem.DesignType.Text;
             UIHelper.CurrentWindow = this;
             Search();
         }

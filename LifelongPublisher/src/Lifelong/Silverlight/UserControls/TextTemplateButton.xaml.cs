@@ -47,14 +47,14 @@ namespace Lifelong.Silverlight.UserControls
             // Both parents are found through the visual tree. If the button is not inside a
             // ListBoxItem inside a TextLibrary, nothing is set up and the XAML defaults stay.
             ListBoxItem listboxItem = UIHelper.FindVisualParent<ListBoxItem>(this);
-            TextLibrary imageLibrary = UIHelper.FindVisualParent<TextLibrary>(this);
-            if (listboxItem == null || imageLibrary == null)
+            TextLibrary textLibrary = UIHelper.FindVisualParent<TextLibrary>(this);
+            if (listboxItem == null || textLibrary == null)
                 return;
 
             MediaItem = listboxItem.DataContext as MediaItem;
             // In my-mode the user may edit and delete their own items. Otherwise admins get Edit
             // and Delete, and customers get only Add.
-            if (imageLibrary.CheckMyMode())
+            if (textLibrary.CheckMyMode())
             {
                 DeleteButton.Visibility = Visibility.Visible;
                 EditButton.Visibility = Visibility.Visible;
@@ -62,9 +62,9 @@ namespace Lifelong.Silverlight.UserControls
             }
             else
             {
-                DeleteButton.Visibility = imageLibrary.CheckAdmin() ? Visibility.Visible : Visibility.Collapsed;
-                EditButton.Visibility = imageLibrary.CheckAdmin() ? Visibility.Visible : Visibility.Collapsed;
-                AddButton.Visibility = imageLibrary.CheckAdmin() ? Visibility.Collapsed : Visibility.Visible;
+                DeleteButton.Visibility = textLibrary.CheckAdmin() ? Visibility.Visible : Visibility.Collapsed;
+                EditButton.Visibility = textLibrary.CheckAdmin() ? Visibility.Visible : Visibility.Collapsed;
+                AddButton.Visibility = textLibrary.CheckAdmin() ? Visibility.Collapsed : Visibility.Visible;
             }
             if (MediaItem != null)
             {
@@ -101,7 +101,7 @@ namespace Lifelong.Silverlight.UserControls
                 CurrentSelectedButton.LayoutRoot.Background = new SolidColorBrush(Colors.White);
 
             ListBoxItem listboxItem = UIHelper.FindVisualParent<ListBoxItem>(this);
-            TextLibrary imageLibrary = UIHelper.FindVisualParent<TextLibrary>(this);
+            TextLibrary textLibrary = UIHelper.FindVisualParent<TextLibrary>(this);
             MediaItem item = listboxItem.DataContext as MediaItem;
             // White at the top of this handler matches the LayoutRoot background in the XAML, so
             // the previous selection returns to its unselected look.
@@ -112,18 +112,18 @@ namespace Lifelong.Silverlight.UserControls
         private void EditButton_Click(object sender, RoutedEventArgs e)
         {
             ListBoxItem listboxItem = UIHelper.FindVisualParent<ListBoxItem>(this);
-            TextLibrary imageLibrary = UIHelper.FindVisualParent<TextLibrary>(this);
+            TextLibrary textLibrary = UIHelper.FindVisualParent<TextLibrary>(this);
             MediaItem item = listboxItem.DataContext as MediaItem;
             LifelongWpf.UserControls.TextEdit textEdit = new LifelongWpf.UserControls.TextEdit() { Title = "Edit Text", Width = 710, Height = 500, MediaItem = item };
             // ShowDialog blocks, so the list is searched again only after the editor closes.
             textEdit.ShowDialog();
-            imageLibrary.Search();
+            textLibrary.Search();
         }
 
         private void AddButton_Click(object sender, RoutedEventArgs e)
         {
             ListBoxItem listboxItem = UIHelper.FindVisualParent<ListBoxItem>(this);
-            TextLibrary imageLibrary = UIHelper.FindVisualParent<TextLibrary>(this);
+            TextLibrary textLibrary = UIHelper.FindVisualParent<TextLibrary>(this);
             MediaItem item = listboxItem.DataContext as MediaItem;
             // This creates a fresh link record between the current customer and the shared item.
             // The list is not reloaded; only this button changes to Added.
@@ -138,10 +138,10 @@ namespace Lifelong.Silverlight.UserControls
             if (MessageBox.Show("Are you sure you want to delete this template?", "Delete", System.Windows.MessageBoxButton.YesNo, System.Windows.MessageBoxImage.Question, System.Windows.MessageBoxResult.No) == System.Windows.MessageBoxResult.Yes)
             {
                 ListBoxItem listboxItem = UIHelper.FindVisualParent<ListBoxItem>(this);
-                TextLibrary imageLibrary = UIHelper.FindVisualParent<TextLibrary>(this);
+                TextLibrary textLibrary = UIHelper.FindVisualParent<TextLibrary>(this);
                 // Admins delete the shared item itself. Customers delete only their link to it,
                 // matched by MediaItemId and CustomerId.
-                if (imageLibrary.CheckAdmin())
+                if (textLibrary.CheckAdmin())
                 {
                     MediaItem item = listboxItem.DataContext as MediaItem;
                     item.Delete();
@@ -152,7 +152,7 @@ namespace Lifelong.Silverlight.UserControls
                     CustomerMediaItem cm = new CustomerMediaItem() { MediaItemId = this.MediaItem.MediaItemId, CustomerId = UIHelper.CurrentCustomer.CustomerId };
                     cm.Delete();
                 }
-                imageLibrary.Search();
+                textLibrary.Search();
             }
         }
 
