@@ -198,13 +198,13 @@ namespace Lifelong.Silverlight.UserControls
             this.ClearAdorner();
             this.SetupAdorner();
 
-            Ellipse e1 = this.Ellipse;
-            ImageCanvas.Children.Add(e1);
+            Ellipse ellipse = this.Ellipse;
+            ImageCanvas.Children.Add(ellipse);
 
-            AdornedObject ao = new AdornedObject(e1, 5, 5, 0);
+            AdornedObject ao = new AdornedObject(ellipse, 5, 5, 0);
             // The tag holds the AdornedObject so the mouse handler can re-attach the adorner when
             // the shape is clicked.
-            e1.Tag = ao;
+            ellipse.Tag = ao;
 
             if (!ImageCanvas.Children.Contains(_adorner))
             {

@@ -194,7 +194,7 @@ namespace Lifelong.Silverlight.UserControls
         /// </summary>
         private void PremierCircleButton_Click(object sender, RoutedEventArgs e)
         {
-            this.RectButton2.IsChecked = false;
+            this.PremierRectButton.IsChecked = false;
 
             _photoCanvas.CurrentShapeControl.MediaItemId = ShapeCanvasItemControl.EllipseId;
             _photoCanvas.CurrentShapeControl.LoadMedia();
@@ -203,7 +203,7 @@ namespace Lifelong.Silverlight.UserControls
         }
         private void PremierRectButton_Click(object sender, RoutedEventArgs e)
         {
-            this.CircleButton2.IsChecked = false;
+            this.PremierCircleButton.IsChecked = false;
             _photoCanvas.CurrentShapeControl.MediaItemId = ShapeCanvasItemControl.RectangleId;
             _photoCanvas.CurrentShapeControl.LoadMedia();
 

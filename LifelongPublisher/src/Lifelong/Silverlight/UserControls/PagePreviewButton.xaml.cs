@@ -90,15 +90,15 @@ namespace Lifelong.Silverlight.UserControls
         /// <summary>
         /// The bind image.
         /// </summary>
-        /// <param name="_reflectedImage">
-        /// The _reflected image.
+        /// <param name="pageImage">
+        /// The page image.
         /// </param>
-        public void BindImage(BitmapSource _reflectedImage)
+        public void BindImage(BitmapSource pageImage)
         {
             // A null source is ignored, so the tile keeps whatever image it already shows.
-            if (this.Image != null && _reflectedImage != null)
+            if (this.Image != null && pageImage != null)
             {
-                this.Image.Source = _reflectedImage;
+                this.Image.Source = pageImage;
             }
         }
 
@@ -170,9 +170,9 @@ namespace Lifelong.Silverlight.UserControls
 
             // A BitmapImage built from an absolute URI downloads asynchronously, so the image
             // appears after the tile is shown.
-            var bitmap4 = new BitmapImage(url);
+            var bitmap = new BitmapImage(url);
             this.Image.Stretch = Stretch.Uniform;
-            this.Image.Source = bitmap4;
+            this.Image.Source = bitmap;
         }
 
         /// <summary>

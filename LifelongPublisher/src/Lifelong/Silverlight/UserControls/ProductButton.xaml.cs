@@ -81,9 +81,9 @@ namespace Lifelong.Silverlight.UserControls
 
             // Example: ShortName "X" loads /LifelongPublisher;component/Assets/Images/X.png from
             // the application's resources.
-            var bitmap4 = new BitmapImage(new System.Uri("/LifelongPublisher;component/Assets/Images/" + p.ShortName + ".png", System.UriKind.Relative));
+            var bitmap = new BitmapImage(new System.Uri("/LifelongPublisher;component/Assets/Images/" + p.ShortName + ".png", System.UriKind.Relative));
             this.Image.Stretch = Stretch.Uniform;
-            this.Image.SetValue(System.Windows.Controls.Image.SourceProperty, bitmap4);
+            this.Image.SetValue(System.Windows.Controls.Image.SourceProperty, bitmap);
             this.Visibility = Visibility.Visible;            
         }
 

@@ -78,8 +78,8 @@ namespace Lifelong.Silverlight.UserControls
 
         private void EditCustomers_Click(object sender, RoutedEventArgs e)
         {
-            LifelongWpf.CustomerAccounts al = new LifelongWpf.CustomerAccounts();
-            al.ShowDialog();
+            LifelongWpf.CustomerAccounts customerAccounts = new LifelongWpf.CustomerAccounts();
+            customerAccounts.ShowDialog();
         }
 
     }

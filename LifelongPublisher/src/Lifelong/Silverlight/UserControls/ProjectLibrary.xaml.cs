@@ -129,12 +129,12 @@ namespace Lifelong.Silverlight.UserControls
         void _categories_Loaded(object sender, EventArgs e)
         {
             List<Category> toRemove = new List<Category>();
-            Category toRemove2 = null;
+            Category prePrinted = null;
             foreach (Category cat in _categories as Categories)
             {
                 if (cat.CategoryName == "Pre-Printed")
                 {
-                    toRemove2 = cat;
+                    prePrinted = cat;
                 }
                 if (cat.CategoryName != "Backgrounds" && cat.CategoryName != "_Templates")
                 {
@@ -149,7 +149,7 @@ namespace Lifelong.Silverlight.UserControls
                     _categories.Remove(cat);
                 }
             }
-            _categories.Remove(toRemove2);
+            _categories.Remove(prePrinted);
             if (UIHelper.Designer.PromptWizard && !UIHelper.CurrentCustomer.IsAdmin)
             {
                 // In the prompt wizard, non-admins do not see categories whose names begin with an
@@ -197,8 +197,8 @@ namespace Lifelong.Silverlight.UserControls
             this.SelectedCategories.Clear();
             // The grid template binds Tag to CategoryId, so it holds a Guid. The list is cleared
             // first, so it holds only this one category.
-            Guid bob = (Guid)button.Tag;
-            SelectedCategories.Add(bob);
+            Guid categoryId = (Guid)button.Tag;
+            SelectedCategories.Add(categoryId);
             Search();
         }
 

@@ -163,9 +163,9 @@ namespace Lifelong.Silverlight.UserControls
             this.ProjectTextBlock.Text = project.ProjectName;
             // Theme images are keyed by project id alone, with no size parameter.
             var url = new Uri(UIHelper.RootUrl + string.Format("/Getimage.aspx?image={0}", project.ProjectId));
-            var bitmap4 = new BitmapImage(url);
+            var bitmap = new BitmapImage(url);
             this.Image.Stretch = Stretch.Uniform;
-            this.Image.SetValue(System.Windows.Controls.Image.SourceProperty, bitmap4);            
+            this.Image.SetValue(System.Windows.Controls.Image.SourceProperty, bitmap);            
             this.Visibility = Visibility.Visible;            
         }
 
