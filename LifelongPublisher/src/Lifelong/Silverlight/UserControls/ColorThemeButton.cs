@@ -37,8 +37,7 @@ namespace Lifelong.Silverlight.UserControls
                         try
                         {
                             this.NameTextBox.Text = _mediaItem.MediaName;
-                            Brush myBrush = new SolidColorBrush(MediaHelper.GetColorFromString(_mediaItem.Effect));
-                            this.Rect.Fill = myBrush;
+                            this.Rect.Fill = new SolidColorBrush(MediaHelper.GetColorFromString(_mediaItem.Effect));
                         }
                         catch
                         {

@@ -325,12 +325,12 @@ namespace Lifelong.Silverlight.UserControls
                 {
                     // The inside radio button decides whether the area inside or outside the shape
                     // is kept.
-                    RectangleCropTask cropTask = new RectangleCropTask(Convert.ToInt32(x), Convert.ToInt32(y), Convert.ToInt32(_adorner.Height), Convert.ToInt32(_adorner.Width), (bool)CropSectionInsideRadioButton.IsChecked);
+                    RectangleCropTask cropTask = new RectangleCropTask(x, y, Convert.ToInt32(_adorner.Height), Convert.ToInt32(_adorner.Width), (bool)CropSectionInsideRadioButton.IsChecked);
                     image = cropTask.ApplyEffect((BitmapSource)(ImageControl.Source));
                 }
                 else
                 {
-                    CircleCropTask cropTask = new CircleCropTask(Convert.ToInt32(x), Convert.ToInt32(y), Convert.ToInt32(_adorner.Height), Convert.ToInt32(_adorner.Width), (bool)CropSectionInsideRadioButton.IsChecked);
+                    CircleCropTask cropTask = new CircleCropTask(x, y, Convert.ToInt32(_adorner.Height), Convert.ToInt32(_adorner.Width), (bool)CropSectionInsideRadioButton.IsChecked);
                     image = cropTask.ApplyEffect((BitmapSource)(ImageControl.Source));
                 }
                 this.ImageControl.Source = image;

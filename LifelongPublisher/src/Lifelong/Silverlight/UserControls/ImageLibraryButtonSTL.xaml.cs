@@ -293,7 +293,7 @@ namespace Lifelong.Silverlight.UserControls
             int k = 0;
             // The body runs at most once. If the image is still downloading, the events release
             // the slot; otherwise it is released here.
-            while (isdownloading != true)
+            while (!isdownloading)
             {
                 this.Dispatcher.Invoke(new Action(() =>
                 {

@@ -71,7 +71,7 @@ namespace Lifelong.Silverlight.UserControls
 
         void projects_Loaded(object sender, EventArgs e)
         {
-            if (_masterMode == false)
+            if (!_masterMode)
             {
                 if ((sender as Lifelong.BusinessTier.Projects).Count == 0)
                 {

@@ -63,7 +63,7 @@ namespace Lifelong.Silverlight.UserControls
                 PersonFieldValue personFieldValue = UIHelper.PersonObjects.PersonFieldValues.Where(pfv => pfv.PersonFieldId == personField.PersonFieldId).FirstOrDefault();
                 if (!object.ReferenceEquals(personFieldValue, null))
                 {
-                    personFieldValue.Value = FieldValue.ToString();
+                    personFieldValue.Value = FieldValue;
                 }
                 else
                 {
@@ -71,7 +71,7 @@ namespace Lifelong.Silverlight.UserControls
                     personFieldValue.PersonFieldId = personField.PersonFieldId;
                     personFieldValue.PersonId = UIHelper.PersonObjects.Person.PersonId;
                     personFieldValue.PersonFieldValueId = Guid.NewGuid();
-                    personFieldValue.Value = FieldValue.ToString();
+                    personFieldValue.Value = FieldValue;
                     UIHelper.PersonObjects.PersonFieldValues.Add(personFieldValue);
                 }
             }

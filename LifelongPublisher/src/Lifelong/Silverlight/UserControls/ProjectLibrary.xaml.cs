@@ -130,7 +130,7 @@ namespace Lifelong.Silverlight.UserControls
         {
             List<Category> toRemove = new List<Category>();
             Category prePrinted = null;
-            foreach (Category cat in _categories as Categories)
+            foreach (Category cat in _categories)
             {
                 if (cat.CategoryName == "Pre-Printed")
                 {
@@ -191,9 +191,8 @@ namespace Lifelong.Silverlight.UserControls
             DoSearch(sender as RadButton);
         }
 
-        private void DoSearch(RadButton sender)
+        private void DoSearch(RadButton button)
         {
-            RadButton button = sender as RadButton;
             this.SelectedCategories.Clear();
             // The grid template binds Tag to CategoryId, so it holds a Guid. The list is cleared
             // first, so it holds only this one category.

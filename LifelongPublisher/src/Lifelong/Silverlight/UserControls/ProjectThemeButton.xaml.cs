@@ -217,8 +217,7 @@ namespace Lifelong.Silverlight.UserControls
             }
             else
             {
-                var productId = project.ProductId;
-                SetCurrentProduct(productId);                
+                SetCurrentProduct(project.ProductId);                
                 // The project is set before the designer page is constructed.
                 UIHelper.ProjectObjects.Project = project;                
                 UIHelper.MainWindow.SwitchControl(new DesignerPage());
