@@ -49,7 +49,7 @@ namespace Lifelong.Silverlight.UserControls
             _li.CanvasItemControl.Select(true);
         }
 
-        private void LayerToggleButon_Checked(object sender, RoutedEventArgs e)
+        private void LayerToggleButton_Checked(object sender, RoutedEventArgs e)
         {
            
         }

@@ -185,7 +185,7 @@ namespace Lifelong.Silverlight.UserControls
             this.Close();
         }
 
-        private void MastereButton_Click(object sender, RoutedEventArgs e)
+        private void MasterButton_Click(object sender, RoutedEventArgs e)
         {
             MyThemeMode = false;
             DoSearch(sender as RadButton);
