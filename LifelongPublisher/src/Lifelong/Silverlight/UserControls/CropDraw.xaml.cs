@@ -28,10 +28,10 @@ namespace Lifelong.Silverlight.UserControls
         public CropDraw()
         {
             InitializeComponent();
-            this.Loaded += new RoutedEventHandler(ImageDraw_Loaded);
+            this.Loaded += new RoutedEventHandler(CropDraw_Loaded);
         }
 
-        public void ImageDraw_Loaded(object sender, RoutedEventArgs e)
+        public void CropDraw_Loaded(object sender, RoutedEventArgs e)
         {
             Initialize();
         }
@@ -198,13 +198,13 @@ namespace Lifelong.Silverlight.UserControls
             this.ClearAdorner();
             this.SetupAdorner();
 
-            Ellipse e1 = this.Ellipse;
-            ImageCanvas.Children.Add(e1);
+            Ellipse ellipse = this.Ellipse;
+            ImageCanvas.Children.Add(ellipse);
 
-            AdornedObject ao = new AdornedObject(e1, 5, 5, 0);
+            AdornedObject ao = new AdornedObject(ellipse, 5, 5, 0);
             // The tag holds the AdornedObject so the mouse handler can re-attach the adorner when
             // the shape is clicked.
-            e1.Tag = ao;
+            ellipse.Tag = ao;
 
             if (!ImageCanvas.Children.Contains(_adorner))
             {
@@ -247,7 +247,7 @@ namespace Lifelong.Silverlight.UserControls
         /// The shape is re-inserted just before the last child, which puts it above the image but
         /// below whatever was last. Then the drag starts.
         /// </summary>
-        private void ellpise_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        private void ellipse_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             Ellipse ell = (Ellipse)sender;
             ImageCanvas.Children.Remove(ell);
@@ -325,12 +325,12 @@ namespace Lifelong.Silverlight.UserControls
                 {
                     // The inside radio button decides whether the area inside or outside the shape
                     // is kept.
-                    RectangleCropTask cropTask = new RectangleCropTask(Convert.ToInt32(x), Convert.ToInt32(y), Convert.ToInt32(_adorner.Height), Convert.ToInt32(_adorner.Width), (bool)CropSectionInsideRadioButton.IsChecked);
+                    RectangleCropTask cropTask = new RectangleCropTask(x, y, Convert.ToInt32(_adorner.Height), Convert.ToInt32(_adorner.Width), (bool)CropSectionInsideRadioButton.IsChecked);
                     image = cropTask.ApplyEffect((BitmapSource)(ImageControl.Source));
                 }
                 else
                 {
-                    CircleCropTask cropTask = new CircleCropTask(Convert.ToInt32(x), Convert.ToInt32(y), Convert.ToInt32(_adorner.Height), Convert.ToInt32(_adorner.Width), (bool)CropSectionInsideRadioButton.IsChecked);
+                    CircleCropTask cropTask = new CircleCropTask(x, y, Convert.ToInt32(_adorner.Height), Convert.ToInt32(_adorner.Width), (bool)CropSectionInsideRadioButton.IsChecked);
                     image = cropTask.ApplyEffect((BitmapSource)(ImageControl.Source));
                 }
                 this.ImageControl.Source = image;
@@ -378,7 +378,7 @@ namespace Lifelong.Silverlight.UserControls
                     _ellipse.Width = 50;
                     _ellipse.Fill = new System.Windows.Media.SolidColorBrush(System.Windows.Media.Colors.White);
                     _ellipse.Opacity = .5;
-                    _ellipse.MouseLeftButtonDown += new MouseButtonEventHandler(ellpise_MouseLeftButtonDown);
+                    _ellipse.MouseLeftButtonDown += new MouseButtonEventHandler(ellipse_MouseLeftButtonDown);
                 }
                 return _ellipse;
             }

@@ -129,12 +129,12 @@ namespace Lifelong.Silverlight.UserControls
         void _categories_Loaded(object sender, EventArgs e)
         {
             List<Category> toRemove = new List<Category>();
-            Category toRemove2 = null;
-            foreach (Category cat in _categories as Categories)
+            Category prePrinted = null;
+            foreach (Category cat in _categories)
             {
                 if (cat.CategoryName == "Pre-Printed")
                 {
-                    toRemove2 = cat;
+                    prePrinted = cat;
                 }
                 if (cat.CategoryName != "Backgrounds" && cat.CategoryName != "_Templates")
                 {
@@ -149,7 +149,7 @@ namespace Lifelong.Silverlight.UserControls
                     _categories.Remove(cat);
                 }
             }
-            _categories.Remove(toRemove2);
+            _categories.Remove(prePrinted);
             if (UIHelper.Designer.PromptWizard && !UIHelper.CurrentCustomer.IsAdmin)
             {
                 // In the prompt wizard, non-admins do not see categories whose names begin with an
@@ -185,20 +185,19 @@ namespace Lifelong.Silverlight.UserControls
             this.Close();
         }
 
-        private void MastereButton_Click(object sender, RoutedEventArgs e)
+        private void MasterButton_Click(object sender, RoutedEventArgs e)
         {
             MyThemeMode = false;
             DoSearch(sender as RadButton);
         }
 
-        private void DoSearch(RadButton sender)
+        private void DoSearch(RadButton button)
         {
-            RadButton button = sender as RadButton;
             this.SelectedCategories.Clear();
             // The grid template binds Tag to CategoryId, so it holds a Guid. The list is cleared
             // first, so it holds only this one category.
-            Guid bob = (Guid)button.Tag;
-            SelectedCategories.Add(bob);
+            Guid categoryId = (Guid)button.Tag;
+            SelectedCategories.Add(categoryId);
             Search();
         }
 

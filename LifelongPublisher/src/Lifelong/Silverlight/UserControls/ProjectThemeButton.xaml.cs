@@ -69,7 +69,7 @@ namespace Lifelong.Silverlight.UserControls
         public ProjectThemeButton()
         {
             this.InitializeComponent();
-            this.Loaded += (this.ImageLibraryButton_Loaded);
+            this.Loaded += (this.ProjectThemeButton_Loaded);
         }
 
         /// <summary>
@@ -89,7 +89,7 @@ namespace Lifelong.Silverlight.UserControls
         }
 
         /// <summary>
-        /// The image library button_ loaded.
+        /// The project theme button_ loaded.
         /// </summary>
         /// <param name="sender">
         /// The sender.
@@ -97,7 +97,7 @@ namespace Lifelong.Silverlight.UserControls
         /// <param name="e">
         /// The e.
         /// </param>
-        private void ImageLibraryButton_Loaded(object sender, RoutedEventArgs e)
+        private void ProjectThemeButton_Loaded(object sender, RoutedEventArgs e)
         {
             var item = UIHelper.FindVisualParent<ListBoxItem>(this);
             // In my-theme mode, Delete is always shown and Add never is. Load appears only when a
@@ -163,9 +163,9 @@ namespace Lifelong.Silverlight.UserControls
             this.ProjectTextBlock.Text = project.ProjectName;
             // Theme images are keyed by project id alone, with no size parameter.
             var url = new Uri(UIHelper.RootUrl + string.Format("/Getimage.aspx?image={0}", project.ProjectId));
-            var bitmap4 = new BitmapImage(url);
+            var bitmap = new BitmapImage(url);
             this.Image.Stretch = Stretch.Uniform;
-            this.Image.SetValue(System.Windows.Controls.Image.SourceProperty, bitmap4);            
+            this.Image.SetValue(System.Windows.Controls.Image.SourceProperty, bitmap);            
             this.Visibility = Visibility.Visible;            
         }
 
@@ -217,8 +217,7 @@ namespace Lifelong.Silverlight.UserControls
             }
             else
             {
-                var productId = project.ProductId;
-                SetCurrentProduct(productId);                
+                SetCurrentProduct(project.ProductId);                
                 // The project is set before the designer page is constructed.
                 UIHelper.ProjectObjects.Project = project;                
                 UIHelper.MainWindow.SwitchControl(new DesignerPage());
