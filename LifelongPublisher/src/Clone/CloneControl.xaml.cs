@@ -38,11 +38,11 @@ namespace Clone
             }
         }
         Ellipse _cursor = new Ellipse();
-        Ellipse _cursor2 = new Ellipse();
-        Ellipse _crossCursor = new Ellipse();
-        Ellipse _crossCursor2 = new Ellipse();
-        Ellipse _crossCursor3 = new Ellipse();
-        Ellipse _crossCursor4 = new Ellipse();
+        Ellipse _cursorOutline = new Ellipse();
+        Ellipse _crossHorizontal = new Ellipse();
+        Ellipse _crossHorizontalOutline = new Ellipse();
+        Ellipse _crossVertical = new Ellipse();
+        Ellipse _crossVerticalOutline = new Ellipse();
 
         int _maskSize = 10;
         double _scale = 1d;
@@ -59,43 +59,43 @@ namespace Clone
             Menu.Visibility = Visibility.Hidden;
             CaptureMouse();
 
-            _crossCursor.Fill = _crossCursor.Stroke = new SolidColorBrush(Colors.White);
-            _crossCursor.Width = 16;
-            _crossCursor.Height = 2;
+            _crossHorizontal.Fill = _crossHorizontal.Stroke = new SolidColorBrush(Colors.White);
+            _crossHorizontal.Width = 16;
+            _crossHorizontal.Height = 2;
 
-            _crossCursor2.Fill = new SolidColorBrush(Colors.Transparent);
-            _crossCursor2.Width = 18;
-            _crossCursor2.Height = 4;
-            _crossCursor2.Stroke = new SolidColorBrush(Colors.Black);
+            _crossHorizontalOutline.Fill = new SolidColorBrush(Colors.Transparent);
+            _crossHorizontalOutline.Width = 18;
+            _crossHorizontalOutline.Height = 4;
+            _crossHorizontalOutline.Stroke = new SolidColorBrush(Colors.Black);
 
-            _crossCursor3.Fill = _crossCursor3.Stroke = new SolidColorBrush(Colors.White);
-            _crossCursor3.Width = 2;
-            _crossCursor3.Height = 16;
+            _crossVertical.Fill = _crossVertical.Stroke = new SolidColorBrush(Colors.White);
+            _crossVertical.Width = 2;
+            _crossVertical.Height = 16;
 
-            _crossCursor4.Fill = new SolidColorBrush(Colors.Transparent);
-            _crossCursor4.Width = 4;
-            _crossCursor4.Height = 18;
-            _crossCursor4.Stroke = new SolidColorBrush(Colors.Black);
+            _crossVerticalOutline.Fill = new SolidColorBrush(Colors.Transparent);
+            _crossVerticalOutline.Width = 4;
+            _crossVerticalOutline.Height = 18;
+            _crossVerticalOutline.Stroke = new SolidColorBrush(Colors.Black);
 
-            _crossCursor.Visibility = _crossCursor2.Visibility = _crossCursor3.Visibility = _crossCursor4.Visibility = Visibility.Hidden;
+            _crossHorizontal.Visibility = _crossHorizontalOutline.Visibility = _crossVertical.Visibility = _crossVerticalOutline.Visibility = Visibility.Hidden;
 
-            _cursor2.ForceCursor = _cursor.ForceCursor = true;
+            _cursorOutline.ForceCursor = _cursor.ForceCursor = true;
 
-            _cursor2.Fill = _cursor.Fill = new SolidColorBrush(Colors.Transparent);
-            _cursor2.Stroke = new SolidColorBrush(Colors.Black);
+            _cursorOutline.Fill = _cursor.Fill = new SolidColorBrush(Colors.Transparent);
+            _cursorOutline.Stroke = new SolidColorBrush(Colors.Black);
             _cursor.Stroke = new SolidColorBrush(Colors.White);
             _cursor.Width = _maskSize * _scale  * 2;
-            _cursor2.Width = _maskSize * _scale  * 2+ 2;
+            _cursorOutline.Width = _maskSize * _scale  * 2+ 2;
             _cursor.Height = _maskSize * _scale  * 2;
-            _cursor2.Height = _maskSize * _scale  * 2+ 2;
-            _cursor2.Visibility = _cursor.Visibility = Visibility.Visible;
+            _cursorOutline.Height = _maskSize * _scale  * 2+ 2;
+            _cursorOutline.Visibility = _cursor.Visibility = Visibility.Visible;
 
             RootCanvas.Children.Add(_cursor);
-            RootCanvas.Children.Add(_cursor2);
-            RootCanvas.Children.Add(_crossCursor);
-            RootCanvas.Children.Add(_crossCursor2);
-            RootCanvas.Children.Add(_crossCursor3);
-            RootCanvas.Children.Add(_crossCursor4);
+            RootCanvas.Children.Add(_cursorOutline);
+            RootCanvas.Children.Add(_crossHorizontal);
+            RootCanvas.Children.Add(_crossHorizontalOutline);
+            RootCanvas.Children.Add(_crossVertical);
+            RootCanvas.Children.Add(_crossVerticalOutline);
         }
 
         double _coeff;
@@ -173,10 +173,10 @@ namespace Clone
                         // Each channel is mixed as a2 + a * (a1 - a2). With a in 0..1 the result
                         // stays in 0..255, so the shifts below cannot spill into the next byte.
                         // Example: a 0.25, source 200 and current 100 give 125.
-                        var ar = (uint)((double)a2 - (double)a * ((double)a2 - (double)a1));
-                        var ra = (uint)((double)r2 - (double)a * ((double)r2 - (double)r1));
-                        var ga = (uint)((double)g2 - (double)a * ((double)g2 - (double)g1));
-                        var ba = (uint)((double)b2 - (double)a * ((double)b2 - (double)b1));
+                        var ar = (uint)((double)a2 - a * ((double)a2 - (double)a1));
+                        var ra = (uint)((double)r2 - a * ((double)r2 - (double)r1));
+                        var ga = (uint)((double)g2 - a * ((double)g2 - (double)g1));
+                        var ba = (uint)((double)b2 - a * ((double)b2 - (double)b1));
 
                         uint sum = ((ar << 24) | (ra << 16) | (ga << 8) | ba);
 
@@ -243,56 +243,56 @@ namespace Clone
             ImageControl.LayoutTransform = new ScaleTransform(_scale, _scale);
 
             _cursor.Height = wh;
-            _cursor2.Height = wh+2;
+            _cursorOutline.Height = wh+2;
             _cursor.Width = wh;
-            _cursor2.Width = wh+2;
+            _cursorOutline.Width = wh+2;
             // The cross is placed in canvas coordinates while maskCX and maskCY are image pixels,
             // so after a zoom the cross no longer marks the source. A new Alt-click is needed
             // before cloning.
             _isMaskDetermined = false;
 
-            _crossCursor.Visibility = _crossCursor2.Visibility = _crossCursor3.Visibility = _crossCursor4.Visibility = Visibility.Hidden;
+            _crossHorizontal.Visibility = _crossHorizontalOutline.Visibility = _crossVertical.Visibility = _crossVerticalOutline.Visibility = Visibility.Hidden;
         }
 
         private void UpdateCrossPosition()
         {
             var p = Mouse.GetPosition(RootCanvas);
 
-            Canvas.SetLeft(_crossCursor, p.X - 9);
-            Canvas.SetTop(_crossCursor, p.Y);
+            Canvas.SetLeft(_crossHorizontal, p.X - 9);
+            Canvas.SetTop(_crossHorizontal, p.Y);
 
-            Canvas.SetLeft(_crossCursor2, p.X - 9);
-            Canvas.SetTop(_crossCursor2, p.Y - 1);
+            Canvas.SetLeft(_crossHorizontalOutline, p.X - 9);
+            Canvas.SetTop(_crossHorizontalOutline, p.Y - 1);
 
-            Canvas.SetLeft(_crossCursor3, p.X - 2);
-            Canvas.SetTop(_crossCursor3, p.Y - 9);
+            Canvas.SetLeft(_crossVertical, p.X - 2);
+            Canvas.SetTop(_crossVertical, p.Y - 9);
 
-            Canvas.SetLeft(_crossCursor4, p.X - 2);
-            Canvas.SetTop(_crossCursor4, p.Y - 9);
+            Canvas.SetLeft(_crossVerticalOutline, p.X - 2);
+            Canvas.SetTop(_crossVerticalOutline, p.Y - 9);
         }
 
         /// <summary>
         /// Moves the cross by the mouse's travel since the stroke began, starting from where the
         /// source was Alt-clicked, so it follows the point being copied.
         /// </summary>
-        private void UpdateCrossPosition2()
+        private void UpdateCrossPositionAtSource()
         {
             var p = Mouse.GetPosition(RootCanvas);
             ddx += (int)(p.X) - prevCX;
             ddy += (int)(p.Y) - prevCY;
            
 
-            Canvas.SetLeft(_crossCursor, startClickX + ddx - 9);
-            Canvas.SetTop(_crossCursor, startClickY + ddy);
+            Canvas.SetLeft(_crossHorizontal, startClickX + ddx - 9);
+            Canvas.SetTop(_crossHorizontal, startClickY + ddy);
 
-            Canvas.SetLeft(_crossCursor2, startClickX + ddx - 9);
-            Canvas.SetTop(_crossCursor2, startClickY + ddy - 1);
+            Canvas.SetLeft(_crossHorizontalOutline, startClickX + ddx - 9);
+            Canvas.SetTop(_crossHorizontalOutline, startClickY + ddy - 1);
 
-            Canvas.SetLeft(_crossCursor3, startClickX + ddx - 2);
-            Canvas.SetTop(_crossCursor3, startClickY + ddy - 9);
+            Canvas.SetLeft(_crossVertical, startClickX + ddx - 2);
+            Canvas.SetTop(_crossVertical, startClickY + ddy - 9);
 
-            Canvas.SetLeft(_crossCursor4, startClickX + ddx - 2);
-            Canvas.SetTop(_crossCursor4, startClickY + ddy - 9);
+            Canvas.SetLeft(_crossVerticalOutline, startClickX + ddx - 2);
+            Canvas.SetTop(_crossVerticalOutline, startClickY + ddy - 9);
 
             prevCX = (int)(p.X);
             prevCY = (int)(p.Y);
@@ -358,12 +358,12 @@ namespace Clone
             {
                 Canvas.SetLeft(_cursor, mP.X - _maskSize * _scale);
                 Canvas.SetTop(_cursor, mP.Y - _maskSize * _scale);
-                Canvas.SetLeft(_cursor2, mP.X - (_maskSize * _scale + 1));
-                Canvas.SetTop(_cursor2, mP.Y - (_maskSize * _scale + 1));
+                Canvas.SetLeft(_cursorOutline, mP.X - (_maskSize * _scale + 1));
+                Canvas.SetTop(_cursorOutline, mP.Y - (_maskSize * _scale + 1));
                 _cursor.Height = _maskSize * _scale * 2;
-                _cursor2.Height = _maskSize * _scale * 2 + 2;
+                _cursorOutline.Height = _maskSize * _scale * 2 + 2;
                 _cursor.Width = _maskSize * _scale * 2;
-                _cursor2.Width = _maskSize * _scale * 2 + 2;
+                _cursorOutline.Width = _maskSize * _scale * 2 + 2;
                 Menu.Visibility = Visibility.Hidden;
             }
             else
@@ -394,7 +394,7 @@ namespace Clone
                     prevCX = (int) (mP.X);
                     prevCY = (int) (mP.Y);
                     ddx = ddy = 0;
-                    UpdateCrossPosition2();
+                    UpdateCrossPositionAtSource();
 
                     // Drawing is queued on the dispatcher, and pB is captured so the dab uses the
                     // click point even if it runs later. The whole buffer is written back after
@@ -417,8 +417,8 @@ namespace Clone
             Point mP = e.GetPosition(RootCanvas);
             Canvas.SetLeft(_cursor, mP.X - _maskSize * _scale);
             Canvas.SetTop(_cursor, mP.Y - _maskSize * _scale);
-            Canvas.SetLeft(_cursor2, mP.X - (_maskSize * _scale + 1));
-            Canvas.SetTop(_cursor2, mP.Y - (_maskSize * _scale + 1));
+            Canvas.SetLeft(_cursorOutline, mP.X - (_maskSize * _scale + 1));
+            Canvas.SetTop(_cursorOutline, mP.Y - (_maskSize * _scale + 1));
 
             if (_altKeyPressed)
             {
@@ -427,7 +427,7 @@ namespace Clone
 
             if (clone && _isMaskDetermined)
             {
-                UpdateCrossPosition2();
+                UpdateCrossPositionAtSource();
 
                 p = e.GetPosition(ImageControl);
 
@@ -461,10 +461,10 @@ namespace Clone
         {
             _maskSize = (int)(MasterDiameterSlider.Value);
             _cursor.Width = _maskSize * 2 * _scale;
-            _cursor2.Width = _maskSize * 2 * _scale + 2;
+            _cursorOutline.Width = _maskSize * 2 * _scale + 2;
             _cursor.Height = _maskSize * 2 * _scale;
-            _cursor2.Height = _maskSize * 2 * _scale + 2;
-            _cursor2.Visibility = _cursor.Visibility = Visibility.Visible;
+            _cursorOutline.Height = _maskSize * 2 * _scale + 2;
+            _cursorOutline.Visibility = _cursor.Visibility = Visibility.Visible;
             ImageControl.Cursor = RootGrid.Cursor = Cursors.None;
             if (!_textChanged)
             {
@@ -586,7 +586,7 @@ namespace Clone
                     _altKeyPressed = true;
                     e.Handled = true;
                     UpdateCrossPosition();
-                    _crossCursor.Visibility = _crossCursor2.Visibility = _crossCursor3.Visibility = _crossCursor4.Visibility = Visibility.Visible;
+                    _crossHorizontal.Visibility = _crossHorizontalOutline.Visibility = _crossVertical.Visibility = _crossVerticalOutline.Visibility = Visibility.Visible;
                 }
             }
         }
@@ -642,19 +642,19 @@ namespace Clone
         private void ZoomTextbox_TextChanged(object sender, TextChangedEventArgs e)
         {
             var zoomValue = new System.Text.RegularExpressions.Regex("[0-9]*").Match(this.ZoomTextbox.Text).Value;
-            int zoomDoubleValue = 1;
-            if (!string.IsNullOrEmpty(zoomValue) && int.TryParse(zoomValue, out zoomDoubleValue) && this.ZoomSlider != null)
+            int zoomPercent = 1;
+            if (!string.IsNullOrEmpty(zoomValue) && int.TryParse(zoomValue, out zoomPercent) && this.ZoomSlider != null)
             {
-                if (zoomDoubleValue < 1) zoomDoubleValue = 1;
-                if (zoomDoubleValue > this.ZoomSlider.Maximum) zoomDoubleValue = (int)this.ZoomSlider.Maximum;
+                if (zoomPercent < 1) zoomPercent = 1;
+                if (zoomPercent > this.ZoomSlider.Maximum) zoomPercent = (int)this.ZoomSlider.Maximum;
                 _textChanged = true;
-                this.ZoomSlider.Value = zoomDoubleValue;
+                this.ZoomSlider.Value = zoomPercent;
                 _textChanged = false;
-                this.ZoomTextbox.Text = zoomDoubleValue.ToString();
+                this.ZoomTextbox.Text = zoomPercent.ToString();
             }
         }
 
-        private void Button_Click_1(object sender, RoutedEventArgs e)
+        private void BrushButton_Click(object sender, RoutedEventArgs e)
         {
             Panel.SetZIndex(Menu, 1000);
             MasterDiameterSlider.Value = _maskSize;
