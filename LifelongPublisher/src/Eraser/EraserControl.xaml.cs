@@ -29,7 +29,7 @@ namespace Eraser
         private int bitmapWidth;
         private BitmapData bmpData;
         private readonly Ellipse _cursor = new Ellipse();
-        private readonly Ellipse _cursor2 = new Ellipse();
+        private readonly Ellipse _cursorOutline = new Ellipse();
         private bool erase;
         private int _maskSize = 10;
         private int offset;
@@ -57,18 +57,18 @@ namespace Eraser
 
             // Two rings, a white one inside a black one a pixel larger on each side, keep the
             // brush outline visible on light and dark areas.
-            _cursor2.ForceCursor = _cursor.ForceCursor = true;
-            _cursor.Fill = _cursor2.Fill = new SolidColorBrush(Colors.Transparent);
-            _cursor2.Stroke = new SolidColorBrush(Colors.Black);
+            _cursorOutline.ForceCursor = _cursor.ForceCursor = true;
+            _cursor.Fill = _cursorOutline.Fill = new SolidColorBrush(Colors.Transparent);
+            _cursorOutline.Stroke = new SolidColorBrush(Colors.Black);
             _cursor.Stroke = new SolidColorBrush(Colors.White);
             _cursor.Width = _maskSize * _scale * 2;
-            _cursor2.Width = _maskSize * _scale * 2 + 2;
+            _cursorOutline.Width = _maskSize * _scale * 2 + 2;
             _cursor.Height = _maskSize * _scale * 2;
-            _cursor2.Height = _maskSize * _scale * 2 + 2;
-            _cursor2.Visibility = _cursor.Visibility = Visibility.Visible;
+            _cursorOutline.Height = _maskSize * _scale * 2 + 2;
+            _cursorOutline.Visibility = _cursor.Visibility = Visibility.Visible;
 
             RootCanvas.Children.Add(_cursor);
-            RootCanvas.Children.Add(_cursor2);
+            RootCanvas.Children.Add(_cursorOutline);
         }
 
         public event EventHandler SaveImage;
@@ -136,7 +136,7 @@ namespace Eraser
             var rMin = maskSize - Gauss_Radius_HSize;
 
 
-            var point1 = new Vector(pX2 - pX1, pY2 - pY1);
+            var segment = new Vector(pX2 - pX1, pY2 - pY1);
 
             var p1 = new Vector();
             var p2 = new Vector();
@@ -144,7 +144,7 @@ namespace Eraser
 
 
             // A zero-length segment returns before prevPX and prevPY are updated.
-            var lLen = Math.Abs(point1.Length);
+            var lLen = Math.Abs(segment.Length);
             if (lLen < 0.0000001)
                 return;
 
@@ -156,14 +156,14 @@ namespace Eraser
                         p1.Y = i - pY1;
                         // Projection of the pixel onto the segment direction; 0 to lLen means the
                         // closest point lies between the endpoints.
-                        var h = (p1.X * point1.X + p1.Y * point1.Y) / lLen;
-                        var acc = (double)(rMin * 2) + Gauss_Radius_HSize + 1;
+                        var h = (p1.X * segment.X + p1.Y * segment.Y) / lLen;
+                        var distance = (double)(rMin * 2) + Gauss_Radius_HSize + 1;
                         if (h >= 0 && h <= lLen)
                         {
                             var r = Math.Abs(p1.Length);
                             // Abs guards against a tiny negative difference from rounding when the
                             // pixel lies on the line.
-                            acc = Math.Sqrt(Math.Abs(r * r - h * h));
+                            distance = Math.Sqrt(Math.Abs(r * r - h * h));
                         }
                         else
                         {
@@ -173,18 +173,18 @@ namespace Eraser
                             p3.Y = i - pY2;
                             // Beyond either end, the distance is to the nearer endpoint, which
                             // gives the stroke round caps.
-                            acc = Math.Min(p2.Length, p3.Length);
+                            distance = Math.Min(p2.Length, p3.Length);
                         }
 
-                        if (acc < rMin + Gauss_Radius_HSize)
+                        if (distance < rMin + Gauss_Radius_HSize)
                         {
                             var o = (uint)GetPixel(j, i).ToArgb();
                             var alpha = (o >> 24);
                             double pdf = 1;
-                            if (acc < (rMin - Gauss_Radius_HSize))
+                            if (distance < (rMin - Gauss_Radius_HSize))
                                 pdf = 0;
                             else
-                                pdf = 0.5 * (1 + Math.Sin((Math.PI / Gauss_Radius) * (acc - rMin)));
+                                pdf = 0.5 * (1 + Math.Sin((Math.PI / Gauss_Radius) * (distance - rMin)));
 
                             // Alpha is multiplied, never set, so overlapping passes can only lower
                             // it and colour channels stay as they were.
@@ -205,9 +205,9 @@ namespace Eraser
                 return;
 
             // The half-size comes from the mask array itself, not from _maskSize, because the mask
-            // is rebuilt only when the menu closes; indexing by Y keeps lookups inside the array
-            // even if the diameter changed since.
-            int Y = (int)Math.Sqrt(bitmapMask.Length) / 2;
+            // is rebuilt only when the menu closes; indexing by maskRadius keeps lookups inside the
+            // array even if the diameter changed since.
+            int maskRadius = (int)Math.Sqrt(bitmapMask.Length) / 2;
 
             // A jump of more than a tenth of the radius is filled with a segment instead of a
             // single dab, so fast drags leave no gaps; with a radius of 10 any move over 1 pixel
@@ -216,7 +216,7 @@ namespace Eraser
             {
                 Int32 d_x = pX - prevPX;
                 Int32 d_y = pY - prevPY;
-                if (Math.Sqrt(d_x * d_x + d_y * d_y) > Y * 0.1)
+                if (Math.Sqrt(d_x * d_x + d_y * d_y) > maskRadius * 0.1)
                 {
                     drawLine(_maskSize, _coeff, prevPX, prevPY, pX, pY);
                     prevPX = pX;
@@ -226,28 +226,29 @@ namespace Eraser
             }
 
 
-            for (int y = -Y; y < Y; y++)
+            for (int y = -maskRadius; y < maskRadius; y++)
             {
                 int i, j;
 
-                for (int x = -Y; x < Y; x++)
+                for (int x = -maskRadius; x < maskRadius; x++)
                 {
                     i = pX + x;
                     j = pY + y;
 
                     if ((i >= 0 && i < bitmapWidth) && (j >= 0 && j < bitmapHeight))
                     {
-                        var integrNo1 = (uint)GetPixel(i, j).ToArgb();
+                        var pixel = (uint)GetPixel(i, j).ToArgb();
 
-                        var alpha = (integrNo1 >> 24);
+                        var alpha = (pixel >> 24);
 
-                        // Maps x and y in -Y..Y-1 to a row-major index in the 2Y by 2Y mask, with
-                        // the centre at (Y, Y).
-                        var newAlpha = (uint)(bitmapMask[x + Y + Y * 2 * (y + Y)] * alpha) << 24;
-                        integrNo1 &= 0xffffff;
-                        integrNo1 |= newAlpha;
+                        // Maps x and y in -maskRadius..maskRadius-1 to a row-major index in the
+                        // square mask of side 2 * maskRadius, with the centre at (maskRadius,
+                        // maskRadius).
+                        var newAlpha = (uint)(bitmapMask[x + maskRadius + maskRadius * 2 * (y + maskRadius)] * alpha) << 24;
+                        pixel &= 0xffffff;
+                        pixel |= newAlpha;
 
-                        SetPixel(i, j, Color.FromArgb((int)integrNo1));
+                        SetPixel(i, j, Color.FromArgb((int)pixel));
                     }
                 }
             }
@@ -264,12 +265,11 @@ namespace Eraser
             offset = (x * 4) + (y * wbmp.BackBufferStride);
 
             //Get the ARGB values. Blue is first because byte order is reversed.  
-            Color sourcePixel = Color.FromArgb(
-                (int)rgba[offset + 3],
-                (int)rgba[offset + 2],
-                (int)rgba[offset + 1],
-                (int)rgba[offset]);
-            return sourcePixel;
+            return Color.FromArgb(
+                rgba[offset + 3],
+                rgba[offset + 2],
+                rgba[offset + 1],
+                rgba[offset]);
         }
 
         private void SetPixel(int x, int y, Color c)
@@ -358,20 +358,20 @@ namespace Eraser
                     // pointer.
                     Canvas.SetLeft(_cursor, pos.X - (_maskSize * _scale));
                     Canvas.SetTop(_cursor, pos.Y - (_maskSize * _scale));
-                    Canvas.SetLeft(_cursor2, pos.X - (_maskSize * _scale + 1));
-                    Canvas.SetTop(_cursor2, pos.Y - (_maskSize * _scale + 1));
+                    Canvas.SetLeft(_cursorOutline, pos.X - (_maskSize * _scale + 1));
+                    Canvas.SetTop(_cursorOutline, pos.Y - (_maskSize * _scale + 1));
                     _cursor.Height = _maskSize * _scale * 2;
-                    _cursor2.Height = _maskSize * _scale * 2 + 2;
+                    _cursorOutline.Height = _maskSize * _scale * 2 + 2;
                     _cursor.Width = _maskSize * _scale * 2;
-                    _cursor2.Width = _maskSize * _scale * 2 + 2;
+                    _cursorOutline.Width = _maskSize * _scale * 2 + 2;
 
                     ImageControl.Cursor = Cursors.None;
-                    _cursor2.Visibility = _cursor.Visibility = Visibility.Visible;
+                    _cursorOutline.Visibility = _cursor.Visibility = Visibility.Visible;
                 }
                 else
                 {
                     ImageControl.Cursor = Cursors.Cross;
-                    _cursor2.Visibility = _cursor.Visibility = Visibility.Collapsed;
+                    _cursorOutline.Visibility = _cursor.Visibility = Visibility.Collapsed;
                 }
 
                 Menu.Visibility = Visibility.Collapsed;
@@ -459,8 +459,8 @@ namespace Eraser
 
                 Canvas.SetLeft(_cursor, pos.X - (_maskSize * _scale));
                 Canvas.SetTop(_cursor, pos.Y - (_maskSize * _scale));
-                Canvas.SetLeft(_cursor2, pos.X - (_maskSize * _scale + 1));
-                Canvas.SetTop(_cursor2, pos.Y - (_maskSize * _scale + 1));
+                Canvas.SetLeft(_cursorOutline, pos.X - (_maskSize * _scale + 1));
+                Canvas.SetTop(_cursorOutline, pos.Y - (_maskSize * _scale + 1));
             }
 
             if (erase)
@@ -504,16 +504,16 @@ namespace Eraser
             if (_maskSize >= 5)
             {
                 _cursor.Width = _maskSize * 2 * _scale;
-                _cursor2.Width = _maskSize * 2 * _scale + 2;
+                _cursorOutline.Width = _maskSize * 2 * _scale + 2;
                 _cursor.Height = _maskSize * 2 * _scale;
-                _cursor2.Height = _maskSize * 2 * _scale + 2;
-                _cursor2.Visibility = _cursor.Visibility = Visibility.Visible;
+                _cursorOutline.Height = _maskSize * 2 * _scale + 2;
+                _cursorOutline.Visibility = _cursor.Visibility = Visibility.Visible;
                 ImageControl.Cursor = Cursors.None;
             }
             else
             {
                 ImageControl.Cursor = Cursors.Cross;
-                _cursor2.Visibility = _cursor.Visibility = Visibility.Collapsed;
+                _cursorOutline.Visibility = _cursor.Visibility = Visibility.Collapsed;
             }
 
             if (!_textChanged)
@@ -567,12 +567,12 @@ namespace Eraser
             {
                 // The on-screen brush diameter follows the zoom while the mask stays in image
                 // pixels.
-                var x = _maskSize * _scale * 2;
+                var diameter = _maskSize * _scale * 2;
                 ImageControl.LayoutTransform = new ScaleTransform(_scale, _scale);
-                _cursor.Height = x;
-                _cursor2.Height = x + 2;
-                _cursor.Width = x;
-                _cursor2.Width = x + 2;
+                _cursor.Height = diameter;
+                _cursorOutline.Height = diameter + 2;
+                _cursor.Width = diameter;
+                _cursorOutline.Width = diameter + 2;
             }
         }
 
@@ -653,18 +653,18 @@ namespace Eraser
         {
             // The last snapshot holds the state after the latest stroke, so the one before it is
             // restored and the last is dropped; at least one snapshot is always kept.
-            var pos = PaintTask.PaintSequences.Count - 1;
-            if (pos > 0)
+            var lastIndex = PaintTask.PaintSequences.Count - 1;
+            if (lastIndex > 0)
             {
                 _imageBytes = null;
                 ImageControl.Source = null;
-                wbmp = new WriteableBitmap(PaintTask.PaintSequences[pos - 1].StartImage);
+                wbmp = new WriteableBitmap(PaintTask.PaintSequences[lastIndex - 1].StartImage);
                 // Going through the Image setter rebuilds rgba, rect and the size fields from the
                 // snapshot so later strokes edit the restored pixels.
                 Image = (Bitmap)System.Drawing.Image.FromStream(new MemoryStream(ImageBytes));
                 ImageControl.Source = wbmp;
 
-                PaintTask.PaintSequences.RemoveAt(pos);
+                PaintTask.PaintSequences.RemoveAt(lastIndex);
             }
         }
 
@@ -675,7 +675,7 @@ namespace Eraser
             ScrollViewer.Height = ActualHeight - 110;
         }
 
-        private void Button_Click_1(object sender, RoutedEventArgs e)
+        private void BrushButton_Click(object sender, RoutedEventArgs e)
         {
             Canvas.SetZIndex(Menu, 1000);
             MasterDiameterSlider.Value = _maskSize;
