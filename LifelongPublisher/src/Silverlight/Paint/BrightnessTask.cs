@@ -46,12 +46,8 @@ namespace Silverlight.Paint
                         blue = 255;
                     if (blue < 0)
                         blue = 0;
-
-                    int newRed = red;
-                    int newGreen = green;
-                    int newBlue = blue;
  
-                    Lifelong.Silverlight.UI.MediaHelper.SetBytesFromColor(Color.FromArgb(color.A,(byte) newRed,(byte) newGreen, (byte) newBlue),ref Pixels,pixelLocation);
+                    Lifelong.Silverlight.UI.MediaHelper.SetBytesFromColor(Color.FromArgb(color.A,(byte) red,(byte) green, (byte) blue),ref Pixels,pixelLocation);
                 }
             }
             // The rebuilt image is always Bgra32 at 96 DPI.

@@ -137,10 +137,10 @@ namespace Silverlight.Paint
         {
             int Stride = 0;
             var currentBytes = MediaHelper.GetPixels(CurrentImage, ref Stride);
-            var textSize = new Size(Math.Max(Width - 4, 0), Math.Max(Height - 4, 0));
-            var textSize2 = new Size(Width, Height);
-            var rect = new Rect(textSize);
-            var rect2 = new Rect(textSize2);
+            var insetSize = new Size(Math.Max(Width - 4, 0), Math.Max(Height - 4, 0));
+            var fullSize = new Size(Width, Height);
+            var rect = new Rect(insetSize);
+            var rect2 = new Rect(fullSize);
             double edgeXAmount = Width / 2;
             double edgeYAmount = Height / 2;
             var geo = new EllipseGeometry(rect);

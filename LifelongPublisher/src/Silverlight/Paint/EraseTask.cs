@@ -30,8 +30,8 @@ namespace Silverlight.Paint
             if (Mouse.LeftButton == MouseButtonState.Released)
                 return;
 
-            var offSetX = CurrentBrush.BrushSize * 2;
-            var offSetY = CurrentBrush.BrushSize * 2;
+            var scanWidth = CurrentBrush.BrushSize * 2;
+            var scanHeight = CurrentBrush.BrushSize * 2;
            
             var actualWidth = CurrentImage.PixelWidth;
             var actualHeight = CurrentImage.PixelHeight;
@@ -43,8 +43,8 @@ namespace Silverlight.Paint
                 // A hardness above 1 widens the radius by hardness percent: size 10 with hardness
                 // 50 gives 15, scanned in a 30-pixel box.
                 sizeToUse = Convert.ToInt32(sizeToUse + (Convert.ToDouble(hardness) / 100) * sizeToUse);
-                offSetY = Convert.ToInt32(sizeToUse * 2d);
-                offSetX = Convert.ToInt32(sizeToUse * 2d);
+                scanHeight = Convert.ToInt32(sizeToUse * 2d);
+                scanWidth = Convert.ToInt32(sizeToUse * 2d);
             }
             // The scan box starts one radius above and left of the pointer, clamped at 0.
             int newX = Convert.ToInt32( Math.Max(0, Point.X - sizeToUse));
@@ -52,9 +52,9 @@ namespace Silverlight.Paint
 
             if (Pixels == null)
                 Pixels = MediaHelper.GetPixels(CurrentImage, ref Stride);
-            for (int offY = newY; offY < newY + offSetY; offY++)
+            for (int offY = newY; offY < newY + scanHeight; offY++)
             {
-                for (int offX = newX; offX < newX + offSetX; offX++)
+                for (int offX = newX; offX < newX + scanWidth; offX++)
                 {
                     if (offX < CurrentImage.PixelWidth && offY < CurrentImage.PixelHeight)
                     {
@@ -67,20 +67,20 @@ namespace Silverlight.Paint
 
                             if (distance < sizeToUse)
                             {
-                                // spacing is the share of alpha kept. With size 10 and hardness 1,
+                                // alphaKept is the share of alpha that stays. With size 10 and hardness 1,
                                 // distance 9.5 keeps half and anything under 9 gives a negative
                                 // value, which becomes 0.
-                                var spacing = ((distance - (sizeToUse - hardness)) / hardness);
-                                if (spacing > 1)
-                                    spacing = 1;
-                                // && binds tighter than ||, so a negative spacing is always
+                                var alphaKept = ((distance - (sizeToUse - hardness)) / hardness);
+                                if (alphaKept > 1)
+                                    alphaKept = 1;
+                                // && binds tighter than ||, so a negative alphaKept is always
                                 // zeroed. The size and distance test only applies together.
-                                if ((offSetX > 100) && ((distance/CurrentBrush.BrushSize) < .7) || spacing<0)
+                                if ((scanWidth > 100) && ((distance/CurrentBrush.BrushSize) < .7) || alphaKept<0)
                                 {
-                                    spacing = 0;
+                                    alphaKept = 0;
                                 }
                                 // Only the alpha byte changes; the colour bytes are kept.
-                                Pixels[PixelLocation + 3] = (byte)(Pixels[PixelLocation + 3] * spacing);
+                                Pixels[PixelLocation + 3] = (byte)(Pixels[PixelLocation + 3] * alphaKept);
                             }
                         }
                     }

@@ -57,7 +57,7 @@ namespace Silverlight.Paint
 
             set
             {
-                if (value == true)
+                if (value)
                 {
                     if (CurrentBrush.CurrentShape.Parent != null)
                         (CurrentBrush.CurrentShape.Parent as Canvas).Children.Remove(CurrentBrush.CurrentShape);

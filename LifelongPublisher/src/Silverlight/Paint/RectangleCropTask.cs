@@ -33,12 +33,12 @@ namespace Silverlight.Paint
         public BitmapSource CropOutside(BitmapSource CurrentImage)
         {
             int Stride=0;
-            int Stride2 = 0;
+            int outputStride = 0;
             var currentBytes = MediaHelper.GetPixels(CurrentImage, ref Stride);
-            // The output is exactly Width by Height. Stride2 is its own row length and differs
+            // The output is exactly Width by Height. outputStride is its own row length and differs
             // from the source Stride.
             var outputImage = new WriteableBitmap(Width, Height, CurrentImage.DpiX, CurrentImage.DpiY, PixelFormats.Bgra32, null);
-            var newBytes = MediaHelper.GetPixels(outputImage, ref Stride2);
+            var newBytes = MediaHelper.GetPixels(outputImage, ref outputStride);
 
             for (int offX = 0; offX < outputImage.PixelWidth;offX++)
             {
@@ -51,7 +51,7 @@ namespace Silverlight.Paint
                     // skipped, and that output pixel keeps what was read from the new bitmap.
                     if (currentBytes.Length > offset && offX + StartX < CurrentImage.PixelWidth)
                     {
-                        var newOffset = (offX * 4) + (Stride2 * offY);
+                        var newOffset = (offX * 4) + (outputStride * offY);
                     
                         newBytes[newOffset] = currentBytes[offset];
                         newBytes[newOffset + 1] = currentBytes[offset + 1];
@@ -61,7 +61,7 @@ namespace Silverlight.Paint
                 }
             }
             return BitmapSource.Create(outputImage.PixelWidth, outputImage.PixelHeight, outputImage.DpiX, 
-                outputImage.DpiY, PixelFormats.Bgra32, null, newBytes, Stride2);
+                outputImage.DpiY, PixelFormats.Bgra32, null, newBytes, outputStride);
 
         }
         public BitmapSource CropInside(BitmapSource CurrentImage)
