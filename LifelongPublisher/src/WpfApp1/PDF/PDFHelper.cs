@@ -51,30 +51,30 @@ namespace WpfApp1.PDF
             {
                 // Only the first document in the sequence is split; pages of any further documents
                 // are not included.
-                var fds = xpsDoc.GetFixedDocumentSequence().References.First().GetDocument(false);
+                var sourceDocument = xpsDoc.GetFixedDocumentSequence().References.First().GetDocument(false);
 
                 for (int i = 0; i < 2; i++)
                 {
                     using (var package = System.IO.Packaging.Package.Open(i == 0 ? odd : even, System.IO.FileMode.Create))
                     {
                         var xpsDocOut = new XpsDocument(package);
-                        var fdsw = new System.Windows.Documents.FixedDocument();
+                        var outputDocument = new System.Windows.Documents.FixedDocument();
 
                         // Page index j starts at i, so the first file gets pages 1, 3, 5… and the
                         // second gets 2, 4, 6…; for example, five pages give three odd pages and
                         // two even pages.
-                        for (int j = i; j < fds.Pages.Count; j += 2)
+                        for (int j = i; j < sourceDocument.Pages.Count; j += 2)
                         {
                             var pc = new System.Windows.Documents.PageContent();
-                            pc.Source = fds.Pages[j].Source;
+                            pc.Source = sourceDocument.Pages[j].Source;
                             ((System.Windows.Markup.IUriContext)pc).BaseUri =
-                                ((System.Windows.Markup.IUriContext)fds.Pages[j]).BaseUri;
+                                ((System.Windows.Markup.IUriContext)sourceDocument.Pages[j]).BaseUri;
                             // Loads the page root while the source document is still open, using
                             // the BaseUri copied above to resolve Source.
                             pc.GetPageRoot(false);
-                            fdsw.Pages.Add(pc);
+                            outputDocument.Pages.Add(pc);
                         }
-                        XpsDocument.CreateXpsDocumentWriter(xpsDocOut).Write(fdsw);
+                        XpsDocument.CreateXpsDocumentWriter(xpsDocOut).Write(outputDocument);
                         xpsDocOut.Close();
                     }
                 }
