@@ -581,7 +581,7 @@ namespace Adorners
 
             #endregion _dragData
 
-            // _doubleClickTimer is never started in the shown code; its tick only stops it.
+            // _doubleClickTimer is never started; its tick only stops it.
             _doubleClickTimer.Interval = new TimeSpan(0, 0, 0, 0, 1300);
             _doubleClickTimer.Tick += _doubleClickTimer_Tick;
 
@@ -920,8 +920,8 @@ namespace Adorners
                         double dY = rotDelta.Y;
 
 
-                        // _preserveCenterOnResize is always false in the shown code, so only the
-                        // else branch runs. In the true branch the change is doubled and the
+                        // _preserveCenterOnResize is always false, so only the else branch runs.
+                        // In the true branch the change is doubled and the
                         // position shifts by half of it, which keeps the center fixed.
                         if (_preserveCenterOnResize)
                         {
