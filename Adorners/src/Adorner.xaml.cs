@@ -207,12 +207,12 @@ namespace Adorners
         /// <summary>
         /// Sets the object to be adorned
         /// </summary>
-        /// <param name="notify">The object to be adorned</param>
-        public void SetAdornedObject(IAdornedObject notify)
+        /// <param name="adornedObject">The object to be adorned</param>
+        public void SetAdornedObject(IAdornedObject adornedObject)
         {
             // The object must not be null; its fields are read straight away. This sets the
             // transforms directly and does not raise Updated.
-            _adornedObject = notify;
+            _adornedObject = adornedObject;
 
             _x = _adornedObject.X;
             _y = _adornedObject.Y;
@@ -952,21 +952,21 @@ namespace Adorners
                             if (Width + dX < 0) dX = -Width;
                             if (Height + dY < 0) dY = -Height;
 
-                            double highDWidth = dX/2;
-                            double highDHeight = dY/2;
+                            double halfDWidth = dX/2;
+                            double halfDHeight = dY/2;
                             // The sign pair picks which edge stays fixed. A thumb that grows
                             // toward the left or top has HSignInverse -1 or VSign 1, so the
                             // opposite edge stays put while the render transform still rotates
                             // about the middle.
-                            Point highRotDelta = new Point(data.HSignInverse*highDWidth, data.VSign*highDHeight);
-                            Point highDelta = trRotate.Inverse.Transform(highRotDelta);
+                            Point halfDelta = new Point(data.HSignInverse*halfDWidth, data.VSign*halfDHeight);
+                            Point rotHalfDelta = trRotate.Inverse.Transform(halfDelta);
                             
                             // The rotated half change minus the unrotated half change is the shift
                             // the center-based rotation would add; it is removed from the
                             // translation so the fixed edge does not drift. With no rotation, the
                             // offsets are 0 for a right or bottom thumb.
-                            double offsetX = highDelta.X - highDWidth;
-                            double offsetY = highDelta.Y + highDHeight;
+                            double offsetX = rotHalfDelta.X - halfDWidth;
+                            double offsetY = rotHalfDelta.Y + halfDHeight;
 
                             Width += dX;
                             Height += dY;
