@@ -125,9 +125,9 @@ namespace Lifelong.Silverlight.Designer
         /// </summary>
         public static CanvasItemControl CloneCanvasItemControl(CanvasItemControl canvasItemControl)
         {
-            var clonedRectangle = GetCanvasItemControl(canvasItemControl.CurrentDesignType);
-            clonedRectangle.Clone(canvasItemControl);
-            return clonedRectangle;
+            var clonedControl = GetCanvasItemControl(canvasItemControl.CurrentDesignType);
+            clonedControl.Clone(canvasItemControl);
+            return clonedControl;
         }
 
 

@@ -32,11 +32,11 @@ namespace Lifelong.Silverlight.Designer
                     try
                     {
                         BrushConverter bc = new BrushConverter();
-                        Brush brushes;
+                        Brush brush;
                         string[] acts = CanvasItem.ActionText.Split(':');
                         string[] colors = acts[1].Split(',');
-                        brushes = new SolidColorBrush(Color.FromArgb( byte.Parse(colors[3]), byte.Parse(colors[0]), byte.Parse(colors[1]), byte.Parse(colors[2])));
-                        grid.Background = brushes;
+                        brush = new SolidColorBrush(Color.FromArgb( byte.Parse(colors[3]), byte.Parse(colors[0]), byte.Parse(colors[1]), byte.Parse(colors[2])));
+                        grid.Background = brush;
                     }
                     catch
                     {

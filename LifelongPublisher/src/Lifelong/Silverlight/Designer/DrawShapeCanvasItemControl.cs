@@ -834,8 +834,8 @@ namespace Lifelong.Silverlight.Designer
         public static string GetActionString(ShapeType _type, Point start, Point _end, Color _stroke, Color _fill, double _thick)
         {
             System.Globalization.CultureInfo invar = System.Globalization.CultureInfo.InvariantCulture;
-            string xy = string.Format("{0},{1}", start.X.ToString(invar), start.Y.ToString(invar));
-            string wh = string.Format("{0},{1}", _end.X.ToString(invar), _end.Y.ToString(invar));
+            string startXY = string.Format("{0},{1}", start.X.ToString(invar), start.Y.ToString(invar));
+            string endXY = string.Format("{0},{1}", _end.X.ToString(invar), _end.Y.ToString(invar));
             string sc = string.Format("{0},{1},{2},{3}", _stroke.A.ToString(invar), _stroke.R.ToString(invar),
                                           _stroke.G.ToString(invar), _stroke.B.ToString(invar));
             string fc = string.Format("{0},{1},{2},{3}", _fill.A.ToString(invar), _fill.R.ToString(invar),
@@ -843,7 +843,7 @@ namespace Lifelong.Silverlight.Designer
             // Thickness is truncated to whole thousandths, so 1.2345 is saved as 1234 and read
             // back as 1.234. The type is written by enum name, which matches the names parsed
             // above.
-            return string.Format("{0},{1},{2},{3},{4},{5}", _type, xy, wh, sc, fc, ((int)(_thick * 1000)).ToString(invar));
+            return string.Format("{0},{1},{2},{3},{4},{5}", _type, startXY, endXY, sc, fc, ((int)(_thick * 1000)).ToString(invar));
         }
     }
 }

@@ -161,30 +161,30 @@ namespace  Lifelong.Silverlight.Designer
       /// </summary>
       public bool Save(CanvasItem CanvasItem)
       {
-          bool Photo = false, Shape = false, Frame = false;
+          bool photoSaved = false, shapeSaved = false, frameSaved = false;
           if (IsLoaded && CanvasItem != null)
           {
               //1. Save Frame canvasitem parent
-              Frame = CanvasItem.IsChanged;
+              frameSaved = CanvasItem.IsChanged;
               // The frame item is saved only when it reports a change, but the photo save is
               // always attempted.
-              if (Frame)
+              if (frameSaved)
               {
                   CanvasItem.Save();
               }
 
               // Save child canvasitems. inside frame
               // Save photo canvas inside frame canvas
-              Photo = CurrentPhotoControl.Save(CanvasItem.Id);
+              photoSaved = CurrentPhotoControl.Save(CanvasItem.Id);
 
               // Save shape canvasitem inside frame canvas
               if (UIHelper.CurrentCustomer.IsAdmin)
               {
-                  Shape = CurrentShapeControl.Save(CanvasItem.MediaItemId);
+                  shapeSaved = CurrentShapeControl.Save(CanvasItem.MediaItemId);
               }
           }
 
-          return Frame || Photo || Shape;
+          return frameSaved || photoSaved || shapeSaved;
       } 
 
       /// <summary>
@@ -309,7 +309,7 @@ namespace  Lifelong.Silverlight.Designer
           }
       }
 
-      private void InitializePhotoCanvasItem(CanvasItem ParentCanvasItemCanvasItem)
+      private void InitializePhotoCanvasItem(CanvasItem parentCanvasItem)
       {
           _photoCanvasItem = new CanvasItem();
           _photoCanvasItem.Id = Guid.NewGuid();

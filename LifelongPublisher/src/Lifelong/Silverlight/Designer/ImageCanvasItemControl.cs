@@ -52,12 +52,12 @@ namespace Lifelong.Silverlight.Designer
       {
           if (this.MediaItemId != Guid.Empty)
           {
-              LifelongImage msr = new LifelongImage(
+              LifelongImage lifelongImage = new LifelongImage(
                   UIHelper.ProjectObjects.MediaItems.GetById(this.MediaItemId),
                   ImageDrawActions,
                   FullImage); 
               FullImage.Stretch = this.CanvasItem.Stretch == CanvasItem.StretchTypes.Normal ? Stretch.Uniform : Stretch.Fill;
-              this.SetContent(msr.CurrentImage);
+              this.SetContent(lifelongImage.CurrentImage);
           }
       }
 

@@ -157,22 +157,22 @@ namespace Lifelong.Silverlight.Designer
         {
             if (UIHelper.PersonObjects.Person != null)
             {
-                int posi = 0;
-                int posi1 = 0;
+                int openPos = 0;
+                int closePos = 0;
                 string htmlText = RichTextBox.SaveXaml();
                 // A "[" at index 0 is never replaced, because both checks need a position greater
                 // than zero.
-                posi = htmlText.IndexOf("[");
-                if (posi > 0)
+                openPos = htmlText.IndexOf("[");
+                if (openPos > 0)
                 {
-                    while (posi > 0)
+                    while (openPos > 0)
                     {
-                        posi1 = htmlText.IndexOf("]", posi);
-                        if (posi1 == -1)
+                        closePos = htmlText.IndexOf("]", openPos);
+                        if (closePos == -1)
                         {
                             break;
                         }
-                        string findText = htmlText.Substring(posi, posi1 + 1 - posi);
+                        string findText = htmlText.Substring(openPos, closePos + 1 - openPos);
                         if (findText.Length <= 0)
                         {
                             break;
@@ -183,7 +183,7 @@ namespace Lifelong.Silverlight.Designer
                         htmlText = htmlText.Replace(findText, s);
                         // Replace changes every copy of the placeholder and shifts the text, so
                         // the search starts again from the beginning.
-                        posi = htmlText.IndexOf("[");
+                        openPos = htmlText.IndexOf("[");
                     }
 
                     RichTextBox.LoadXaml(htmlText);
