@@ -279,13 +279,13 @@ namespace Lifelong.Silverlight.Designer
             // item itself is placed when its Loaded event fires.
             if (DragHelper.IsDragInProgress)
             {
-                var canvasItem = DragHelper.CurrentCanvasItemControl;
+                var draggedControl = DragHelper.CurrentCanvasItemControl;
 
-                if (canvasItem == null)
+                if (draggedControl == null)
                     return;
 
                 MediaItem media = new MediaItem();
-                media.MediaItemId = canvasItem.MediaItemId;
+                media.MediaItemId = draggedControl.MediaItemId;
                 media.Loaded += new EventHandler(mediaItem_Loaded);
                 UIHelper.ProjectObjects.MediaItems.Add(media);
                 media.ReadById(true);
@@ -339,10 +339,10 @@ namespace Lifelong.Silverlight.Designer
                     // The 200x200 item is centred on the mouse. For example, a drop at (400,300)
                     // places it at (300,200). The control is cloned, so the drag template is left
                     // untouched.
-                    CanvasItemControl option = AddCanvasItem(cControl, 200, 200, Pos.X - 100, Pos.Y - 100, 0);
-                    option.Select(true);
+                    CanvasItemControl addedControl = AddCanvasItem(cControl, 200, 200, Pos.X - 100, Pos.Y - 100, 0);
+                    addedControl.Select(true);
                     CurrentDesigner.BringSelectionToFront();
-                    UIHelper.ProjectObjects.CanvasItems.Add(option.CanvasItem);
+                    UIHelper.ProjectObjects.CanvasItems.Add(addedControl.CanvasItem);
                 }
                 if (Control.CurrentDesignType == CanvasItem.DesignType.Text)
                 {
@@ -354,8 +354,8 @@ namespace Lifelong.Silverlight.Designer
                     //Create item with its own Id and without image.
                     cControl.MediaItemId = Guid.NewGuid();
 
-                    CanvasItemControl option = AddCanvasItem(cControl, 300, 300, Pos.X - 150, Pos.Y - 150, 0);
-                    UIHelper.ProjectObjects.CanvasItems.Add(option.CanvasItem);
+                    CanvasItemControl addedControl = AddCanvasItem(cControl, 300, 300, Pos.X - 150, Pos.Y - 150, 0);
+                    UIHelper.ProjectObjects.CanvasItems.Add(addedControl.CanvasItem);
                 }
             }
         }
@@ -368,13 +368,13 @@ namespace Lifelong.Silverlight.Designer
         private static void Adorner_Click(object sender, System.Windows.Input.MouseEventArgs e)
         {
             if (DragHelper.IsDragInProgress) return;
-            CanvasItemControl q = null;
+            CanvasItemControl firstSelected = null;
             if (CurrentSelection.Count > 0)
             {
-                q = CurrentSelection[0];
+                firstSelected = CurrentSelection[0];
             }
             CurrentDesigner.HandleMouseClick(e);
-            Adorners.Adorner.AllowDoubleClick = CurrentSelection.Count > 0 && q != null && (CurrentSelection[0] == q);
+            Adorners.Adorner.AllowDoubleClick = CurrentSelection.Count > 0 && firstSelected != null && (CurrentSelection[0] == firstSelected);
         }
 
 
@@ -527,8 +527,8 @@ namespace Lifelong.Silverlight.Designer
                     Control.ItemName = imageLibraryButton.MediaItem.MediaName;
                     Control.Select(true);
                     CurrentDesigner.BringSelectionToFront();
-                    CanvasItemControl option = AddCanvasItem(Control, 200, 200, Position.X - 100, Position.Y - 100, 0);
-                    UIHelper.ProjectObjects.CanvasItems.Add(option.CanvasItem);
+                    CanvasItemControl addedControl = AddCanvasItem(Control, 200, 200, Position.X - 100, Position.Y - 100, 0);
+                    UIHelper.ProjectObjects.CanvasItems.Add(addedControl.CanvasItem);
                 }
                 if (e.Options.Payload is Lifelong.Silverlight.UserControls.TextTemplateButton)
                 {
@@ -544,10 +544,10 @@ namespace Lifelong.Silverlight.Designer
                     //Create an item with its own Id and without image.
                     Control.MediaItemId = Guid.NewGuid();
 
-                    CanvasItemControl option = AddCanvasItem(Control, 300, 300, Position.X - 150, Position.Y - 150, 0);
-                    option.Select(true);
+                    CanvasItemControl addedControl = AddCanvasItem(Control, 300, 300, Position.X - 150, Position.Y - 150, 0);
+                    addedControl.Select(true);
                     CurrentDesigner.BringSelectionToFront();
-                    UIHelper.ProjectObjects.CanvasItems.Add(option.CanvasItem);
+                    UIHelper.ProjectObjects.CanvasItems.Add(addedControl.CanvasItem);
                 }
                 if (UIHelper.CurrentWindow != null)
                 {
@@ -866,15 +866,15 @@ namespace Lifelong.Silverlight.Designer
             var image = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/Assets/Images/masks/" + CurrentPageCanvas.OpacityMask + ".png"));
             image.Freeze();
 
-            System.Windows.Controls.Image image1 = new System.Windows.Controls.Image();
-                image1.IsHitTestVisible = false;
-                image1.Source = image;
-                image1.Height = CurrentPageCanvas.Height;
-                image1.Width = CurrentPageCanvas.Width;
-                image1.Stretch = Stretch.Fill;
-                image1.Opacity = 0.5;
-            Panel.SetZIndex(image1, 10000);
-                this.Children.Add(image1);
+            System.Windows.Controls.Image maskImage = new System.Windows.Controls.Image();
+                maskImage.IsHitTestVisible = false;
+                maskImage.Source = image;
+                maskImage.Height = CurrentPageCanvas.Height;
+                maskImage.Width = CurrentPageCanvas.Width;
+                maskImage.Stretch = Stretch.Fill;
+                maskImage.Opacity = 0.5;
+            Panel.SetZIndex(maskImage, 10000);
+                this.Children.Add(maskImage);
             }
         }
         /// <summary>
@@ -988,11 +988,11 @@ namespace Lifelong.Silverlight.Designer
         {
             if (canvas is UIPage)
             {
-                foreach (UIElement designerCavas in (canvas as UIPage).Children)
+                foreach (UIElement pageChild in (canvas as UIPage).Children)
                 {
-                    if (designerCavas is DesignerCanvas)
+                    if (pageChild is DesignerCanvas)
                     {
-                        DesignerCanvas dc = designerCavas as DesignerCanvas;
+                        DesignerCanvas dc = pageChild as DesignerCanvas;
                         foreach (UIElement control in dc.Children)
                         {
                             if (control is FrameCanvasItemControl)
@@ -1563,19 +1563,19 @@ namespace Lifelong.Silverlight.Designer
                 }
             }
 
-            DrawShapeCanvasItemControl dCanvasItem = CanvasItemControl.GetCanvasItemControl(CanvasItem.DesignType.DrawShape) as DrawShapeCanvasItemControl;
+            DrawShapeCanvasItemControl drawShapeControl = CanvasItemControl.GetCanvasItemControl(CanvasItem.DesignType.DrawShape) as DrawShapeCanvasItemControl;
 
-            dCanvasItem.CanvasItem.ActionText = DrawShapeCanvasItemControl.GetActionString(stShapeType, StartPos, EndPos, clStroke, clFill, dStrokeThick);
+            drawShapeControl.CanvasItem.ActionText = DrawShapeCanvasItemControl.GetActionString(stShapeType, StartPos, EndPos, clStroke, clFill, dStrokeThick);
 
             // AddCanvasItem takes Height before Width. Clone is false, so this new control itself
             // is placed on CurrentDesigner.
-            CanvasItemControl option = DesignerCanvas.CurrentDesigner.AddCanvasItem(dCanvasItem,
+            CanvasItemControl addedControl = DesignerCanvas.CurrentDesigner.AddCanvasItem(drawShapeControl,
                 bottom - top, right - left, left, top, CurrentDesigner.Children.Count + 1000, false, true);
-            dCanvasItem.LoadMedia();
-            dCanvasItem.Select(true);
+            drawShapeControl.LoadMedia();
+            drawShapeControl.Select(true);
             CurrentDesigner.BringSelectionToFront();
             // For example, "Line:7", with the shape type first and the item count second.
-            dCanvasItem.ItemName = string.Format("{1}:{0}", CanvasItemControls.Count, dCanvasItem.GetShapeProperties().ShapeType.ToString());
+            drawShapeControl.ItemName = string.Format("{1}:{0}", CanvasItemControls.Count, drawShapeControl.GetShapeProperties().ShapeType.ToString());
         }
         /// <summary>
         /// Обработка события MouseMove в момент рисования фигуры

@@ -64,8 +64,8 @@ namespace Lifelong.Silverlight.Designer
             }
             List<BusinessTier.ObjectParameter> _Parameters = new List<BusinessTier.ObjectParameter>();
             //take photo of page - scaled down 30%, resize it to 150x150 and save as a image.
-            BitmapSource viewboxSource = MediaHelper.ResizeImage(MediaHelper.CaptureScreen(UIPage, 0.3), 150, 150);
-            byte[] smallImageData = MediaHelper.GetImageBytes(viewboxSource);
+            BitmapSource previewBitmap = MediaHelper.ResizeImage(MediaHelper.CaptureScreen(UIPage, 0.3), 150, 150);
+            byte[] smallImageData = MediaHelper.GetImageBytes(previewBitmap);
             // The key is the page id followed by the project id, e.g. page 12 in project 3 gives
             // "123".
             _Parameters.Add(BusinessTier.ObjectParameter.GetObjectParameter(UIPage.CurrentPage.PageId.ToString() + UIHelper.ProjectObjects.Project.ProjectId.ToString(), smallImageData));
@@ -73,7 +73,7 @@ namespace Lifelong.Silverlight.Designer
             BusinessHelper.Fetch("SaveResourceFile", _Parameters, person, false);
 
             // The page list shows the same resized bitmap that was stored.
-            UpdateCurrentPagePreview(UIPage, viewboxSource);
+            UpdateCurrentPagePreview(UIPage, previewBitmap);
 
             // Same bytes as the page preview, stored again only for the first page.
             SaveProductPreview(UIPage, smallImageData);

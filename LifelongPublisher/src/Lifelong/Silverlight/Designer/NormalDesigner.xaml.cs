@@ -86,17 +86,17 @@ namespace Lifelong.Silverlight.Designer {
                 ContainerCanvas.Width = (ScrollViewer.ActualWidth - 30) * (UIHelper.Designer.Zoom / 100);
                 ContainerCanvas.Height = (ScrollViewer.ActualHeight - 30) * (UIHelper.Designer.Zoom / 100);
 
-                double sf = 0;
-                double x = ContainerCanvas.Height / UIPage.Height;
-                double y = ContainerCanvas.Width / UIPage.Width;
+                double scale = 0;
+                double heightScale = ContainerCanvas.Height / UIPage.Height;
+                double widthScale = ContainerCanvas.Width / UIPage.Width;
                 // The smaller of the two ratios keeps the whole page inside the canvas. For
                 // example, an 800×600 canvas and a 1000×1000 page give 0.6 and 0.8, so 0.6 is
                 // used.
-                sf = (x < y) ? x : y;
+                scale = (heightScale < widthScale) ? heightScale : widthScale;
 
                 ScaleTransform t = new ScaleTransform();
-                t.ScaleX = sf;
-                t.ScaleY = sf;
+                t.ScaleX = scale;
+                t.ScaleY = scale;
 
                 UIPage.RenderTransform = t;
             }

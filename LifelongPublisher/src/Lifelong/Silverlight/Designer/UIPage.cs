@@ -105,11 +105,11 @@ namespace Lifelong.Silverlight.Designer
         {
             if (canvas is UIPage)
             {
-                foreach (var page in (canvas as UIPage).Children)
+                foreach (var pageChild in (canvas as UIPage).Children)
                 {
-                    if (page is DesignerCanvas)
+                    if (pageChild is DesignerCanvas)
                     {
-                        var item = page as DesignerCanvas;
+                        var item = pageChild as DesignerCanvas;
                         // Items are visited through both Children and CanvasItemControls, so an
                         // item listed in both has its cleanup run twice.
                         foreach (var child in item.Children)
@@ -154,7 +154,7 @@ namespace Lifelong.Silverlight.Designer
                     }
                     else
                     {
-                        ClearCanvasResources(page as UIElement);
+                        ClearCanvasResources(pageChild as UIElement);
                     }
                 }
             }
@@ -1196,9 +1196,9 @@ namespace Lifelong.Silverlight.Designer
             newUIPage.Width = p.CurrentPage.Width;
             newUIPage.Height = p.CurrentPage.Height;
             newUIPage.CurrentPage = p.CurrentPage;
-            IEnumerable<PageCanvasSection> temp = p.PageCanvasSections.Where(mpc => mpc.MarginId == UIHelper.MarginId);
+            IEnumerable<PageCanvasSection> marginSections = p.PageCanvasSections.Where(mpc => mpc.MarginId == UIHelper.MarginId);
             DesignerCanvas.IsCloning = true;
-            foreach (var pageCanvasSection in temp)
+            foreach (var pageCanvasSection in marginSections)
             {
                 if (pageCanvasSection.Print)
                 {
