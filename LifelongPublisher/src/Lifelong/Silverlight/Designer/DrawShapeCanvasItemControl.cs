@@ -294,13 +294,13 @@ namespace Lifelong.Silverlight.Designer
         }
         public override void LoadMedia()
         {
-            LoadMedia2();
+            LoadFigureShape();
         }
 
         /// <summary>
-        /// Builds a Path with geometry, unlike LoadMedia2, which builds plain shape elements.
+        /// Builds a Path with geometry, unlike LoadFigureShape, which builds plain shape elements.
         /// </summary>
-        private void LoadMedia1()
+        private void LoadPathShape()
         {
             ShapeType type = ShapeType.Line;
             double x = 0, y = 0;
@@ -449,7 +449,7 @@ namespace Lifelong.Silverlight.Designer
         /// size rather than 10,10. It also records initSize and the start and end points used by
         /// ResizeFigureShape.
         /// </summary>
-        private void LoadMedia2()
+        private void LoadFigureShape()
         {
             ShapeType type = ShapeType.Line;
             double x = 0, y = 0;
