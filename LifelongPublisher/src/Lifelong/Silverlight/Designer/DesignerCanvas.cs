@@ -755,7 +755,7 @@ namespace Lifelong.Silverlight.Designer
         #region Helper functions
 
 
-        System.Windows.Controls.Image gridImage = new System.Windows.Controls.Image();
+        System.Windows.Controls.Image borderImage = new System.Windows.Controls.Image();
         System.Windows.Controls.Image activeGridItem = null;
         /// <summary>
         /// The page size is loaded before the items because the overlays are sized from
@@ -878,7 +878,7 @@ namespace Lifelong.Silverlight.Designer
             }
         }
         /// <summary>
-        /// Reuses the gridImage field, so repeated calls restyle one element instead of stacking
+        /// Reuses the borderImage field, so repeated calls restyle one element instead of stacking
         /// copies. "none" and "normal" are skipped regardless of case. The edge image is 4 larger
         /// and offset by -2, overlapping the page by 2 on each side. For example, a 600x800 page
         /// gets a 604x804 image at (-2,-2).
@@ -902,18 +902,18 @@ namespace Lifelong.Silverlight.Designer
                     var image = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/Images/Edges/" + Border + UIHelper.CurrentProduct.EdgeAbbreviation + ".png"));
                     image.Freeze();
 
-                    gridImage.IsHitTestVisible = false;
-                    gridImage.Source = image;
-                    gridImage.Height = CurrentPageCanvas.Height + 4;
-                    gridImage.Width = CurrentPageCanvas.Width + 4;
-                    gridImage.Stretch = Stretch.Fill;
-                    Canvas.SetLeft(gridImage, -2);
-                    Canvas.SetTop(gridImage, -2);
-                    Panel.SetZIndex(gridImage, 10002);
+                    borderImage.IsHitTestVisible = false;
+                    borderImage.Source = image;
+                    borderImage.Height = CurrentPageCanvas.Height + 4;
+                    borderImage.Width = CurrentPageCanvas.Width + 4;
+                    borderImage.Stretch = Stretch.Fill;
+                    Canvas.SetLeft(borderImage, -2);
+                    Canvas.SetTop(borderImage, -2);
+                    Panel.SetZIndex(borderImage, 10002);
 
-                    if (!Children.Contains(gridImage))
+                    if (!Children.Contains(borderImage))
                     {
-                        this.Children.Add(gridImage);
+                        this.Children.Add(borderImage);
                     }
                 }
                 catch { }
