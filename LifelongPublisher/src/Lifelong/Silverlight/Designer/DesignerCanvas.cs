@@ -493,7 +493,7 @@ namespace Lifelong.Silverlight.Designer
             newItem.CanvasItemTop = 0;
             newItem.Rotate = 0;
             newItem.CanvasId = mediaItemId;
-            newItem.MediaItemId = new Guid("11111111-1111-1111-1111-111111111111");
+            newItem.MediaItemId = ShapeCanvasItemControl.RectangleId;
             newItem.ReadLastShapeForMediaItem(mediaItemId);
             UIHelper.ProjectObjects.CanvasItems.Add(newItem);
         }
