@@ -509,7 +509,6 @@ namespace Lifelong.Silverlight.Designer
             {
                 return;
             }
-            var tmp = CurrentUndoItem; 
             // No undo entry for this item yet, so the first change always earns one.
             if (CurrentUndoItem == null)
             {
@@ -610,7 +609,7 @@ namespace Lifelong.Silverlight.Designer
                 CheckUndoPoint();
                 CanvasItem.Opacity = value;
                 // Stored as a percentage; 75 becomes an Opacity of 0.75.
-                Opacity = Convert.ToDouble(value / 100.00);
+                Opacity = value / 100.00;
                 FirePropertyChanged("CanvasItemOpacity");
             }
         }

@@ -1165,7 +1165,7 @@ namespace Lifelong.Silverlight.Designer
         /// </summary>
         public void SendSelectionToBack()
         {
-            var children = CurrentDesigner.CanvasItemControls.Cast<CanvasItemControl>()
+            var children = CurrentDesigner.CanvasItemControls
                       .OrderBy(item => item.GetValue(Panel.ZIndexProperty)).Select(item => item).ToList();
 
             var notSelectedCount = 0;
@@ -1174,7 +1174,6 @@ namespace Lifelong.Silverlight.Designer
             {
                 if (CurrentSelection.Contains(child))
                 {
-                    var x = child.ZIndex;
                     child.ZIndex = selectedCount++;
                 }
                 else
@@ -1219,7 +1218,6 @@ namespace Lifelong.Silverlight.Designer
             {
                 if (CurrentSelection.Contains(child))
                 {
-                    var x = child.ZIndex;
                     child.ZIndex = (children.Count - 1) + selectedCount++;
                 }
                 else
@@ -1419,7 +1417,7 @@ namespace Lifelong.Silverlight.Designer
                 if ((source != null))
                 {
 
-                    if ((System.Windows.Visibility)source.Visibility == Visibility.Visible)
+                    if (source.Visibility == Visibility.Visible)
                     {
 
                         // Without Ctrl the hit item is always selected. With Ctrl its selection
@@ -1664,7 +1662,7 @@ namespace Lifelong.Silverlight.Designer
             foreach (CanvasItemControl control in CanvasItemControls)
             {
                 bool isControlSaved = control.Save(ID);
-                isSaved = (isSaved == true) ? isSaved : isControlSaved;
+                isSaved = isSaved ? isSaved : isControlSaved;
             }
 
             foreach (CanvasItemControl control in RemovedItems)
@@ -1699,7 +1697,7 @@ namespace Lifelong.Silverlight.Designer
             foreach (CanvasItemControl control in CanvasItemControls)
             {
                 bool isControlChanged = control.IsChanged(ID);
-                isChanged = (isChanged == true) ? isChanged : isControlChanged;
+                isChanged = isChanged ? isChanged : isControlChanged;
             }
             if (!isChanged)
             {
@@ -1855,7 +1853,7 @@ namespace Lifelong.Silverlight.Designer
             set
             {
                 bShapeDrawMode = value;
-                if (bShapeDrawMode == true)
+                if (bShapeDrawMode)
                     this.Cursor = System.Windows.Input.Cursors.Cross;
                 else
                     this.Cursor = System.Windows.Input.Cursors.Arrow;

@@ -292,9 +292,9 @@ namespace  Lifelong.Silverlight.Designer
       {
           // Runs only once and only after loading. IsCreated is set first, so a call made during
           // the build does not build twice. CanvasLoaded gets null event args.
-          if (IsLoaded == true)
+          if (IsLoaded)
           {
-              if (IsCreated == false)
+              if (!IsCreated)
               {
                   IsCreated = true;
                   CreateCanvases();
