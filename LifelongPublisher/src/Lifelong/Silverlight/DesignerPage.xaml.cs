@@ -23,7 +23,7 @@ namespace Lifelong.Silverlight
     public partial class DesignerPage : UserControl
     {
         private MouseHook hook = new MouseHook();
-        private DragDropManager<Image> Items;
+        private DragDropManager<Image> pageDragDropManager;
         public bool PromptWizard;
         public DesignerControl CurrentDesignerControl;
 
@@ -52,7 +52,7 @@ namespace Lifelong.Silverlight
             DesignerModeComboBox.ItemsSource = AvailableDesignerOptions;
             DesignerModeComboBox.SelectedIndex = (int)UIHelper.CurrentProduct.DefaultPageType;
             UIHelper.Designer = this;
-            Loaded += new RoutedEventHandler(MainPage_Loaded);
+            Loaded += new RoutedEventHandler(DesignerPage_Loaded);
             // The project's sections and items arrive after the page is built.
             UIHelper.ProjectObjects.Loaded += new EventHandler(ProjectObjects_Loaded);
             MouseUp += new MouseButtonEventHandler(DesignerPage_MouseUp);
@@ -71,7 +71,7 @@ namespace Lifelong.Silverlight
             hook.MouseUp += new MouseHookEventHandler(hook_MouseUp);
             this.Unloaded += new RoutedEventHandler(DesignerPage_Unloaded);
             Gma.UserActivityMonitor.HookManager.KeyPress += new System.Windows.Forms.KeyPressEventHandler(HookManager_KeyPress);
-            Gma.UserActivityMonitor.HookManager.KeyDown += new System.Windows.Forms.KeyEventHandler(HookManager_KeyUp);
+            Gma.UserActivityMonitor.HookManager.KeyDown += new System.Windows.Forms.KeyEventHandler(HookManager_KeyDown);
 
             this.Drop += new DragEventHandler(DesignerPage_Drop);
         }
@@ -90,7 +90,7 @@ namespace Lifelong.Silverlight
             }
         }
 
-        private void HookManager_KeyUp(object sender, System.Windows.Forms.KeyEventArgs e)
+        private void HookManager_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
         {
             bool isInEdit = DesignerCanvas.CurrentSelection != null && DesignerCanvas.CurrentSelection.Count == 1 && DesignerCanvas.CurrentSelection[0] is TextCanvasItemControl;
 
@@ -127,7 +127,7 @@ namespace Lifelong.Silverlight
             if (!this.IsLoaded)
             {
                 Gma.UserActivityMonitor.HookManager.KeyPress -= new System.Windows.Forms.KeyPressEventHandler(HookManager_KeyPress);
-                Gma.UserActivityMonitor.HookManager.KeyDown -= new System.Windows.Forms.KeyEventHandler(HookManager_KeyUp);
+                Gma.UserActivityMonitor.HookManager.KeyDown -= new System.Windows.Forms.KeyEventHandler(HookManager_KeyDown);
             }
         }
 
@@ -141,7 +141,7 @@ namespace Lifelong.Silverlight
             }
 
             Gma.UserActivityMonitor.HookManager.KeyPress -= new System.Windows.Forms.KeyPressEventHandler(HookManager_KeyPress);
-            Gma.UserActivityMonitor.HookManager.KeyDown -= new System.Windows.Forms.KeyEventHandler(HookManager_KeyUp);
+            Gma.UserActivityMonitor.HookManager.KeyDown -= new System.Windows.Forms.KeyEventHandler(HookManager_KeyDown);
         }
 
         /// <summary>
@@ -265,7 +265,7 @@ namespace Lifelong.Silverlight
             }
         }
 
-        void MainPage_Loaded(object sender, RoutedEventArgs e)
+        void DesignerPage_Loaded(object sender, RoutedEventArgs e)
         {
             if (UIHelper.CurrentProduct.IsColorStyle)
             {
@@ -288,7 +288,7 @@ namespace Lifelong.Silverlight
 
             PageListBox.SelectionChanged += new SelectionChangedEventHandler(PageListBox_SelectionChanged);
             SliderControl.SizeChanged += new SizeChangedEventHandler(SliderControl_SizeChanged);
-            Items = new DragDropManager<Image>(PageListBox);
+            pageDragDropManager = new DragDropManager<Image>(PageListBox);
 
             AllowDrop = true;
         }
