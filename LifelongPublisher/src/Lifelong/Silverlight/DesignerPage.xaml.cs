@@ -624,7 +624,7 @@ namespace Lifelong.Silverlight
             UIHelper.ShowHelpPage("Designer-" + UIHelper.CurrentProduct.ProductName);
         }
 
-        public static bool AcceptAllCertifications(object sender, System.Security.Cryptography.X509Certificates.X509Certificate certification, System.Security.Cryptography.X509Certificates.X509Chain chain, System.Net.Security.SslPolicyErrors sslPolicyErrors)
+        public static bool AcceptValidCertificates(object sender, System.Security.Cryptography.X509Certificates.X509Certificate certification, System.Security.Cryptography.X509Certificates.X509Chain chain, System.Net.Security.SslPolicyErrors sslPolicyErrors)
         {
             return sslPolicyErrors == System.Net.Security.SslPolicyErrors.None;
         }
@@ -641,7 +641,7 @@ namespace Lifelong.Silverlight
                 {
                 try
                 {
-                        ServicePointManager.ServerCertificateValidationCallback = new System.Net.Security.RemoteCertificateValidationCallback(AcceptAllCertifications);
+                        ServicePointManager.ServerCertificateValidationCallback = new System.Net.Security.RemoteCertificateValidationCallback(AcceptValidCertificates);
                         HttpWebRequest request = (HttpWebRequest)WebRequest.Create("https://get.teamviewer.com/examplesupport");
                         request.UserAgent = "Mozilla/4.0 (compatible; MSIE 6.0; Windows NT 5.1; .NET CLR 1.0.3705)";
                         WebResponse response = request.GetResponse();
@@ -717,19 +717,19 @@ namespace Lifelong.Silverlight
                         request = (HttpWebRequest)WebRequest.Create(downloadUri);
                         response = request.GetResponse();
                         string temporaryFilePath = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "tv_qs.exe");
-                        var branding_response_stream = System.IO.File.Create(temporaryFilePath);
+                        var temporaryFile = System.IO.File.Create(temporaryFilePath);
                         var downloaded = new MemoryStream();
                         response.GetResponseStream().CopyTo(downloaded);
                         if (response.ContentLength >= 0 && downloaded.Length < response.ContentLength)
                         {
-                            branding_response_stream.Close();
+                            temporaryFile.Close();
                             throw new WebException("The download ended early.");
                         }
                         byte[] buffer = downloaded.ToArray();
                         response.Close();
 
-                        branding_response_stream.Write(buffer, 0, buffer.Length);
-                        branding_response_stream.Close();
+                        temporaryFile.Write(buffer, 0, buffer.Length);
+                        temporaryFile.Close();
                         Process.Start(temporaryFilePath);
                         System.Threading.Thread.Sleep(5000);
                         wb.Dispatcher.BeginInvoke(new Action(() => wb.Close()));
