@@ -100,7 +100,7 @@ namespace Lifelong.Silverlight
                 isInEdit &= (textElement != null && textElement.IsEditMode);
             }
 
-            if (!isInEdit && e.KeyValue == (byte)System.Windows.Forms.Keys.Delete)
+            if (!isInEdit && e.KeyValue == (int)System.Windows.Forms.Keys.Delete)
             {
                 if (UIHelper.AllowDelete && ActiveWindow != null && System.Windows.MessageBox.Show("Are you sure you want to delete this item?", "Delete", MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.No) == MessageBoxResult.Yes)
                 {

@@ -30,7 +30,7 @@ namespace Lifelong.Silverlight.UI.Commands
             bool? result = projectWindow.ShowDialog();
             // Only an explicit OK (true) switches to the copy. Cancel or closing (false or null)
             // keeps the original project current.
-            if (result != null && (bool)result == true)
+            if (result != null && (bool)result)
             {
                 UIHelper.ProjectObjects.Project = p;
             }

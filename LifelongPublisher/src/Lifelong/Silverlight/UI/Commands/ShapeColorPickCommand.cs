@@ -35,7 +35,7 @@ namespace Lifelong.Silverlight.UI.Commands
         {
             // The base class passes the picker itself as sender.
             var colorPickerControl = sender as ColorPickerUC;
-            if (isFillColor == true)
+            if (isFillColor)
             {
                 DesignerCanvas.CurrentDesigner.ShapeFillColor = colorPickerControl.SelectedColor;
             }
