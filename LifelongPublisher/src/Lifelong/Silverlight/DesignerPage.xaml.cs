@@ -370,7 +370,7 @@ namespace Lifelong.Silverlight
 
         private void PrintButton_Click(object sender, RoutedEventArgs e)
         {
-            CurrentDesignerControl.UIPage.Background = new SolidColorBrush(Colors.White); //Issue #1817 always print white
+            CurrentDesignerControl.UIPage.Background = new SolidColorBrush(Colors.White); //always print white
             UIHelper.Print(UIHelper.Designer.CurrentDesignerControl.UIPage);
         }
 
