@@ -80,9 +80,9 @@ namespace Lifelong.Silverlight
             // The button's DataContext is the Person of its grid row.
             Person currentPerson = (sender as Button).DataContext as Person;
             UIHelper.PersonObjects.Person = currentPerson;
-            // Switching screens waits for the fetch to raise Loaded; see personRetreiver_Loaded.
+            // Switching screens waits for the fetch to raise Loaded; see PersonObjects_Loaded.
             UIHelper.PersonObjects.Fetch();
-            UIHelper.PersonObjects.Loaded +=new EventHandler(personRetreiver_Loaded);;
+            UIHelper.PersonObjects.Loaded +=new EventHandler(PersonObjects_Loaded);;
  
       
         }
@@ -122,11 +122,11 @@ namespace Lifelong.Silverlight
             BindData();
         }
 
-        private void personRetreiver_Loaded(object sender, EventArgs e)
+        private void PersonObjects_Loaded(object sender, EventArgs e)
         {
             // Removing a new delegate for the same method detaches the earlier one, so repeated
             // edits don't stack handlers.
-            UIHelper.PersonObjects.Loaded -= new EventHandler(personRetreiver_Loaded);
+            UIHelper.PersonObjects.Loaded -= new EventHandler(PersonObjects_Loaded);
             UIHelper.MainWindow.SwitchControl(new Silverlight.UserControls.PersonProductList());
         }
 

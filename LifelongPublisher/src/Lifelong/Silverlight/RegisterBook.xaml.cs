@@ -148,9 +148,9 @@ namespace Lifelong.Silverlight
         /// </summary>
         private void CleanUp()
         {
-            foreach (var rbitem in UIHelper.FindVisualChildren<UIPage>(PageViewListBox))
+            foreach (var uiPage in UIHelper.FindVisualChildren<UIPage>(PageViewListBox))
             {
-                rbitem.CleanUp();
+                uiPage.CleanUp();
             }
             PageViewListBox.Items.Clear();
         }

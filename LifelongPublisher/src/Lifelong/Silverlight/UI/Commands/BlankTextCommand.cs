@@ -27,8 +27,8 @@ namespace Lifelong.Silverlight.UI.Commands
             text.CanvasItem.Html = text.RichTextBox.DocumentBody;
             text.ItemName = "Text";
 
-            CanvasItemControl option = designer.AddCanvasItem(text, 300, 300, (designer.Width - 300) / 2, (designer.Height - 300) / 2, 0);
-            option.Select(true);
+            CanvasItemControl addedItem = designer.AddCanvasItem(text, 300, 300, (designer.Width - 300) / 2, (designer.Height - 300) / 2, 0);
+            addedItem.Select(true);
             designer.BringSelectionToFront();
             UIHelper.LifelongCommands.StateChanged();
         }

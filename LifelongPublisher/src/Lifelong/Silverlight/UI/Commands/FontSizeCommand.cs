@@ -15,7 +15,7 @@ namespace Lifelong.Silverlight.UI.Commands
     /// </summary>
     public class FontSizeCommand : LifelongTextCommand
     {
-        bool isInternalChangeCelectedValue;
+        bool isInternalChangeSelectedValue;
 
 
 
@@ -27,7 +27,7 @@ namespace Lifelong.Silverlight.UI.Commands
         public override void OnSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             // Do not change style when internally OnCanCommandExecute was called because of selection change event
-            if (isInternalChangeCelectedValue)
+            if (isInternalChangeSelectedValue)
                 return;
 
             if (e.AddedItems.Count > 0)
@@ -52,7 +52,7 @@ namespace Lifelong.Silverlight.UI.Commands
         {
             // Guards the Text and Items changes below from re-entering OnSelectionChanged and
             // restyling the text.
-            isInternalChangeCelectedValue = true;
+            isInternalChangeSelectedValue = true;
 
             TextRange tr = new TextRange(Editor.RichTextBox.Selection.Start, Editor.RichTextBox.Selection.End);
             object _prop = tr.GetPropertyValue(TextElement.FontSizeProperty);
@@ -79,7 +79,7 @@ namespace Lifelong.Silverlight.UI.Commands
                             {
                                 (CommandButton as RadRibbonComboBox).Text = val.ToString();
 
-                                isInternalChangeCelectedValue = false;
+                                isInternalChangeSelectedValue = false;
                                 return true;
                             }
 
@@ -102,7 +102,7 @@ namespace Lifelong.Silverlight.UI.Commands
             else
                 (CommandButton as RadRibbonComboBox).Text = string.Empty;
 
-            isInternalChangeCelectedValue = false;
+            isInternalChangeSelectedValue = false;
             return true;
         }
     }
