@@ -12,7 +12,7 @@ namespace Lifelong.Silverlight
         /// Returns a zero-filled buffer sized height times width times bytes per pixel, e.g. 400
         /// bytes for 10 by 10 Bgra32. No pixels are copied.
         /// </summary>
-        public static byte[] GetPixels( WriteableBitmap Bitmap)
+        public static byte[] CreatePixelBuffer( WriteableBitmap Bitmap)
         {
             byte[] Pixels = new byte[Bitmap.PixelHeight * Bitmap.PixelWidth * Bitmap.Format.BitsPerPixel / 8];
          

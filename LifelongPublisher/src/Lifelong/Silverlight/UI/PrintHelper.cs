@@ -53,7 +53,7 @@ ExactSpelling = true, CallingConvention = CallingConvention.StdCall)]
                 }
             }
         }
-        public static void PrintSomething(ref PrintTicket SelectedPrintQueuePrintTicket, PrintQueue SelectedPrintQueue) {
+        public static void ShowDocumentProperties(ref PrintTicket SelectedPrintQueuePrintTicket, PrintQueue SelectedPrintQueue) {
             System.Printing.Interop.PrintTicketConverter printTicketConverter =
       new System.Printing.Interop.PrintTicketConverter(SelectedPrintQueue.FullName,
         SelectedPrintQueue.ClientPrintSchemaVersion);

@@ -13,10 +13,10 @@ namespace Lifelong.Silverlight.UI.Commands
 
         public override void OnExecuted(object sender, System.Windows.Input.ExecutedRoutedEventArgs e)
         {
-            EditProject();
+            CopyProject();
         }
 
-        public void   EditProject()
+        public void   CopyProject()
         {
             ProjectSave projectWindow = new ProjectSave();
             projectWindow.CopyProjectId = UIHelper.ProjectObjects.Project.ProjectId;
