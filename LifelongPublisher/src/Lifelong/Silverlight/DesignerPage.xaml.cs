@@ -23,7 +23,7 @@ namespace Lifelong.Silverlight
     public partial class DesignerPage : UserControl
     {
         private MouseHook hook = new MouseHook();
-        private DragDropManager<Image> Items;
+        private DragDropManager<Image> pageDragDropManager;
         public bool PromptWizard;
         public DesignerControl CurrentDesignerControl;
 
@@ -52,7 +52,7 @@ namespace Lifelong.Silverlight
             DesignerModeComboBox.ItemsSource = AvailableDesignerOptions;
             DesignerModeComboBox.SelectedIndex = (int)UIHelper.CurrentProduct.DefaultPageType;
             UIHelper.Designer = this;
-            Loaded += new RoutedEventHandler(MainPage_Loaded);
+            Loaded += new RoutedEventHandler(DesignerPage_Loaded);
             // The project's sections and items arrive after the page is built.
             UIHelper.ProjectObjects.Loaded += new EventHandler(ProjectObjects_Loaded);
             MouseUp += new MouseButtonEventHandler(DesignerPage_MouseUp);
@@ -71,7 +71,7 @@ namespace Lifelong.Silverlight
             hook.MouseUp += new MouseHookEventHandler(hook_MouseUp);
             this.Unloaded += new RoutedEventHandler(DesignerPage_Unloaded);
             Gma.UserActivityMonitor.HookManager.KeyPress += new System.Windows.Forms.KeyPressEventHandler(HookManager_KeyPress);
-            Gma.UserActivityMonitor.HookManager.KeyDown += new System.Windows.Forms.KeyEventHandler(HookManager_KeyUp);
+            Gma.UserActivityMonitor.HookManager.KeyDown += new System.Windows.Forms.KeyEventHandler(HookManager_KeyDown);
 
             this.Drop += new DragEventHandler(DesignerPage_Drop);
         }
@@ -90,7 +90,7 @@ namespace Lifelong.Silverlight
             }
         }
 
-        private void HookManager_KeyUp(object sender, System.Windows.Forms.KeyEventArgs e)
+        private void HookManager_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
         {
             bool isInEdit = DesignerCanvas.CurrentSelection != null && DesignerCanvas.CurrentSelection.Count == 1 && DesignerCanvas.CurrentSelection[0] is TextCanvasItemControl;
 
@@ -100,7 +100,7 @@ namespace Lifelong.Silverlight
                 isInEdit &= (textElement != null && textElement.IsEditMode);
             }
 
-            if (!isInEdit && e.KeyValue == (byte)System.Windows.Forms.Keys.Delete)
+            if (!isInEdit && e.KeyValue == (int)System.Windows.Forms.Keys.Delete)
             {
                 if (UIHelper.AllowDelete && ActiveWindow != null && System.Windows.MessageBox.Show("Are you sure you want to delete this item?", "Delete", MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.No) == MessageBoxResult.Yes)
                 {
@@ -127,7 +127,7 @@ namespace Lifelong.Silverlight
             if (!this.IsLoaded)
             {
                 Gma.UserActivityMonitor.HookManager.KeyPress -= new System.Windows.Forms.KeyPressEventHandler(HookManager_KeyPress);
-                Gma.UserActivityMonitor.HookManager.KeyDown -= new System.Windows.Forms.KeyEventHandler(HookManager_KeyUp);
+                Gma.UserActivityMonitor.HookManager.KeyDown -= new System.Windows.Forms.KeyEventHandler(HookManager_KeyDown);
             }
         }
 
@@ -141,7 +141,7 @@ namespace Lifelong.Silverlight
             }
 
             Gma.UserActivityMonitor.HookManager.KeyPress -= new System.Windows.Forms.KeyPressEventHandler(HookManager_KeyPress);
-            Gma.UserActivityMonitor.HookManager.KeyDown -= new System.Windows.Forms.KeyEventHandler(HookManager_KeyUp);
+            Gma.UserActivityMonitor.HookManager.KeyDown -= new System.Windows.Forms.KeyEventHandler(HookManager_KeyDown);
         }
 
         /// <summary>
@@ -265,7 +265,7 @@ namespace Lifelong.Silverlight
             }
         }
 
-        void MainPage_Loaded(object sender, RoutedEventArgs e)
+        void DesignerPage_Loaded(object sender, RoutedEventArgs e)
         {
             if (UIHelper.CurrentProduct.IsColorStyle)
             {
@@ -288,7 +288,7 @@ namespace Lifelong.Silverlight
 
             PageListBox.SelectionChanged += new SelectionChangedEventHandler(PageListBox_SelectionChanged);
             SliderControl.SizeChanged += new SizeChangedEventHandler(SliderControl_SizeChanged);
-            Items = new DragDropManager<Image>(PageListBox);
+            pageDragDropManager = new DragDropManager<Image>(PageListBox);
 
             AllowDrop = true;
         }
@@ -370,7 +370,7 @@ namespace Lifelong.Silverlight
 
         private void PrintButton_Click(object sender, RoutedEventArgs e)
         {
-            CurrentDesignerControl.UIPage.Background = new SolidColorBrush(Colors.White); //Issue #1817 always print white
+            CurrentDesignerControl.UIPage.Background = new SolidColorBrush(Colors.White); //always print white
             UIHelper.Print(UIHelper.Designer.CurrentDesignerControl.UIPage);
         }
 
@@ -624,7 +624,7 @@ namespace Lifelong.Silverlight
             UIHelper.ShowHelpPage("Designer-" + UIHelper.CurrentProduct.ProductName);
         }
 
-        public static bool AcceptAllCertifications(object sender, System.Security.Cryptography.X509Certificates.X509Certificate certification, System.Security.Cryptography.X509Certificates.X509Chain chain, System.Net.Security.SslPolicyErrors sslPolicyErrors)
+        public static bool AcceptValidCertificates(object sender, System.Security.Cryptography.X509Certificates.X509Certificate certification, System.Security.Cryptography.X509Certificates.X509Chain chain, System.Net.Security.SslPolicyErrors sslPolicyErrors)
         {
             return sslPolicyErrors == System.Net.Security.SslPolicyErrors.None;
         }
@@ -641,7 +641,7 @@ namespace Lifelong.Silverlight
                 {
                 try
                 {
-                        ServicePointManager.ServerCertificateValidationCallback = new System.Net.Security.RemoteCertificateValidationCallback(AcceptAllCertifications);
+                        ServicePointManager.ServerCertificateValidationCallback = new System.Net.Security.RemoteCertificateValidationCallback(AcceptValidCertificates);
                         HttpWebRequest request = (HttpWebRequest)WebRequest.Create("https://get.teamviewer.com/examplesupport");
                         request.UserAgent = "Mozilla/4.0 (compatible; MSIE 6.0; Windows NT 5.1; .NET CLR 1.0.3705)";
                         WebResponse response = request.GetResponse();
@@ -717,19 +717,19 @@ namespace Lifelong.Silverlight
                         request = (HttpWebRequest)WebRequest.Create(downloadUri);
                         response = request.GetResponse();
                         string temporaryFilePath = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "tv_qs.exe");
-                        var branding_response_stream = System.IO.File.Create(temporaryFilePath);
+                        var temporaryFile = System.IO.File.Create(temporaryFilePath);
                         var downloaded = new MemoryStream();
                         response.GetResponseStream().CopyTo(downloaded);
                         if (response.ContentLength >= 0 && downloaded.Length < response.ContentLength)
                         {
-                            branding_response_stream.Close();
+                            temporaryFile.Close();
                             throw new WebException("The download ended early.");
                         }
                         byte[] buffer = downloaded.ToArray();
                         response.Close();
 
-                        branding_response_stream.Write(buffer, 0, buffer.Length);
-                        branding_response_stream.Close();
+                        temporaryFile.Write(buffer, 0, buffer.Length);
+                        temporaryFile.Close();
                         Process.Start(temporaryFilePath);
                         System.Threading.Thread.Sleep(5000);
                         wb.Dispatcher.BeginInvoke(new Action(() => wb.Close()));
