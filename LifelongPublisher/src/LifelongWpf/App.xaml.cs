@@ -26,7 +26,7 @@ namespace LifelongWpf
               {
                  
                  er.Ex = e.Exception;
-                 er.Owner = (Window) Lifelong.Silverlight.UI.UIHelper.MainWindow;
+                 er.Owner = Lifelong.Silverlight.UI.UIHelper.MainWindow;
                  var r = er.ShowDialog();
                  // A true result means the user chose to close the program.
                  if( r == true )

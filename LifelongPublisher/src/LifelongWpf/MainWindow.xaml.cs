@@ -64,7 +64,7 @@ namespace LifelongWpf
             {
                 //continue logout
             }
-            if (_isLoggingOut == true) return;
+            if (_isLoggingOut) return;
             // The session is taken over elsewhere, so Closing must not clear the login key or save
             // it again.
             _saveSession = false;

@@ -37,8 +37,7 @@ namespace LifelongWpf.Classes {
                     // back.
                     ms.Position = 0;
                     using( var sr = new StreamReader( ms ) ) {
-                        var x = sr.ReadToEnd();
-                        return x;
+                        return sr.ReadToEnd();
                     }
                 }
             }

@@ -64,7 +64,7 @@ namespace LifelongWpf.Classes
         public static bool LLTUnpack()
         {
             bool success = true;
-            if (File.Exists(LLTPath + @"\Lifelong Tribute.exe") == false)
+            if (!File.Exists(LLTPath + @"\Lifelong Tribute.exe"))
             {
                 if (File.Exists(LLTPath + @"\lifelong_tribute.zip"))
                 {
@@ -133,18 +133,17 @@ namespace LifelongWpf.Classes
 
         public static void StartLLT()
         {
-            if (File.Exists(LLTPath + @"\Lifelong Tribute.exe") == true)
+            if (File.Exists(LLTPath + @"\Lifelong Tribute.exe"))
             {
                 Process process = new Process();
                 process.StartInfo = new ProcessStartInfo(LLTPath + @"\Lifelong Tribute.exe");
-                if (string.IsNullOrEmpty(UIHelper.CurrentUser.LLTLogin) == false ||
-                    string.IsNullOrEmpty(UIHelper.CurrentUser.LLTPassword) == false)
+                if (!string.IsNullOrEmpty(UIHelper.CurrentUser.LLTLogin) ||
+                    !string.IsNullOrEmpty(UIHelper.CurrentUser.LLTPassword))
                 {
                     // Both values are quoted so each arrives as a single argument even when it
                     // contains spaces or quotes.
-                    string args = string.Format("-login {0} -password {1}",
+                    process.StartInfo.Arguments = string.Format("-login {0} -password {1}",
                         QuoteArgument(UIHelper.CurrentUser.LLTLogin), QuoteArgument(UIHelper.CurrentUser.LLTPassword));
-                    process.StartInfo.Arguments = args;
                 }
                 process.StartInfo.WorkingDirectory = LLTPath;
                 process.Start();

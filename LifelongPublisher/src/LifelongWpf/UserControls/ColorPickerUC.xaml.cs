@@ -63,7 +63,7 @@ namespace LifelongWpf.UserControls
             bool? b = dlg.ShowDialog();
             // Only an explicit true applies the colour. Cancel or closing leaves the colour
             // unchanged and raises no event.
-            if (b.HasValue && b.Value == true)
+            if (b.HasValue && b.Value)
             {
                 this.SelectedColor = dlg.SelectedColor;
                 // Raised after SelectedColor is updated so handlers read the new value. It bubbles

@@ -140,7 +140,7 @@ namespace LifelongWpf.UserControls
     /// </summary>
     void webClient_OpenReadCompleted(object sender, OpenReadCompletedEventArgs e)
     {
-      if (e.Error == null && e.Cancelled == false)
+      if (e.Error == null && !e.Cancelled)
       {
         System.IO.StreamReader r = new System.IO.StreamReader(e.Result);
         string text = r.ReadToEnd();
@@ -224,7 +224,7 @@ namespace LifelongWpf.UserControls
     /// </summary>
     void BindData()
     {
-      if (TextEditOnly == false)
+      if (!TextEditOnly)
       {
         NameTextBox.Text = MediaItem.MediaName;
         KeywordsTextBox.Text = MediaItem.Keywords;
@@ -339,7 +339,7 @@ namespace LifelongWpf.UserControls
 
         // A non-admin saving an admin item gets a private copy with a new id, so the shared item
         // is never overwritten. The link is deleted first because it uses the old id.
-        if (UIHelper.CurrentCustomer.IsAdmin == false && MediaItem.IsAdmin == true)
+        if (!UIHelper.CurrentCustomer.IsAdmin && MediaItem.IsAdmin)
         {
           new CustomerMediaItem() {MediaItemId = MediaItem.MediaItemId, CustomerId = UIHelper.CurrentCustomer.CustomerId}.Delete();
           MediaItem.MediaItemId = Guid.NewGuid();
@@ -435,7 +435,7 @@ namespace LifelongWpf.UserControls
     /// </summary>
     private void Window_Closing(object sender, CancelEventArgs e)
     {
-      if (_suppressCloseSaveMessage == false)
+      if (!_suppressCloseSaveMessage)
       {
           MessageBoxResult r = MessageBox.Show("Would you like to save your changes before closing?", "Save Changes", MessageBoxButton.YesNoCancel, MessageBoxImage.Question, MessageBoxResult.Yes);
 
@@ -446,7 +446,7 @@ namespace LifelongWpf.UserControls
           }
 
           if (_isChanged && r == MessageBoxResult.Yes)
-              if (Save() == false)
+              if (!Save())
                   e.Cancel = true;
       }
     }
