@@ -56,8 +56,8 @@ namespace LifelongWpf.UserControls
             // Snapshot before touching the controls: setting chkFill below raises Checked, which
             // writes the shape, and a later snapshot would not be the original.
             oldShapeProp = shape.GetShapeProperties();
-            this.colorPickerUC1.SelectedColor = oldShapeProp.StrokeColor;
-            this.colorPickerUC2.SelectedColor = oldShapeProp.FillColor;
+            this.strokeColorPicker.SelectedColor = oldShapeProp.StrokeColor;
+            this.fillColorPicker.SelectedColor = oldShapeProp.FillColor;
 
             // Invariant culture, so the text always uses '.' as the decimal separator, whatever
             // the locale.
@@ -114,19 +114,19 @@ namespace LifelongWpf.UserControls
             }
         }
 
-        private void colorPickerUC1_OnSelectedColorChanged(object sender, RoutedEventArgs e)
+        private void strokeColorPicker_OnSelectedColorChanged(object sender, RoutedEventArgs e)
         {
             if (shape == null) return;
             var p = shape.GetShapeProperties();
-            p.StrokeColor = this.colorPickerUC1.SelectedColor;
+            p.StrokeColor = this.strokeColorPicker.SelectedColor;
             shape.SetShapeProperties(p);
         }
 
-        private void colorPickerUC2_OnSelectedColorChanged(object sender, RoutedEventArgs e)
+        private void fillColorPicker_OnSelectedColorChanged(object sender, RoutedEventArgs e)
         {
             if (shape == null) return;
             var p = shape.GetShapeProperties();
-            p.FillColor = this.colorPickerUC2.SelectedColor;
+            p.FillColor = this.fillColorPicker.SelectedColor;
             shape.SetShapeProperties(p);
         }
 
