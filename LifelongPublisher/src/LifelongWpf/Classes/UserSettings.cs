@@ -19,9 +19,9 @@ namespace LifelongWpf.Classes {
         /// characters they stand for.
         /// </summary>
         public static T ToObject<T>( this string xml ) {
-            var sw = new System.Xml.Serialization.XmlSerializer( typeof( T ) );
+            var serializer = new System.Xml.Serialization.XmlSerializer( typeof( T ) );
             using( var ms = new MemoryStream( Encoding.UTF8.GetBytes( xml ) ) ) {
-                return (T) sw.Deserialize( System.Xml.XmlReader.Create( ms, new System.Xml.XmlReaderSettings { CheckCharacters = false } ) );
+                return (T) serializer.Deserialize( System.Xml.XmlReader.Create( ms, new System.Xml.XmlReaderSettings { CheckCharacters = false } ) );
             }
         }
         /// <summary>
@@ -31,8 +31,8 @@ namespace LifelongWpf.Classes {
         public static string ToXml( this Object o ) {
             try {
                 using( var ms = new MemoryStream() ) {
-                    var sw = new System.Xml.Serialization.XmlSerializer( o.GetType() );
-                    sw.Serialize( ms, o );
+                    var serializer = new System.Xml.Serialization.XmlSerializer( o.GetType() );
+                    serializer.Serialize( ms, o );
                     // The serializer leaves the position at the end, so rewind before reading it
                     // back.
                     ms.Position = 0;

@@ -623,11 +623,11 @@ namespace LifelongWpf.Classes
                 // detached from its fixed page so it can be reused or collected.
                 foreach (PageContent pc in printDoc.Pages)
                 {
-                    foreach (UIElement ppp in pc.Child.Children)
+                    foreach (UIElement child in pc.Child.Children)
                     {
-                        if (ppp is UIPage)
+                        if (child is UIPage)
                         {
-                            ((UIPage)ppp).CleanUp();
+                            ((UIPage)child).CleanUp();
                         }
                     }
                     pc.Child.Children.Clear();

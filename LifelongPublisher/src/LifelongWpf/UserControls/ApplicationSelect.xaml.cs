@@ -47,12 +47,12 @@ namespace LifelongWpf.UserControls
         /// <summary>
         /// Counts clicks for the life of this control, whether or not the start succeeded.
         /// </summary>
-        int c = 0;
+        int clickCount = 0;
         private void btnLLTTool_Click(object sender, RoutedEventArgs e)
         {
-            c++;
+            clickCount++;
             // From the fourth click on, only the message is shown and nothing is unpacked.
-            if (c > 3)
+            if (clickCount > 3)
             {
                 MessageBox.Show("We will detect that application not start.\r\nPlease reboot and try again, or reinstall Lifelong Publisher.", UIHelper.MainWindow.Title);
                 return;
@@ -78,20 +78,20 @@ namespace LifelongWpf.UserControls
 
         private void ProjectStartSelectionInvoke()
         {
-            ConfirmCustomerAccount op = null;
+            ConfirmCustomerAccount confirmDialog = null;
             var ver = UIHelper.GetVersion();
             // A non-admin customer with no contact email must confirm the account before
             // continuing.
             if (string.IsNullOrEmpty(UIHelper.CurrentCustomer.ContactEmail) && (UIHelper.CurrentUser.Role != CustomerUser.Roles.Admin))
             {
                 System.Windows.MessageBox.Show("Please verify your current Funeral Home information and Emails.\r\nThis will help in our continued effort to provide you with the same great service and better service in the future.\r\n\t\tThank you,\r\n\t\tKeepsake Studio Team", UIHelper.MainWindow.Title);
-                op = new ConfirmCustomerAccount();
-                op.Customer = UIHelper.CurrentCustomer;
-                op.ShowDialog();
+                confirmDialog = new ConfirmCustomerAccount();
+                confirmDialog.Customer = UIHelper.CurrentCustomer;
+                confirmDialog.ShowDialog();
             }
             // Continues when no dialog was needed, when the dialog was confirmed, or when the user
             // is an admin. A cancelled dialog leaves the user on this screen.
-            if ((op == null) || (op.DialogResult == true) || (UIHelper.CurrentUser.Role == CustomerUser.Roles.Admin))
+            if ((confirmDialog == null) || (confirmDialog.DialogResult == true) || (UIHelper.CurrentUser.Role == CustomerUser.Roles.Admin))
             {
                 UIHelper.MainWindow.SwitchControl(new ProjectStartSelection());
             }

@@ -304,9 +304,9 @@ namespace LifelongWpf.UserControls
         Category category = null;
 
         // Exact, case-sensitive match against the untrimmed text.
-        var v = from c in BaseObjects.Default.Categories where c.CategoryName == CategoryComboBox.Text && c.MediaType == MediaItem.MediaTypes.Text select c;
+        var matchingCategories = from c in BaseObjects.Default.Categories where c.CategoryName == CategoryComboBox.Text && c.MediaType == MediaItem.MediaTypes.Text select c;
 
-        if (v.Count() == 0)
+        if (matchingCategories.Count() == 0)
         {
           if (UIHelper.CurrentCustomer.IsAdmin)
             category = AddCategory();
@@ -317,7 +317,7 @@ namespace LifelongWpf.UserControls
           }
         }
         else
-          category = v.First();
+          category = matchingCategories.First();
 
         SaveText(category);
       }

@@ -388,8 +388,8 @@ namespace LifelongWpf.UI.Commands
 		}
 		private void RichTB_LostFocus(object sender, RoutedEventArgs e)
 		{
-			var election = Lifelong.Silverlight.UI.UIHelper.MainWindow;
-			System.Windows.Input.FocusManager.GetFocusedElement(election);
+			var mainWindow = Lifelong.Silverlight.UI.UIHelper.MainWindow;
+			System.Windows.Input.FocusManager.GetFocusedElement(mainWindow);
 
 			RichTextEditor richTextBox = sender as RichTextEditor;
 			if (richTextBox == null)
