@@ -169,7 +169,7 @@ namespace LifelongWpf.Classes {
         public override DocumentPage GetPage(int pageNumber) {
             // Renders into the shared _msGlobal, which the decode below reads. This needs an
             // existing file, since _fixDocSeq is null otherwise.
-            GetTifPageFromXps2(_xpsDocument, _fixDocSeq, _rasterDpi, pageNumber);
+            RenderTifPageToSharedStream(_xpsDocument, _fixDocSeq, _rasterDpi, pageNumber);
             DocumentPage pageImg;
             ImageSource img;
             ManualMemoryStream ms = _msGlobal;
@@ -205,7 +205,7 @@ namespace LifelongWpf.Classes {
             return pageImg;
         }
 
-        private IList<byte[]> GetTifPagesFromXps(string xXpsFileName, double targetDPI) {
+        private IList<byte[]> GetJpegPagesFromXps(string xXpsFileName, double targetDPI) {
             // 96 is WPF's unit per inch. At 600 dpi the scale is 6.25, so an 816 x 1056 page
             // becomes 5100 x 6600 pixels.
             double scale = targetDPI / 96.0;
@@ -258,7 +258,7 @@ namespace LifelongWpf.Classes {
             return tifimg;
         }
 
-        private void GetTifPageFromXps2(XpsDocument xpsDoc, FixedDocumentSequence docSeq, double targetDPI, int pageNum) {
+        private void RenderTifPageToSharedStream(XpsDocument xpsDoc, FixedDocumentSequence docSeq, double targetDPI, int pageNum) {
             double scale = targetDPI / 96.0;
             using (DocumentPage page = docSeq.DocumentPaginator.GetPage(pageNum)) {
                 RenderTargetBitmap bmp = new RenderTargetBitmap((int)(page.Size.Width * scale), (int)(page.Size.Height * scale), 96 * scale, 96 * scale, PixelFormats.Default);
@@ -288,7 +288,7 @@ namespace LifelongWpf.Classes {
                 e.Cancel = true;
                 return;
             }
-            GetTifPageFromXps2(_xpsDocument, _fixDocSeq, _rasterDpi, _pagePrint);
+            RenderTifPageToSharedStream(_xpsDocument, _fixDocSeq, _rasterDpi, _pagePrint);
             using (System.Drawing.Image pageImage = System.Drawing.Image.FromStream(_msGlobal)) {
                 e.Graphics.DrawImage(pageImage, new System.Drawing.PointF(0, 0));
             }

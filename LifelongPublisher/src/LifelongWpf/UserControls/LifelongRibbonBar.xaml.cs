@@ -98,10 +98,10 @@ namespace LifelongWpf.UserControls
             UIHelper.LifelongCommands.StateChanged();
 
             // The handler is attached to the whole panel, once per ribbon instance.
-            LayoutRoot.SizeChanged += new SizeChangedEventHandler(RrtabTextEdit_SizeChanged);
+            LayoutRoot.SizeChanged += new SizeChangedEventHandler(LayoutRoot_SizeChanged);
         }
 
-        private void RrtabTextEdit_SizeChanged(object sender, SizeChangedEventArgs e)
+        private void LayoutRoot_SizeChanged(object sender, SizeChangedEventArgs e)
         {
             // Starts from the panel width and subtracts each child that is not a ribbon tab, e.g.
             // 900 minus a 150-wide child gives 750.
