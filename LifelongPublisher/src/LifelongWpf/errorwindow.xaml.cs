@@ -220,7 +220,7 @@ namespace LifelongWpf
             this.DialogResult = false;
         }
 
-        private void Clipboard_Click(object sender, RoutedEventArgs e)
+        private void SendError_Click(object sender, RoutedEventArgs e)
         {
             try
             {
