@@ -43,8 +43,8 @@ namespace Adorners.Frames
 		private void UpdateText()
 		{
 			String s = String.Format("{0} x {1}", (int)Math.Round(_width / _zoom), (int)Math.Round(_height / _zoom));
-			textSize1.Text = s;
-			textSize2.Text = s;
+			sizeTextWhite.Text = s;
+			sizeTextBlack.Text = s;
 		}
 
 		public void SetZoom(double newZoomLevel)
